@@ -1,0 +1,15 @@
+using UnityEngine;
+using Netsy;
+using Spine;
+using Ixrelin.CharacterController;
+
+public class DrawCharaJointName : MonoBehaviour {
+	#region joint
+	private Transform m_rootTransform;
+	#endregion
+
+	void Awake(){
+		// Finds only a direct child named "root" and leaves the field null when there is none.
+		m_rootTransform = gameObject.transform.Find("root");
+	}
+}

@@ -1,0 +1,8 @@
+using Ixrelin.Effect;
+using Ixrelin.Gui;
+using UnityEngine;
+
+/// <summary> ナビゲーションマップ用のスプライト </summary>
+public class GuiNavigationMapSprite : GuiFillTextureSprite
+{
+}

@@ -1,0 +1,12 @@
+namespace Ixrelin.Cinema
+{
+    /// <summary>
+    /// Names the script class and method to run for a cinema stage.
+    /// </summary>
+    public class ScriptInfo
+    {
+        public string className;
+
+        public string methodName;
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using Ixrelin.Battle;
+using Ixrelin.Option;
+
+namespace Ixrelin
+{
+	namespace Debug
+	{
+		/// <summary>
+		/// Behaviour component with no members of its own.
+		/// </summary>
+		public class DebugBattleActor : MonoBehaviour
+		{
+		}
+	}
+}
