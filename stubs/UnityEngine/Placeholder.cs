@@ -1,0 +1,4 @@
+// Stand-in for the Unity engine: see README.md.
+namespace UnityEngine
+{
+}
