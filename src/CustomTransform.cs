@@ -1,5 +1,4 @@
 using UnityEngine;
-using EbiScript;
 
 using Ixrelin.ScriptApi;
 

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Netsy;
-using Spine;
-using Ixrelin.CharacterController;
 
 public class DrawCharaJointName : MonoBehaviour {
 	#region joint

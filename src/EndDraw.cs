@@ -1,11 +1,6 @@
 using UnityEngine;
 
-using Ixrelin.GameObjects;
-using Ixrelin.Map;
 using Ixrelin.Battle;
-using Ixrelin.Players.Status;
-using Cross.SceneManagement;
-using Ixrelin.Battle.Mission;
 using Ixrelin.Loader;
 
 public class EndDraw : MonoBehaviour

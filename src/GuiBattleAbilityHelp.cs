@@ -4,7 +4,7 @@ using UnityEngine.Assertions;
 using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.Db;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 
 /// <summary>
 /// 能力ヘルプ表示オブジェクトです。

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Ixrelin.Battle;
 using Ixrelin.Db;
-using Ixrelin.Data;
 
 public class GuiBattleElementDriveButton : MonoBehaviour {
 	public GuiBattleRecastElement targetElement;

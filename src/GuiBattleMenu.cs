@@ -3,6 +3,7 @@ using Ixrelin.Battle;
 using System.Collections.Generic;
 using Ixrelin.Common;
 using Ixrelin.Gui;
+using Constants = Ixrelin.Gui.Constants;
 
 public class GuiBattleMenu : MonoBehaviour
 {

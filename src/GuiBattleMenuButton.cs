@@ -117,7 +117,7 @@ public class GuiBattleMenuButton : MonoBehaviour
             return;
         }
 
-        if (Ixrelin.Battle.Api.GetBattleStep() >= BattleStep.Reward)
+        if (Ixrelin.Battle.Api.GetBattleStep() >= Ixrelin.Battle.BattleManager.BattleStep.Reward)
         {
             return;
         }

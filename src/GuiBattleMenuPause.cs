@@ -274,7 +274,7 @@ public class GuiBattleMenuPause : MonoBehaviour
 		{
 			return;
 		}
-        if (Ixrelin.Battle.Api.GetBattleStep() >= Ixrelin.Battle.BattleStep.Reward)
+        if (Ixrelin.Battle.Api.GetBattleStep() >= Ixrelin.Battle.BattleManager.BattleStep.Reward)
         {
             return;
         }

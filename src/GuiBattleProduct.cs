@@ -1,14 +1,9 @@
-using Ixrelin.Cutin;
 using Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Menu;
 using Ixrelin.Battle;
 using Ixrelin.Common;
 using Ixrelin.Sound;
-using Ixrelin.Command;
 using Ixrelin.Network;
-using Ixrelin.Tutorial;
-using Ixrelin.MobileDevice;
 
 //============================================================
 /// <summary>バトル.</summary>

@@ -1,15 +1,10 @@
 using Ixrelin.App;
 using Ixrelin.Battle;
 using Ixrelin.Common;
-using Ixrelin.Cutin;
 using Ixrelin.Db;
 using Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Tutorial;
-using Ixrelin.Menu;
 using Ixrelin.Network;
-using Ixrelin.Info;
-using Ixrelin.SceneTransition;
 
 
 /// <summary>

@@ -3,7 +3,7 @@ using Ixrelin.Battle;
 using Ixrelin.Common;
 using Ixrelin.Db;
 using Ixrelin.Gui;
-using Ixrelin.Network.IxrelinClient;
+using static Ixrelin.Network.IxrelinClient;
 
 /// <summary>
 /// Overlay counting the cards and items won in this battle sequence, recounted every frame from the
@@ -79,7 +79,7 @@ public class GuiBattleRewardStatus : GuiProduct
                     bool bDeadOrEscape = true;    //敵に勝利している可能性があるBattleWaitNext以降は死亡している判定
                     
                     //現在のシーケンス
-                    if (rewardIndex == _sequenceIndex && (int)Ixrelin.Battle.Api.GetBattleStep() >= (int)BattleManager.BattleStepAttackStart && (int)Ixrelin.Battle.Api.GetBattleStep() <= (int)BattleManager.BattleStepLeaveMessageWaitNext)
+                    if (rewardIndex == _sequenceIndex && (int)Ixrelin.Battle.Api.GetBattleStep() >= (int)BattleManager.BattleStep.AttackStart && (int)Ixrelin.Battle.Api.GetBattleStep() <= (int)BattleManager.BattleStep.LeaveMessageWaitNext)
                     {
                         // Live actor state is used only in the current sequence between attack
                         // start and the leave-message wait; there an enemy that is still alive

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 
 /// <summary>
 /// Button that toggles target-change mode, recolouring its label and playing a sound; it also

@@ -2,7 +2,7 @@ using UnityEngine;
 using Ixrelin.Battle;
 using Ixrelin.Renderer;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 
 /// <summary>
 /// Skill tooltip that moves through Show, Loop and Hide tweens, deactivates itself once hidden, and
@@ -24,6 +24,7 @@ public class GuiBattleToolTip : MonoBehaviour {
         Show,
         Loop,
         Hide,
+        Hidden = None,
     }
     
     /// <summary>

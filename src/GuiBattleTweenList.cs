@@ -6,11 +6,29 @@ using UnityEngine;
 /// </summary>
 public class GuiBattleTweenList {
 
+	/// <summary>
+	/// Tween groups shared by the battle screens: PLAY1 shows, PLAY2 hides and PLAY3 loops
+	/// (Ixrelin.Gui.Constants.Action Show, Hide, ShowLoop); PLAY4 and PLAY5 turn a control active
+	/// and passive.
+	/// </summary>
+	public enum CommonCommand {
+		PLAY1 = (int)Ixrelin.Gui.Constants.Action.Show,
+		PLAY2,
+		PLAY3,
+		PLAY4,
+		PLAY5,
+	}
+
+	// 元素アイコンとジョブアビリティゲージのTweenGroup番号
+	public const int TAG_ELEMENT_DISPLAY = (int)Ixrelin.Gui.Constants.Action.UIActive;
+	public const int TAG_ELEMENT_HIDDEN = (int)Ixrelin.Gui.Constants.Action.UIPassive;
+	public const int TAG_ELEMENT_MOVE = (int)Ixrelin.Gui.Constants.Action.UIMove;
+	public const int TAG_JA_FULL = (int)Ixrelin.Gui.Constants.Action.ShowLoop;
 
 	private UITweener[] allTweeners;
 	
 	// GameObject内に含まれるすべてのTweenを捕まえておく
-	public GuiBattleTweenList(GameObject go,bool includeChildren,bool includeInactive) {
+	public GuiBattleTweenList(GameObject go,bool includeChildren = true,bool includeInactive = true) {
 		// With includeChildren false, includeInactive has no effect and only the object's own
 		// tweeners are taken.
 		allTweeners = (includeChildren? 

@@ -2,16 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Ixrelin.Common;
-using Ixrelin.Core;
-using Ixrelin.Common.String;
 using Ixrelin.Debug;
-using Ixrelin.Event;
 using Ixrelin.Gui;
 using Ixrelin.DataSheet;
-using Ts.Security.Partial;
-using Ts.Security.Tiny;
-using Norrovio.FunctionList;
-using Ixrelin.ComponentSystem;
 using Ixrelin.Field;
 
 public partial class GuiFieldMenu : GuiProduct

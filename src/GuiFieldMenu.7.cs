@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.Db;
-using Ixrelin.Step;
 using Ixrelin.Common;
 using Ixrelin.Script;
 using Ixrelin.DataSheet;
@@ -13,10 +12,7 @@ using Ixrelin.Effect;
 using Ixrelin.Field;
 using Ixrelin.Sound;
 using Ixrelin.Zone;
-using Ixrelin.ResonanceAds;
-using Ixrelin.Training;
 
-using Ixrelin.Bug;
 
 public partial class GuiFieldMenu : GuiProduct
 {

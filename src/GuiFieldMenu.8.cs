@@ -1,19 +1,12 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Ixrelin.Trans;
-using Ixrelin.Func;
 using Ixrelin.Gui;
 using Ixrelin.Effect;
-using Ixrelin.ObjectPool;
 using Ixrelin.DataSheet;
 using Ixrelin.Zone;
 using Ixrelin.Sound;
-using Ixrelin.Cutin;
 using Ixrelin.Db;
-using Ixrelin.Read;
-using Ixrelin.Phs;
-using Ixrelin.Cam;
 using Ixrelin.Field;
 
 

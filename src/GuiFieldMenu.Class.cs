@@ -1,20 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Ixrelin.App;
-using Ixrelin.Data;
 using Ixrelin.Gui;
 using Ixrelin.Battle;
 using Ixrelin.Field;
-using Ixrelin.Field.RuneShop;
-using Ixrelin.Map;
-using Ixrelin.Gui.Animation;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin.Sound;
-using Fenlaria.Battle;
-using Fenlaria.Sound;
-using Fenlaria.Common.Game;
-using JsonClasses;
-using Ixrelin.Master;
 using Api = Ixrelin.Field.Api;
 
 /// <summary>

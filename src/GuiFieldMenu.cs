@@ -1,31 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MaiLib;
 using UnityEngine;
 using Ixrelin.Gui;
 using Ixrelin.Common;
 using Ixrelin.Db;
-using Ixrelin.Dlg;
 using Ixrelin.Sound;
 using Ixrelin.Effect;
 using Ixrelin.Field;
 using Ixrelin.Field.Util;
-using Ixrelin.Util;
-using Ixrelin.Server;
 using Ixrelin.DataSheet;
-using Ixrelin.DataIo;
 using Ixrelin.App;
-using Ixrelin.Message;
 
-using _FriendManagerComponent = Ixrelin.Friend.Api.ManagerComponent;
 using _Countup = Ixrelin.Field.Util.Countup;
-using _RecycleTool = Ixrelin.Field.Util.RecycleTool;
-using _LaunchVfxParabolaMatrix = Ixrelin.Field.Util.LaunchVfxParabolaMatrix;
 using _VfxMatrix = Ixrelin.Effect.VfxMatrix;
-using _Rage = Ixrelin.Db.DbManager.Rage;
 
-public partial class GuiFieldMenu : Ixrelin.Gui.GuiProduct
+public partial class GuiFieldMenu : GuiProduct
 {
 	private ChangeMenuModeStep _changeMenuModeStep;
 	private LinkedList<RegionIcon> _regionIconList;

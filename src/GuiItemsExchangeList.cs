@@ -1,16 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Ixrelin.Scene;
 using Ixrelin.Gui;
 using Ixrelin.Db;
-using Ixrelin.DataTable;
 using Ixrelin.Battle;
-using Ixrelin.Quest;
 using Ixrelin.Script;
 using Ixrelin.Effect;
 using Ixrelin.Party;
-using Ixrelin.BattleSetting;
 
 using Util = Ixrelin.Gui.Util;
 using PartyItem = Ixrelin.Party.PartyManager.PartyItem;

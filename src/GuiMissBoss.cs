@@ -61,7 +61,8 @@ public class GuiMissBoss : GuiProduct
 					Ixrelin.Sound.SoundManager.SoundCategory.Gui,
 					Ixrelin.Sound.Api.GetSoundResourceName("Resident"),
 					"system_se_kyouteki_hazure",
-					1.0f
+					1.0f,
+					0
 					);
 				liteProduct.ShowHideLayoutControl(true);
 				m_Status = Status.WaitShow;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Ixrelin.Db;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Custom.Card;
 
 /// <summary>
 /// Pop-up with OK and cancel buttons; the caller reads resultType after a click, and the dialog

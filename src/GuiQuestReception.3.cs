@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Ixrelin.Common;
-using Ixrelin.Constants;
 using Ixrelin.Db;
 using Ixrelin.Gui;
-using Ixrelin.Misc;
 using Ixrelin.Network;
 using Ixrelin.Party;
-using Ixrelin.Stage;
-using I2.Loc;
 using Api = Ixrelin.Gui.Api;
 using DbApi = Ixrelin.Db.Api;
 using PartyApi = Ixrelin.Party.Api;

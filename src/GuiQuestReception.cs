@@ -1,17 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Ixrelin.Asset;
 using Ixrelin.Db;
 using Ixrelin.DataSheet;
 using Ixrelin.Gui;
 using Ixrelin.Network;
-using Ixrelin.Message;
-using Ixrelin.Deck;
-using Ixrelin.Msgpack;
 using Ixrelin.Effect;
 using Ixrelin.Sound;
-using Ixrelin.Util;
 using Ixrelin.Party;
 using Api = Ixrelin.Db.Api;
 using Util = Ixrelin.Gui.Util;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Ixrelin.Battle;
 using Ixrelin.Party;
+using Api = Ixrelin.Party.Api;
 
 public class GuiRaidBattleReviveArea : MonoBehaviour
 {

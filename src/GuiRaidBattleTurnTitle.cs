@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using Ixrelin.Battle;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 
 /// <summary>
 /// Phase banner for the group battle; the look of each title type comes from titleDataList, and the

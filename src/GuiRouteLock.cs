@@ -1,6 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Ixrelin;
+using Gui = Ixrelin.Gui;
+using App = Ixrelin.App;
+using Db = Ixrelin.Db;
+using Field = Ixrelin.Field;
+using DataSheet = Ixrelin.DataSheet;
 
 /// <summary>
 /// A state machine popup for a blocked route. It loads any atlases it needs, builds the window that

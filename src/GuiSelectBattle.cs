@@ -6,7 +6,7 @@ using Ixrelin.DataSheet;
 using Ixrelin.Db;
 using Ixrelin.Effect.Constants;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin.Lobi;
 using Ixrelin.Network;
 using Ixrelin.Sound;

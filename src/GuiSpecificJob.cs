@@ -1,10 +1,8 @@
 using UnityEngine;
 using Ixrelin.Gui;
 
-using Ixrelin.Battle.SinglePlay;
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
-using Ixrelin.Base;
 
 /// <summary>
 /// A job-class picker pop-up. It writes the chosen job and its stamina cost into GuiSelectBattle,

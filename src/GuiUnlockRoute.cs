@@ -1,14 +1,11 @@
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
-using Ixrelin.Dir;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using UnityEngine;
 using Random = System.Random;
-using Ixrelin.File;
 using Ixrelin.Sound;
 using Ixrelin.App;
-using Ixrelin.Server.Api;
 using Ixrelin.Battle;
 using Ixrelin.Common;
 

@@ -21,6 +21,7 @@ using Ixrelin.Field;
 using System.Net;
 using System.Threading;
 using Ionic.Zlib;
+using CameraManager = Ixrelin.Renderer.CameraManager;
 
 public class MainLoop : MonoBehaviour
 {
@@ -998,7 +999,7 @@ public class MainLoop : MonoBehaviour
 		
 		string stg_server_name  = "cache";
 		_check_app = true;
-		web_server = "http://"+stg_server_name+".jp.game-service.example/asset/" + (Ixrelin.App.Api.GetDataName());  
+		if (web_server == string.Empty) web_server = "http://"+stg_server_name+".jp.game-service.example/asset/" + (Ixrelin.App.Api.GetDataName());  
 
 		Ixrelin.Network.IxrelinClientUtil.ServerProductMode();
 		
@@ -1903,7 +1904,7 @@ public class MainLoop : MonoBehaviour
 		File.WriteAllBytes(arg.name, arg.data);
 	}
 
-	static void downloadClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+	static void downloadClient_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
 	{
 		downloadProgress = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
 	}
@@ -1932,7 +1933,7 @@ public class MainLoop : MonoBehaviour
 		create_downloadClient_Download = Ixrelin.Db.Api.GetLocalDate();
 	}
 
-	static void downloadClient_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
+	static void downloadClient_DownloadDataCompleted(object sender, System.Net.DownloadDataCompletedEventArgs e)
 	{
 		if( e.Error != null || e.Cancelled ){
 			ResetDownloadClientDownload();

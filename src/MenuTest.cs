@@ -1,18 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Button;
-using Ixrelin.Npc;
-using Ixrelin.Gui.View;
-using Ixrelin.App.Config;
-using Ixrelin.App.Job;
-using Ixrelin.Timer;
-using Ixrelin.App.Effect;
-using Ixrelin.Gui.Animation;
-using Ixrelin.CharacterController;
-using Ixrelin.Spline;
 using Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Input;
 
 /// <summary>
 /// Menu test harness. Start marks the GUI manager as in menu test and loads the raid battle pack,

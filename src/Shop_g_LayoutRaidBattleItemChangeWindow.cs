@@ -80,7 +80,7 @@ public class g_RaidBattleItemChangeDisplay {
 		Util.GetMailItemInfo( partyItem.mailItem, out name, out titleId, out titleNum, out imageId, -1 );
 
 		// アイテムラベルから、該当画像を取得する
-		DbManager.ItemLabel label = Api.GetItemLabel(partyItem.mailItem.sItem);
+		DbManager.ItemLabel label = Ixrelin.Db.Api.GetItemLabel(partyItem.mailItem.sItem);
 		Util.SetSprite(m_TargetItemIcon, label.imageType);
 
 		// 装備か？

@@ -619,7 +619,7 @@ namespace Ixrelin
 			//	レイヤ付きのBGM再生
 			//----------------------------------------------------------------
 
-			public static void PlayBgm(Sound.BgmManager.BgmLayer layer, string bgmName, int crossFadeMSec, float volume = 1.0f)
+			public static void PlayBgm(Sound.BgmManager.BgmLayer layer, string bgmName, int crossFadeMSec = 0, float volume = 1.0f)
 			{
 				// The same time is used for both fade-in and fade-out, so the old and new tracks
 				// cross-fade.

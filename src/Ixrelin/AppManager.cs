@@ -12,6 +12,7 @@ namespace Ixrelin
 	public class AppManager : IManager
 	{
 		public static AppManager Instance = new AppManager();
+		public static AppManager _i { get { return Instance; } }
 
 		public AppManager()
 		{

@@ -5,14 +5,11 @@ using Ixrelin.App;
 using Ixrelin.Field;
 using Ixrelin.Gui;
 using Ixrelin.Zone;
-using Ixrelin.Record;
 using Ixrelin.Renderer;
 using Ixrelin.Sound;
 using Ixrelin.Db;
 using Ixrelin.Effect;
-using Ixrelin.SanDbg;
 using Ixrelin.DataSheet;
-using ScriptParameter = Ixrelin.Field.ScriptDefinition.Parameter;
 using TutorialTriggerType = Ixrelin.Battle.BattleTutorialManager.TriggerType;
 
 namespace Ixrelin{
@@ -614,7 +611,7 @@ public partial class BattleManager : BackgroundLoader, System.IDisposable, IMana
                     Ixrelin.Gui.Api.AddStatusPopup(popupStatusKind, popupStatusEffect, statusEffectName, transform, Vector2.zero, false);
                     Ixrelin.Gui.Api.ShowPopup();
                     string soundResourceName = Ixrelin.Sound.Api.GetSoundResourceName("Resident");
-                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "system_se_ed_hp_recovery", 1.0f, 0, 0, m_playerActor.chara.transform.position);
+                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "system_se_ed_hp_recovery", 1.0f, 0, 0, m_playerActor.chara.transform.position, null);
                 }
                 break;
             case FairyEffectType.Rescue:
@@ -652,7 +649,7 @@ public partial class BattleManager : BackgroundLoader, System.IDisposable, IMana
                 }
                 {
                     string soundResourceName = Ixrelin.Sound.Api.GetSoundResourceName("Resident");
-                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "system_se_ce_battle_in", 1.0f, 0, 0, m_fairyActor.Chara.transform.position);
+                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "system_se_ce_battle_in", 1.0f, 0, 0, m_fairyActor.Chara.transform.position, null);
                 }
                 break;
             case FairyEffectType.Cheer:
@@ -665,7 +662,7 @@ public partial class BattleManager : BackgroundLoader, System.IDisposable, IMana
                 });
                 {
                     string soundResourceName = Ixrelin.Sound.Api.GetSoundResourceName("Resident");
-                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "fairy_eff_001", 1.0f, 0, 0, m_playerActor.chara.transform.position);
+                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "fairy_eff_001", 1.0f, 0, 0, m_playerActor.chara.transform.position, null);
                 }
                 break;
             case FairyEffectType.Encourage:
@@ -681,7 +678,7 @@ public partial class BattleManager : BackgroundLoader, System.IDisposable, IMana
                 });
                 {
                     string soundResourceName = Ixrelin.Sound.Api.GetSoundResourceName("Resident");
-                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "fairy_eff_002", 1.0f, 0, 0, m_playerActor.chara.transform.position);
+                    Ixrelin.Sound.Api.CreateSound(SoundManager.SoundCategory.Field_3D, soundResourceName, "fairy_eff_002", 1.0f, 0, 0, m_playerActor.chara.transform.position, null);
                 }
                 break;
             default:

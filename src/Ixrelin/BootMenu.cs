@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Ixrelin.Menu;
 using Ixrelin.Battle;
 
 namespace Ixrelin

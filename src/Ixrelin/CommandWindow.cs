@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using Ixrelin;
-using Ixrelin.Menu;
 using Ionic.Zlib;
 
 namespace Ixrelin

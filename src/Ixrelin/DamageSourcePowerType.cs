@@ -35,6 +35,27 @@ namespace Ixrelin
 			/// </summary>
 			JobAbilityGaugeRate = 20,		///< アビリティゲージ参照(絶対量) [fix ]
 			JobAbilityGaugeMaxRate,			///< アビリティゲージ参照(最大を参照) [power% ]
+
+			/// <summary>
+			/// Names the battle code reads the same kinds by. The damage branches of BattleDamage give
+			/// them away: JobStatus scales the player's drawing power, EnableTurnNum uses the power as it
+			/// is, BpDamage takes the whole current HP, MaxHpDamage and HpDamage are the overriding
+			/// percentages of HP. For mana kinds Param and NONE mean the plain power, and the
+			/// Syncro_* and ELEMENT_ATTACK_* ranges read the element as the offset from their first kind.
+			/// </summary>
+			Param							= Normal,
+			NONE							= Normal,
+			JobStatus						= PcParamReference,
+			TargetMaxHpRate					= TargetHpMaxRate,
+			EnableTurnNum					= Fix,
+			OwnerMaxHpRate					= OwnerHpMaxRate,
+			BpDamage						= Death,
+			MaxHpDamage						= TargetFixHpMaxRate,
+			HpDamage						= TargetFixHpRate,
+			Syncro_Add						= AttributeFromFire,
+			Syncro_End						= AttributeFromAll,
+			ELEMENT_ATTACK_FIRE				= AttributeFromFire,
+			ELEMENT_ATTACK_DARKNESS			= AttributeFromDark,
 			
 		}
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Ixrelin.Battle;
-using Ixrelin.Option;
 
 namespace Ixrelin
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Ixrelin;
-using Ixrelin.Menu;
 
 namespace Ixrelin
 {

@@ -23,6 +23,11 @@ namespace Ixrelin
 			AttendantAttack = 50,							///< お供タイプ
 			AttendantSupport,								///< お供タイプ
 			AttendantAlmighty,								///< お供タイプ
+
+			/// <summary>
+			/// An empty type slot of an enemy record.
+			/// </summary>
+			Undefined = None,
 		}
 		
 #endregion

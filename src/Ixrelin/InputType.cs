@@ -15,6 +15,7 @@ namespace Ixrelin
 			InputType_RightAxisV,
 			InputType_MouseLeft,
 			InputType_TouchEmulate,
+			InputType_TouchLeft = InputType_TouchEmulate,
 			/// <summary>
 			/// InputType_MAX counts the input types; new ones go above it.
 			/// </summary>

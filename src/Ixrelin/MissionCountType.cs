@@ -43,6 +43,17 @@ namespace Ixrelin
 			/// Max is fixed at 128, well above UseEnd at 25.
 			/// </summary>
 			Max = 128,
+
+			/// <summary>
+			/// Names the battle code uses for the slots above: the score with its salt and hash, the
+			/// first per-element create and use counters, and Num, the size of the counter array.
+			/// </summary>
+			BattleScore = ScoreTotal,
+			BattleScoreRand = ScoreSalt,
+			BattleScoreHash = ScoreHash,
+			CreateManaBegin = CreateManaAttribute0,
+			UseManaCount1 = UseManaAttribute0,
+			Num = Max,
 		};
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace Ixrelin {
 	using Ixrelin;
-	using Ixrelin.Cachable;
 	using Ixrelin.Common;
 	using Ixrelin.Motion;
 	

@@ -24,6 +24,21 @@ namespace Ixrelin
 			Almighty	= OriginalMax, 		// 全属性
 			
 			Max			, 		// トータルの数
+
+			/// <summary>
+			/// Other names of the values above used by the battle code: the first and last element that
+			/// an element crystal can take (Fire to Dark), the seventh element (MissionCountType calls
+			/// index 6 "時"), the former white and black elements, the count of elements and the size of
+			/// the per-element mana arrays (BattleManaManager holds 8).
+			/// </summary>
+			ElementAttributeType_Up	= Fire,
+			ElementAttributeType_Min	= Dark,
+			Time		= Recovery,
+			LifeElement	= Recovery,
+			WhiteElementOld	= Light,
+			BlackElementOld	= Dark,
+			Num			= OriginalMax,
+			ElementMax	= Max,
 		}
 		
 		//! 属性の種類（ビットフラグてきな）
@@ -92,6 +107,13 @@ namespace Ixrelin
 			OptimaChange0,
 			OptimaChange1,
 			OptimaChange2,
+
+			/// <summary>
+			/// Base values that an element or form offset is added to: Recast + element gives
+			/// ElementDrive0 to 7, OptimaChange + form gives OptimaChange0 to 2.
+			/// </summary>
+			Recast		= ElementDrive0,
+			OptimaChange	= OptimaChange0,
 		}
 		#endregion
 	}

@@ -1,4 +1,3 @@
-using EbiScript;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -7,13 +6,32 @@ namespace Ixrelin
     public class SystemConfig
     {
         /// <summary>
-        /// Shared static store; Init only empties it, and entries are added elsewhere.
+        /// Shared static store, filled by Init from the config file.
         /// </summary>
         public static Dictionary<string, string> configCollection = new Dictionary<string, string>();
 
+        /// <summary>
+        /// Reads rootPath/config.txt: one "key=value" a line; blank lines and lines starting with
+        /// '#' are skipped. Without the file every lookup returns its default.
+        /// </summary>
         public static void Init(string rootPath)
         {
             configCollection.Clear();
+            string path = System.IO.Path.Combine(rootPath, "config.txt");
+            if (!System.IO.File.Exists(path))
+            {
+                return;
+            }
+            foreach (string line in System.IO.File.ReadAllLines(path))
+            {
+                string text = line.Trim();
+                int separator = text.IndexOf('=');
+                if (text.Length == 0 || text[0] == '#' || separator < 0)
+                {
+                    continue;
+                }
+                configCollection[text.Substring(0, separator).Trim()] = text.Substring(separator + 1).Trim();
+            }
         }
 
         /// <summary>

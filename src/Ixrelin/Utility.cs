@@ -13,6 +13,7 @@ namespace Ixrelin
 		{
 			CutScheduler  = 0,
 			MotionScheduler,
+			Event = CutScheduler,	// イベント(カットシーン)のスケジューラ
 		}
 		#endregion
 		

@@ -2,19 +2,15 @@ using UnityEngine;
 using System.Collections;
 using Ionic.Zlib;
 using System.Collections.Generic;
-using GameData = Ixrelin.DataSheet.CommandScript;
 using Ixrelin.Sound;
 using System.Security.Cryptography;
 using System.Text;
 using Ixrelin.Db;
 using Ixrelin.Party;
 using Ixrelin.DataSheet;
-using Ixrelin.Course;
 using Ixrelin.Common;
 using Ixrelin.Zone;
-using Ixrelin.Communication;
 using Ixrelin.Gui;
-using Ixrelin.Return;
 using Ixrelin.Network;
 
 namespace Ixrelin.App

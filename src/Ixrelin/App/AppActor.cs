@@ -11,10 +11,16 @@ public class AppActor : System.IDisposable {
 	private ActorMode mode;
 	private GameObject gameObject;
 	/// <summary>
-	/// Dispose calls every slot up to ActorMode.Max, so each slot must hold an actor (a NoneActor
+	/// Dispose calls every slot up to ActorMode_MAX, so each slot must hold an actor (a NoneActor
 	/// works) and not null.
 	/// </summary>
-	public IBaseActor[] actors = new IBaseActor[(int)ActorMode.Max];
+	public IBaseActor[] actors = new IBaseActor[(int)ActorMode.ActorMode_MAX];
+	/// <summary>
+	/// actors の添字. ACTOR は会話アクター (TalkActor) のスロット.
+	/// </summary>
+	public enum ActorKind { ACTOR = (int)ActorMode.ActorMode_TALK }
+	// actors のバトルアクターの添字.
+	public const int KIND_BATTLE_ACTOR = (int)ActorMode.ActorMode_BATTLE;
 
 	public AppActor( string actorname, string actorspec, ActorMode actormode,
 	                 IBaseActor field, IBaseActor battle,
@@ -23,10 +29,10 @@ public class AppActor : System.IDisposable {
 		spec = actorspec;
 		mode = actormode;
 		
-		actors[(int)ActorMode.Field]  = field;		
-		actors[(int)ActorMode.Battle] = battle;
-		actors[(int)ActorMode.Cinema] = cinema;
-		actors[(int)ActorMode.Talk]   = talk;		
+		actors[(int)ActorMode.ActorMode_FIELD]  = field;		
+		actors[(int)ActorMode.ActorMode_BATTLE] = battle;
+		actors[(int)ActorMode.ActorMode_CINEMA] = cinema;
+		actors[(int)ActorMode.ActorMode_TALK]   = talk;		
 		gameObject = game;
 	}
 	public string getName() { return name; }
@@ -53,7 +59,7 @@ public class AppActor : System.IDisposable {
 		}
 	}
 	public void Dispose(){
-		for( int i = 0; i < (int)ActorMode.Max; ++i ){
+		for( int i = 0; i < (int)ActorMode.ActorMode_MAX; ++i ){
 			actors[i].Dispose();
 		}
 	}

@@ -110,7 +110,7 @@ namespace Ixrelin.App
 			camera.farClipPlane = farClipPlane;
 			// The stored field of view is passed through RenderUtility with the logical screen
 			// size before use, so Camera.fieldOfView differs from GetFieldOfView.
-			camera.fieldOfView = RenderUtility.GetVerticalFieldOfView( fieldOfView, CameraManager.GetInstance().GetLogicalScreenWidth(), CameraManager.GetInstance().GetLogicalScreenHeight() );
+			camera.fieldOfView = RenderUtility.GetVerticalFieldOfView( fieldOfView, Ixrelin.Renderer.CameraManager.GetInstance().GetLogicalScreenWidth(), Ixrelin.Renderer.CameraManager.GetInstance().GetLogicalScreenHeight() );
 		}
 
 		/// <summary>

@@ -987,7 +987,7 @@ namespace Ixrelin.App
             }
             {
                 string service_name = "JP";
-                if ( Api.GetService() != Api.ServiceType.JP ) {
+                if ( Api.GetService() != Api.ServiceType.ServiceType1 ) {
                     service_name = "WW";
                 }
                 string text_name = "Resident/System" + service_name;

@@ -27,7 +27,8 @@ namespace Ixrelin.Battle
 			BackStep,
 			Escape,
 			JobChange,
-			OptimaChange
+			OptimaChange,
+			None
 		}
 		
 		public enum AbilityType
@@ -160,6 +161,11 @@ namespace Ixrelin.Battle
 			Neutral = 0,
 			Interval,
 			Close,
+			/// <summary>
+			/// The neutral area is the one away from the enemies that a back step returns to.
+			/// </summary>
+			In = Neutral,
+			Far = Neutral,
 		}
 		
 		enum IdleSubStateType

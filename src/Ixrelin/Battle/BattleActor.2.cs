@@ -1,6 +1,5 @@
 namespace Ixrelin.Battle
 {
-    using Constants = Ixrelin.Gui.Constants;
     using UnityEngine;
     
     using System.Collections.Generic;
@@ -8,11 +7,8 @@ namespace Ixrelin.Battle
 	using Ixrelin.Gui;
     using Ixrelin.DataSheet;
     using Ixrelin.Db;
-    using Ixrelin.Battle.BattleEffect;
     using Ixrelin.Field;
-    using Ixrelin.Pmd;
     using Ixrelin.App;
-    using Ixrelin.Eqp;
 
 public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
     {
@@ -263,7 +259,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
                 }
                 if (Physics.SphereCast(ray, radius, out raycastHit, maxDistance, layerMask))
                 {
-                    Debug.DrawLine(centerPos, raycastHit.point, Color.red);
+                    UnityEngine.Debug.DrawLine(centerPos, raycastHit.point, Color.red);
                     pos = raycastHit.point;
                     result = true;
                 }
@@ -362,7 +358,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
                 Party.Api.PopCommandStock();
                 Gui.Api.SetBattlePlayerActionName(string.Empty);
 
-				Gui.Api.PlaySE(Constants.SoundEffectKind.system_se_cancel_01, false);
+				Gui.Api.PlaySE(Gui.Constants.SoundEffectKind.system_se_cancel_01, false);
 
                 // シミュレートも解除
                 m_manaManager.UpdateSimulate();
@@ -584,7 +580,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
                         case (int)MultiBattleCommandType.NORMAL_ATTACK:
                             {
                                 SetTargetByGlobalIndex(targetIndex);
-                                this.NormalAttack(Vector3.forward, isMajic : true, isForceUseMagic : false);
+                                this.NormalAttack(Vector3.forward, true, false);
 
                                 // Executed commands are removed from the front, so the local list
                                 // stays in step with the queue; an empty list is left alone.
@@ -599,7 +595,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
                         case (int)MultiBattleCommandType.CARD_ABILITY:
                             {
                                 SetTargetByGlobalIndex(targetIndex);
-                                this.UseCardAbility(cardIndex, isForceUseMagic: true, randomDisable: false);
+                                this.UseCardAbility(cardIndex, true, false);
 
                                 if (m_multiBattleCmdList.Count > 0) {
                                     m_multiBattleCmdList.RemoveAt(0);
@@ -611,7 +607,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
                         case (int)MultiBattleCommandType.JOB_ABLITY:
                             {
                                 SetTargetByGlobalIndex(targetIndex);
-                                this.UseJobAbility(isForceUseMagic: true, randomDisable: false);
+                                this.UseJobAbility(true, false);
 
                                 if (m_multiBattleCmdList.Count > 0) {
                                     m_multiBattleCmdList.RemoveAt(0);
@@ -646,7 +642,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
                         case (int)MultiBattleCommandType.ABILITY_ATTACK:
                             SetTargetByGlobalIndex(targetIndex);
                             bool Ret = AutoAbilityAttack();
-                            if (!Ret) NormalAttack(Vector3.forward, isMajic: true, isForceUseMagic: false);
+                            if (!Ret) NormalAttack(Vector3.forward, true, false);
                             break;
                         default:
                             break;
@@ -670,7 +666,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
 
 			List<BattleActor> actorList = BattleManager.Instance.GetMultiBattleActorList();
 
-            if (roleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTACK)
+            if (roleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTAKER)
 			{
 				ret = true;
 				for (int i = 0; i < actorList.Count; i++)
@@ -698,7 +694,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
 					{
 						Party.Api.PARTY_ROLE_TYPE actorRoleType = (Party.Api.PARTY_ROLE_TYPE)actorList[i].CurrentJobRow.GetClassCode();
 						if (actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_SUPORTOR ||
-							actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTACK ||
+							actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTAKER ||
 							actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_DEFFENDER)
 						{
 							ret = false;
@@ -715,7 +711,7 @@ public partial class BattleActor : System.IDisposable, Ixrelin.App.IBaseActor
 					if (!Party.Api.IsFinishMyCommand(actorList[i].PartySlot) && !actorList[i].IsDead() && !Party.Api.IsAutoAiStatus(actorList[i].PartySlot))
 					{
 						Party.Api.PARTY_ROLE_TYPE actorRoleType = (Party.Api.PARTY_ROLE_TYPE)actorList[i].CurrentJobRow.GetClassCode();
-						if (actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_SUPORTOR || actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTACK)
+						if (actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_SUPORTOR || actorRoleType == Party.Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTAKER)
 						{
 							ret = false;
 							break;

@@ -1,7 +1,7 @@
 namespace Ixrelin.Battle
 {
     using System.Collections.Generic;
-	using UBasic = UnityBasic;
+	using UBasic = Ixrelin.Battle;
 	using Ixrelin.Db;									// for DbManager
 	using Ixrelin.DataSheet;
 	using Ixrelin.App;									// for IBaseActor

@@ -1,7 +1,6 @@
 using System;
 using Ixrelin.Db;
 using Ixrelin.DataSheet;
-using Ixrelin.Log;
 using Ixrelin.Sound;
 using UnityEngine;
 using Ixrelin.App;

@@ -5,18 +5,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using Ixrelin.Field;
 using Ixrelin.Common;
-using Ixrelin.Task;
-using ExtensionTableDefinition = Ixrelin.DataSheet.Parameter.Table.ExtensionTableDefinition;
 using Ixrelin.Party;
-using Ixrelin.Guest;
 using Ixrelin.Effect;
-using Ixrelin.System;
 using AudioType = Ixrelin.Sound.StateSound.StateSoundType;
 using Ixrelin.Sound;
 using Ixrelin.Renderer;
-using Ixrelin.Text;
 using Ixrelin.Network;
-using Ixrelin.SocialGame;
 using AbilityActionType = Ixrelin.Field.EventCommonAttributeDefinition.AbilityActionType;
 using Ixrelin.Gui;
 
@@ -449,7 +443,7 @@ namespace Ixrelin.Battle
             // Nothing happens if the current attack entry cannot be used as an ability.
             if (IsUseAbility(tableElem))
             {
-                UsePlayerAbility(tableElem.GetRecordId());
+                UsePlayerAbility(tableElem.GetRecordId(), 1, -1, true);
 
                 ProcNormalAttackAutoAbility();
             }
@@ -811,7 +805,7 @@ namespace Ixrelin.Battle
                         // by manaNum; otherwise the gimmick effect is removed.
                         if (mr901StatusArr[(int)BattleStatusEffect.GimmickMr0901ParamIndex.RESIST_FIRE] > manaNum)
                         {
-                            AddStatusEffect(82, -manaNum);
+                            AddStatusEffect(82, -manaNum, BattleStatusEffect.StateType.Normal);
                         }
                         else
                         {

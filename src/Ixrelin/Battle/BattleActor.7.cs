@@ -1140,7 +1140,7 @@ namespace Ixrelin.Battle
 			Effect.Api.CreateInstance(createArg);
 
 			string SoundResourceName = Sound.Api.GetSoundResourceName("Resident");
-			Sound.Api.CreateSound(Sound.SoundManager.SoundCategory.Field_3D, SoundResourceName, "system_se_card_pop", 1.0f, 0, 0, chara.transform.position);
+			Sound.Api.CreateSound(Sound.SoundManager.SoundCategory.Field_3D, SoundResourceName, "system_se_card_pop", 1.0f, 0, 0, chara.transform.position, null);
 		}
 
 		/// <summary>
@@ -1176,7 +1176,7 @@ namespace Ixrelin.Battle
                 });
 
                 string SoundResourceName = Sound.Api.GetSoundResourceName("Resident");
-                Sound.Api.CreateSound(Sound.SoundManager.SoundCategory.Field_3D, SoundResourceName, "phoenix_002", 1.0f, 0, 0, chara.transform.position);
+                Sound.Api.CreateSound(Sound.SoundManager.SoundCategory.Field_3D, SoundResourceName, "phoenix_002", 1.0f, 0, 0, chara.transform.position, null);
 				PlayStateSound(StateSound.StateSoundType.Revive);
 
 				// プレイヤーの蘇生時、死亡時に下げたBGMの音量をここで戻す

@@ -703,7 +703,7 @@ namespace Ixrelin.Battle
 		/// category selects where the effect resource name comes from. Unknown categories leave it
 		/// empty, and category 4 spawns the action effect directly and returns an empty name.
 		/// </summary>
-		public void GetEffectResource(out string outResName, out string outSubResName, int category, string inSubResName, string abilityId, Vector3 pos, GameObject bindGameObject)
+		public void GetEffectResource(out string outResName, out string outSubResName, int category, string inSubResName, string abilityId, Vector3 pos, GameObject bindGameObject = null)
 		{
 			outResName = string.Empty;
 			outSubResName = ReplaceResourceName(inSubResName, abilityId);
@@ -794,7 +794,7 @@ namespace Ixrelin.Battle
 			}
 			return name;
 		}
-		public void GetSoundResource(out string outResName, out string outName, int category, string inName, string abilityId, Vector3 pos, GameObject bindGameObject)
+		public void GetSoundResource(out string outResName, out string outName, int category, string inName, string abilityId, Vector3 pos, GameObject bindGameObject = null)
 		{
 			outResName = string.Empty;
 			outName = string.Empty;

@@ -850,7 +850,7 @@ public partial class BattleActor:System.IDisposable,Ixrelin.App.IBaseActor {
       }
       break;
     }
-    Debug.DrawLine(m_moveAttackStartPos, m_moveAttackPos, Color.yellow);
+    UnityEngine.Debug.DrawLine(m_moveAttackStartPos, m_moveAttackPos, Color.yellow);
   }
   #endregion function
 }

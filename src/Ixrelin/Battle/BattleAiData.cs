@@ -26,6 +26,15 @@ namespace Ixrelin.Battle
 				Dead,
 				DamageHitFirst,
 			}
+			/// <summary>
+			/// Bit numbers of BattleAi.TakeDamageBit, in the order of BattleAi.TakeDamageTypeBit.
+			/// </summary>
+			public enum TakeDamageType
+			{
+				Weakness,
+				SameAttribute,
+				Break,
+			}
 			public TimingType timing;
 			public Behavior[] behaviors;
 		}

@@ -6,7 +6,6 @@ using Ixrelin.App;
 using Ixrelin.DataSheet;
 using Ixrelin.Field;
 using Ixrelin.Scheduler;
-using Ixrelin.Log;
 using Ixrelin.Motion;
 
 #if UNITY_EDITOR
@@ -99,7 +98,7 @@ namespace Ixrelin.Battle
 
             BattleActor attackActor = owner as BattleActor;
             //	パーティーモードで、カメラオーナーが敵かつその対象がプレイヤーじゃない場合
-            if (Api.IsPartyMode() && attackActor != null && attackActor.IsEnemy() && attackActor.TargetActor != BattleManager.Instance.GetSelfActor())
+            if (App.Api.IsPartyMode() && attackActor != null && attackActor.IsEnemy() && attackActor.TargetActor != BattleManager.Instance.GetSelfActor())
             {
                 //専用カメラが用意してあればそっち
                 sheet = StatSheet.Find("m" + sequenceId);
@@ -246,7 +245,7 @@ namespace Ixrelin.Battle
                 }
 
                 this.m_triggerMask = 0;
-                this.m_cutSec += Api.GetDeltaTimeForBattle();
+                this.m_cutSec += App.Api.GetDeltaTimeForBattle();
             }
 
             if (this.m_cut != null)
@@ -255,7 +254,7 @@ namespace Ixrelin.Battle
 
                 if (this.m_interp)
                 {
-                    this.m_interpSec += Api.GetDeltaTimeForBattle();
+                    this.m_interpSec += App.Api.GetDeltaTimeForBattle();
                     float time = this.m_interpSec / this.m_interpEndSec;
                     if (time < 1.0f)
                     {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Ixrelin.App;
-using Ixrelin.EffectSystemV2;
 using Ixrelin.DataSheet;
-using Ixrelin.Log;
 
 namespace Ixrelin.Battle
 {

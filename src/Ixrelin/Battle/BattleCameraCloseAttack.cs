@@ -1,8 +1,6 @@
 using UnityEngine;
 using Ixrelin.App;
-using Ixrelin.EffectSystemV2;
 using Ixrelin.DataSheet;
-using Ixrelin.Log;
 
 #if UNITY_EDITOR
 using UnityEditor;
@@ -224,7 +222,7 @@ namespace Ixrelin.Battle
                 }
             }
 
-            Debug.DrawLine(this.Aim, this.Eye, Color.green);
+            UnityEngine.Debug.DrawLine(this.Aim, this.Eye, Color.green);
         }
     }
 }

@@ -413,7 +413,7 @@ namespace Ixrelin.Battle
 						}
 						else
 						{
-							CameraManager man = CameraManager.GetInstance();
+							Ixrelin.Renderer.CameraManager man = Ixrelin.Renderer.CameraManager.GetInstance();
 							if(man != null)
 							{
 								GameObject goViewCamera = man.GetViewCameraGameObject();

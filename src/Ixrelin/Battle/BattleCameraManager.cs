@@ -84,7 +84,7 @@ namespace Ixrelin.Battle
 		public BattleCameraManager()
 		{
 			//カメラオブジェクトの作成
-			m_cameraObject = Api.CreateCamera("BattleCamera", CameraLayer.CameraLayer_BATTLE);
+			m_cameraObject = App.Api.CreateCamera("BattleCamera", CameraLayer.CameraLayer_BATTLE);
 
 			//カメラの作成
 			m_cameraTargetSelect = new BattleCameraTargetSelect();
@@ -110,7 +110,7 @@ namespace Ixrelin.Battle
 			if( m_cameraObject != null )
 			{
 				//メインカメラの削除
-				Api.RemoveCamera(m_cameraObject.GetName());
+				App.Api.RemoveCamera(m_cameraObject.GetName());
 				m_cameraObject = null;
 			}
 		}
@@ -149,7 +149,7 @@ namespace Ixrelin.Battle
 				if( m_interp )
 				{
 					//時間 加算
-					float deltaTime = (m_battleSlowEnable ? Api.GetDeltaTimeForBattle() : Api.GetDeltaTime());
+					float deltaTime = (m_battleSlowEnable ? App.Api.GetDeltaTimeForBattle() : App.Api.GetDeltaTime());
 					// Battle delta time is used unless the blend was started with battleSlowEnable
 					// false, in which case plain delta time is used.
 					m_interpSec += deltaTime;

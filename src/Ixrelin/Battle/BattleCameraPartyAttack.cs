@@ -94,7 +94,7 @@ namespace Ixrelin.Battle
 			m_boss = boss;
 			m_break = actor.TargetActor.IsBreak();
 
-			if (m_battleActor.JobType == JobType.JOB_TYPE_WEST)
+			if (m_battleActor.JobType == Db.Api.JOB_TYPE.JOB_TYPE_WEST)
 			{
 				EyeDistance = 15f;
 				AimDistance = 5f;
@@ -236,7 +236,7 @@ namespace Ixrelin.Battle
                 }
             }
 
-			Debug.DrawLine (Aim, Eye, Color.green);
+			UnityEngine.Debug.DrawLine (Aim, Eye, Color.green);
 		}
 
 		// 横角度をセットする

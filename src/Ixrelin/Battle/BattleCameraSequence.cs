@@ -6,16 +6,6 @@ using Ixrelin.DataSheet;
 using Ixrelin.Field;
 using Ixrelin.Zone;
 using Ixrelin.Talk;
-using Ixrelin.Field.Effect;
-using Ixrelin.Core;
-using Ixrelin.Player;
-using Ixrelin.Entry;
-using Ixrelin.Cutscene;
-using Ixrelin.Camp;
-using Ixrelin.OneShot;
-using Ixrelin.JobChange;
-using Ixrelin.Visual.Effect;
-using Ixrelin.Visual.Model;
 
 namespace Ixrelin.Battle
 {
@@ -52,7 +42,7 @@ namespace Ixrelin.Battle
 			Field.CameraSequence.SituationType type = Field.CameraSequence.SituationType.BattleResult;
 			// Before the result step an encounter sequence is chosen; otherwise the result
 			// sequence is used.
-			if (Battle.Api.GetBattleStep() < BattleManager.Step.RESULT)
+			if (Battle.Api.GetBattleStep() < BattleManager.BattleStep.Result)
 			{
 				// エンカウント時
 				FloatRecordSheet.FloatRecord param3 = FloatRecordSheet.Find(param0.GetSummary());

@@ -182,7 +182,7 @@ namespace Ixrelin.Battle {
 
 				var aimBase = refPos;
 				aimBase.y = 0.0f;
-				Debug.DrawLine( refPos, aimBase, Color.white );
+				UnityEngine.Debug.DrawLine( refPos, aimBase, Color.white );
 			} else {
 				// While focused, the yaw is recomputed every frame to face m_targetPos from the
 				// player. HrzAngle writes are overwritten until SetUnfocus.
@@ -211,9 +211,9 @@ namespace Ixrelin.Battle {
 
 				var aimBase = refPos;
 				aimBase.y = 0.0f;
-				Debug.DrawLine( refPos, aimBase, Color.white );
+				UnityEngine.Debug.DrawLine( refPos, aimBase, Color.white );
 			}
-			Debug.DrawLine( Aim, Eye, Color.green );
+			UnityEngine.Debug.DrawLine( Aim, Eye, Color.green );
 		}
 
 		public float HrzAngle {

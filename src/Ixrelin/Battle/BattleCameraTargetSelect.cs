@@ -229,9 +229,9 @@ namespace Ixrelin.Battle
 
 					var aimBase = refPos;
 					aimBase.y = 0.0f;
-					Debug.DrawLine( refPos, aimBase, Color.white );
+					UnityEngine.Debug.DrawLine( refPos, aimBase, Color.white );
 
-					Debug.DrawLine( Aim, Eye, Color.green );
+					UnityEngine.Debug.DrawLine( Aim, Eye, Color.green );
 
 					return;
 				}
@@ -292,9 +292,9 @@ namespace Ixrelin.Battle
 
 			var aimBase = refPos;
 			aimBase.y = 0.0f;
-			Debug.DrawLine( refPos, aimBase, Color.white );
+			UnityEngine.Debug.DrawLine( refPos, aimBase, Color.white );
 
-			Debug.DrawLine( Aim, Eye, Color.green );
+			UnityEngine.Debug.DrawLine( Aim, Eye, Color.green );
 			}
 		}
 

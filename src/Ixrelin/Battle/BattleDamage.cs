@@ -1,12 +1,10 @@
 using UnityEngine;
 using System;
-using Ixrelin.Battle.Constants;
+using static Ixrelin.Battle.Constants;
 using Ixrelin.Common;
 using Ixrelin.Party;
-using Ixrelin.Party.Constants;
 using Ixrelin.Db;
 using Ixrelin.Field;
-using Ixrelin.Enemy.DbManager;
 
 namespace Ixrelin.Battle {
     /// <summary>
@@ -994,7 +992,7 @@ namespace Ixrelin.Battle {
 
                             // Breaking the target gives mana of the element it is weak to, unless
                             // the owner has an elemental gauge entry.
-                            if ( isTargetBreak && ( arg.owner.GetStatusEffectElementalGaugeEntry() == ElementAttributeType.None ) ) {
+                            if ( isTargetBreak && ( arg.owner.GetStatusEffectElementalGaugeEntry() == BattleStatusEffect.ProcType.None ) ) {
                                 int weaknessId = BattleUtility.GetInverseAttributeBit( arg.target.GetElementAttributeBit() );
                                 BattleManager.Instance.CreateMana( arg.owner, arg.hitPos, BattleUtility.GetAttributeTypeFromBit( weaknessId ), manaNum, true, zukanPower, manaCount );
                             } else {
@@ -1781,7 +1779,7 @@ namespace Ixrelin.Battle {
                  bool                     isRandMinTest,
                  bool                     isNoCriticalCalc,
                  bool                     isCritical,
-                 int                      powerPercent
+                 int                      powerPercent = 100
         ) {
             if ( damageSourceElem == null ) {
                 return;

@@ -7,6 +7,13 @@ namespace Ixrelin.Battle
     /// </summary>
     public class BattleDebugParameter
     {
+        // 魔力の物理挙動
+        public enum ManaPhysicsType
+        {
+            Off,
+            MapOnly,
+            MapAndMana,
+        }
         // スキップする
         public bool skip = false;
         // HPを減らさない

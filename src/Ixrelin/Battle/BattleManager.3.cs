@@ -357,7 +357,7 @@ namespace Ixrelin.Battle
 							actor.SetStateIdle(true);
 							Motion.PhysicsController physicsController = actor.chara.GetPhysicsControllerComponent();
 							if ( physicsController ) {
-								physicsController.Reset();
+								physicsController.Reset(1.0f);
 							}
 						}
 					}
@@ -392,7 +392,7 @@ namespace Ixrelin.Battle
 							actor.SetStateIdle(true);
 							Motion.PhysicsController physicsController = actor.chara.GetPhysicsControllerComponent();
 							if ( physicsController ) {
-								physicsController.Reset();
+								physicsController.Reset(1.0f);
 							}
 						}
 					}
@@ -1349,7 +1349,7 @@ namespace Ixrelin.Battle
 						BattleActor actor = m_multiBattleActorList[loop];
 						// Only members both dead and granted a revival by the server are revived;
 						// the local player gets its input UI back.
-						if( Party.Api.ExecRevivalSlot(actor.PartySlot) != Party.Api.REVIVAL_SLOT_RESULT_TYPE.NONE && actor.IsDead() ) {
+						if( Party.Api.ExecRevivalSlot(actor.PartySlot) != Party.Api.ExecRevival.ExecRevival_NONE && actor.IsDead() ) {
 							actor.OnRevive();
 							actor.OnTurnBegin();
 							actor.ReadyAction();

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
 using Ixrelin.App;
-using Ixrelin.App.Setting;
 using Ixrelin.Debug;
 using Ixrelin.Sound;
-using Ixrelin.Zone.Constants;
 using Ixrelin.Gui;
 using Ixrelin.Party;
 

@@ -220,7 +220,7 @@ namespace Ixrelin.Battle
 					if(m_playerJobChangeChargeTurn != value)
 					{
 						if(GuiBattleMenu.Instance != null)
-							GuiBattleMenu.Instance.SetJobChangeChargeTurn(value);
+							GuiBattleMenu.Instance.SetJobChangeChargeTurn(value, false);
 					}
 				}
 				m_playerJobChangeChargeTurn = value;
@@ -516,7 +516,7 @@ namespace Ixrelin.Battle
 					Gui.Api.SetBattleJobAbilityGaugeValue(1, 1);
 				}
 				m_playerActor.UpdateCardAbilityTurnCountGui();
-				m_playerActor.UpdateStatusEffectGui();
+				m_playerActor.UpdateStatusEffectGui(false);
 				UpdateManaGui();
 				m_playerActor.ElementalGauge.Reset();
 				m_playerActor.UpdateElementalGaugeGui();
@@ -576,7 +576,7 @@ namespace Ixrelin.Battle
 				}
 			}
 
-			SetFairyFollowPlayer();
+			SetFairyFollowPlayer(true);
 		}
 
 		/// <summary>
@@ -604,7 +604,7 @@ namespace Ixrelin.Battle
 				Gui.Constants.PopupStatusKind kind;
 				Gui.Constants.PopupStatusEffect statusEffect;
 				string strPopupMessage;
-				BattleUtility.AddStatusEffect(out kind, out statusEffect, out strPopupMessage, owner, other, statusEffectId, turn);
+				BattleUtility.AddStatusEffect(out kind, out statusEffect, out strPopupMessage, owner, other, statusEffectId, turn, BattleStatusEffect.StateType.Normal);
 				if(string.IsNullOrEmpty(strPopupMessage) == false)
 				{
 					Transform parentTransform = other.chara.GetElementIdTransform(Field.ExtensionElementIdDefinition.GetName(Field.ExtensionElementIdDefinition.Index.MAGIC_GUARD));
@@ -618,7 +618,7 @@ namespace Ixrelin.Battle
 					Gui.Api.AddStatusPopup(kind, statusEffect, strPopupMessage, parentTransform, posRand);
 					Gui.Api.ShowPopup();
 				}
-				other.UpdateStatusEffectGui();
+				other.UpdateStatusEffectGui(false);
 			}
 		}
 

@@ -293,7 +293,7 @@ namespace Ixrelin.Battle
 								// Only actors that are still dead are revived, which keeps an
 								// actor that already came back from being revived twice. The
 								// ExecRevivalSlot call is still made for every actor.
-								if (Party.ExecRevivalSlot(m_multiBattleActorList[i].PartySlot) != Party.RevivalResult.RR_NOTREVIVAL)
+								if (Party.ExecRevivalSlot(m_multiBattleActorList[i].PartySlot) != Party.ExecRevival.ExecRevival_NONE)
 								{
 									if (m_multiBattleActorList[i].IsDead())
 									{
@@ -366,15 +366,15 @@ namespace Ixrelin.Battle
 							for (int i = 0; i < m_multiBattleActorList.Count; i++)
 							{
 								PartyCommonSaveData.PartyCommandType commandIndex = Party.GetCommandDecideIndex(m_multiBattleActorList[i].PartySlot);
-								// ActionOrder maps Ability1..Ability4 to 1..4, and any other
+								// ActionOrder maps DECIDE1..DECIDE4 to 1..4, and any other
 								// decided command maps to 0. IsActionOrder relies on this
 								// numbering.
 								if (
-									(int)PartyCommonSaveData.PartyCommandType.Ability1 <= (int)commandIndex &&
-									(int)commandIndex <= (int)PartyCommonSaveData.PartyCommandType.Ability4
+									(int)PartyCommonSaveData.PartyCommandType.DECIDE1 <= (int)commandIndex &&
+									(int)commandIndex <= (int)PartyCommonSaveData.PartyCommandType.DECIDE4
 								)
 								{
-									m_multiBattleActorList[i].ActionOrder = (byte)((int)commandIndex - (int)PartyCommonSaveData.PartyCommandType.Ability1 + 1);
+									m_multiBattleActorList[i].ActionOrder = (byte)((int)commandIndex - (int)PartyCommonSaveData.PartyCommandType.DECIDE1 + 1);
 								}
 								else
 								{

@@ -66,6 +66,19 @@ namespace Ixrelin.Battle
 			ResourceStepUnloadWait,		//リソースのアンロード待ち
 			End,						//戦闘の後始末
 			Exit,						//戦闘の終了
+			_Max,						//ステップ数
+
+			/// <summary>
+			/// Other names of the steps above: the battle start, the fighting steps that end with the
+			/// continue direction, and the result steps from which nothing is saved, the pause menu
+			/// stays shut and the result camera sequence is used.
+			/// </summary>
+			ACTSEQ_StartBattle = BattleStart,
+			AttackStart = BattleStart,
+			LeaveMessageWaitNext = ContinueDirection,
+			BattleState_11_End = ResultReady,
+			Result_Check = ResultReady,
+			Reward = ResultReady,
 		}
 
 		public enum FairyEffectType
@@ -82,6 +95,7 @@ namespace Ixrelin.Battle
 		{
 			Normal = 0,		//通常エンカウント
 			Caution,		//注意エンカウント
+			DISTURB,		//乱入エンカウント
 		}
 
 		/// <summary>
@@ -115,6 +129,8 @@ namespace Ixrelin.Battle
 		{
 			Player = 0,			// プレイヤーキャラ
 			Fairy,				// 妖精
+			EventScreenActionCamera,	// イベント画面のアクションカメラ
+			BattleCamera,		// バトルカメラ
 		}
 
 		/// <summary>

@@ -138,7 +138,24 @@ namespace Ixrelin.Battle
 			RangerStatusUp = 107,
 			MagicianStatusUp = 108,
 			MonkStatusUp = 109,
-			BuffEnd2 = 110
+			BuffEnd2 = 110,
+			/// <summary>
+			/// Bounds of the ranges BattleUtility classifies groups by: the parameter scaling
+			/// buffs, the element forces, element drives and enchants, their debuff counterparts and
+			/// the second buff range.
+			/// </summary>
+			MaxhpRatio = Barrier,
+			Avoid = Clit,
+			Force = ForceFire,
+			ForceEnd = ForceDark,
+			ElementDriveStart = ElementDriveFire,
+			ElementDriveEnd = ElementDriveDark,
+			AttributeEnchantWhite = AttributeEnchantFire,
+			AttributeEnchantNone = AttributeEnchantDark,
+			Deforce = DeforceFire,
+			DeforceEnd = DeforceDark,
+			ForceBuffStart = BuffStart2,
+			ForceBuffEnd = BuffEnd2
 		}
 		
 		public enum ProcType
@@ -218,7 +235,92 @@ namespace Ixrelin.Battle
 			EnchantLight = 144,
 			EnchantDark = 145,
 			Provoke = 150,
-			TurnSkip = 151
+			TurnSkip = 151,
+			/// <summary>
+			/// Bounds of the element ranges read by offset: gauge to the maximum (Force, UP) or to
+			/// zero (Deforce, DOWN), reduction of damage taken by element, and the enchants.
+			/// </summary>
+			Force = ElementalGaugeMaxFire,
+			ForceEnd = ElementalGaugeMaxDark,
+			ContinuousDamageFire = ElementalGaugeMaxFire,
+			ForceDamageArmored = ElementalGaugeMaxDark,
+			ElementalGauge_FireUP = ElementalGaugeMaxFire,
+			ElementalGauge_DarkUP = ElementalGaugeMaxDark,
+			Deforce = ElementalGaugeZeroFire,
+			DeforceEnd = ElementalGaugeZeroDark,
+			DebuffFire = ElementalGaugeZeroFire,
+			DebuffTimeSpeedEtherTelescopic = ElementalGaugeZeroDark,
+			ElementalGauge_FireDOWN = ElementalGaugeZeroFire,
+			ElementalGauge_DarkDOWN = ElementalGaugeZeroDark,
+			TakeDamageFire = ReductionDamageFire,
+			ReductionDamageAll = ReductionDamageFire + (int)ElementAttributeType.Almighty,
+			ChangeAttributeWhite = EnchantFire,
+			ChangeAttributeNone = EnchantDark,
+			IronSoul = EnchantFire,
+			Wind = EnchantFire,
+			/// <summary>
+			/// Status effect ids given to BattleActor.AddStatusEffect. The plain buffs and debuffs
+			/// share the number of their group (as ss809StatusIds and the immunity ids do); the
+			/// skill-made effects below have ids of their own, each element or job range in
+			/// element order from its first id.
+			/// </summary>
+			BuffStart = (int)GroupType.BuffStart,
+			Barrier = (int)GroupType.Barrier,
+			Brave = (int)GroupType.Brave,
+			Syncle = (int)GroupType.Syncle,
+			Regen = (int)GroupType.Regene,
+			Clit = (int)GroupType.Clit,
+			DebuffStart = (int)GroupType.DebuffStart,
+			Stun = (int)GroupType.Stun,
+			Debarrier = (int)GroupType.Debarrier,
+			Debrave = (int)GroupType.Debrave,
+			Desyncle = (int)GroupType.Desyncle,
+			CounterExecFire = 160,
+			RatioStatusAbilityAttackForOwnElementFire = 170,
+			AutoAttack = 180,
+			AutoCover = 181,
+			TurnActionNum = 182,
+			RatioStatusAbilityAttack = 183,
+			HitEndStatusAbilityAttackToAll = 184,
+			BreakDamageElementNoneWeakness = 190,
+			BreakDamageFire = 191,
+			BreakDamageWater = 192,
+			BreakDamageWind = 193,
+			BreakDamageEarth = 194,
+			BreakDamageLight = 195,
+			VsEnchantFire = 200,
+			VsEnchantWater = 201,
+			VsEnchantWind = 202,
+			VsEnchantEarth = 203,
+			VsEnchantLight = 204,
+			VsEnchantDark = 205
+		}
+
+		/// <summary>
+		/// Status effect ids that are not named by a proc: the element resists added by a recast,
+		/// one per element from RESIST_FIRE, each reducing damage taken by its element.
+		/// </summary>
+		public static class SpecialEffectId
+		{
+			public const int RESIST_FIRE = (int)ProcType.ReductionDamageFire;
+			public const int RESIST_WATER = RESIST_FIRE + (int)ElementAttributeType.Water;
+		}
+
+		/// <summary>
+		/// Index into the array GetEntry returns for the GimmickMr0901 group ({ id, turn, state,
+		/// param }): its turns hold the fire resist left, which a fire resist lowers.
+		/// </summary>
+		public enum GimmickMr0901ParamIndex
+		{
+			RESIST_FIRE = 1
+		}
+
+		/// <summary>
+		/// Status parameter kinds; a dying actor removes (1 << CurseRecover) debuffs.
+		/// </summary>
+		public enum ParamType
+		{
+			CurseRecover = 0
 		}
 		
 		public enum StateType

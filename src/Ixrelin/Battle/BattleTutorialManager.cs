@@ -1,7 +1,4 @@
-using Ixrelin.OutGame;
-using Ixrelin.WorldData;
 using Ixrelin.Db;
-using Messiah.Tween;
 using UnityEngine;
 
 namespace Ixrelin.Battle
@@ -30,7 +27,7 @@ namespace Ixrelin.Battle
 			{
 				battleTutorial = GuiBattleTutorial.Create("__BattleTutorial");
 			}
-			battleTutorial.OnInit(GuiBattleTutorial.GetDesiredStep(Api.GetTutorialStep(), Api.GetBattleActionSequenceCurrentStep()));
+			battleTutorial.OnInit(GuiBattleTutorial.GetDesiredStep(Db.Api.GetTutorialStep(), Db.Api.GetBattleActionSequenceCurrentStep()));
 		}
 
 		public bool Update()

@@ -9,16 +9,12 @@ using System.Linq;
 using Ixrelin.Common;
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
-using Ixrelin.DebugUtil;
 using Ixrelin.Field;
-using Ixrelin.System;
 using Ixrelin.App;
-using Ixrelin.App.Api;
+using static Ixrelin.App.Api;
 using Ixrelin.Gui;
 using Ixrelin.Sound;
-using Ixrelin.Report;
 using Ixrelin.Party;
-using Ixrelin.Quest;
 
 namespace Ixrelin.Battle
 {
@@ -1138,10 +1134,10 @@ namespace Ixrelin.Battle
 		/// <summary>
 		/// ステータス効果付与
 		/// </summary>
-		public static void AddStatusEffect(out Constants.PopupStatusKind popupKind, out Constants.PopupStatusEffect popupEffect, out string popupValue, BattleActor owner, BattleActor target, int index, int turn, BattleStatusEffect.StateType state)
+		public static void AddStatusEffect(out Gui.Constants.PopupStatusKind popupKind, out Gui.Constants.PopupStatusEffect popupEffect, out string popupValue, BattleActor owner, BattleActor target, int index, int turn, BattleStatusEffect.StateType state)
 		{
-			popupKind = Constants.PopupStatusKind.Full;
-			popupEffect = Constants.PopupStatusEffect.None;
+			popupKind = Gui.Constants.PopupStatusKind.Full;
+			popupEffect = Gui.Constants.PopupStatusEffect.None;
 			popupValue = string.Empty;
 			// Index 0 or turn 0 means there is no effect to apply, and the popup outputs keep
 			// their defaults: Full, None and an empty string.
@@ -1174,7 +1170,7 @@ namespace Ixrelin.Battle
 					if(target.AddStatusEffect(statusEffect, turn, state, 0, true, true))
 					{
 						popupValue = statusEffect.GetCategory();
-						popupEffect = Constants.PopupStatusEffect.Buff;
+						popupEffect = Gui.Constants.PopupStatusEffect.Buff;
 					}
 				}
 				else if((IsStatusEffectGroupDebuff(groupType)) || (groupType == BattleStatusEffect.GroupType.Provoke))
@@ -1231,13 +1227,13 @@ namespace Ixrelin.Battle
 							}
 						}
 
-						Constants.PopupStatusKind kind = Constants.PopupStatusKind.Full;
+						Gui.Constants.PopupStatusKind kind = Gui.Constants.PopupStatusKind.Full;
 						if(rand < halfProb)
 						{
 							// Halving truncates. For example, 5 turns become 2 and 1 turn becomes
 							// 0, and the popup then shows Resist instead of Full.
 							turn >>= 1;
-							kind = Constants.PopupStatusKind.Resist;
+							kind = Gui.Constants.PopupStatusKind.Resist;
 						}
 
 						popupValue = statusEffect.GetCategory();
@@ -1257,15 +1253,15 @@ namespace Ixrelin.Battle
 							// A roll that passes can still be refused by the target, such as by an
 							// existing invalidation. That case is shown as Guard, the same as a
 							// failed hit roll.
-							popupKind = Constants.PopupStatusKind.Guard;
+							popupKind = Gui.Constants.PopupStatusKind.Guard;
 						}
 					}
 					else
 					{
 						popupValue = statusEffect.GetCategory();
-						popupKind = Constants.PopupStatusKind.Guard;
+						popupKind = Gui.Constants.PopupStatusKind.Guard;
 					}
-					popupEffect = Constants.PopupStatusEffect.Debuff;
+					popupEffect = Gui.Constants.PopupStatusEffect.Debuff;
 				}
 				else if(IsStatusEffectGroupElementDrive(groupType))
 				{
@@ -1281,7 +1277,7 @@ namespace Ixrelin.Battle
 					if(target.AddStatusEffect(statusEffect, turn, state, oneTurn, true, true))
 					{
 						popupValue = statusEffect.GetCategory();
-						popupEffect = Constants.PopupStatusEffect.Buff;
+						popupEffect = Gui.Constants.PopupStatusEffect.Buff;
 					}
 				}
 			}
@@ -1739,7 +1735,7 @@ namespace Ixrelin.Battle
 		/// </summary>
 		public static int GetElementInfluenceType()
 		{
-			int type = (int)Constants.ElementInfluenceType.Default;
+			int type = (int)Gui.Constants.ElementInfluenceType.Default;
 			SheetData2.DataRecord region = SheetData2.Find(Ixrelin.Db.Api.GetRegionName());
 			if(region != null)
 			{
@@ -1748,7 +1744,7 @@ namespace Ixrelin.Battle
 
 			RecordSheet13.RecordEntry btStepBattle = Ixrelin.Field.Api.GetTargetStepBattle(Ixrelin.Field.Api.GetTargetGadgetName(), Ixrelin.App.Api.GetMainJobTypeCurrentDeck());
 			// The step battle's value overrides the region's only when it differs from Default.
-			if(btStepBattle != null && btStepBattle.GetSoundIndex() != (int)Constants.ElementInfluenceType.Default)
+			if(btStepBattle != null && btStepBattle.GetSoundIndex() != (int)Gui.Constants.ElementInfluenceType.Default)
 			{
 				type = btStepBattle.GetSoundIndex();
 			}

@@ -391,7 +391,7 @@ using Ixrelin.Scheduler;
                         PhysicsController physics = TargetActor.chara.GetPhysicsControllerComponent();
                         if (physics)
                         {
-                            physics.Reset();
+                            physics.Reset(1.0f);
                         }
 
                         // The distance is measured from the world origin, so a target placed past
@@ -581,7 +581,7 @@ using Ixrelin.Scheduler;
                     }
                     else if (!string.IsNullOrEmpty(element.GetVerifiedTextValue34()))
                     {
-                        BattleManager.Instance.CreateDamageSource(element.GetVerifiedTextValue34(), this, AbilityTargetActor);
+                        BattleManager.Instance.CreateDamageSource(element.GetVerifiedTextValue34(), this, AbilityTargetActor, Vector3.zero);
                     }
 
                     m_actionEndRequest = true;

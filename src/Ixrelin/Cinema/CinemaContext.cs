@@ -141,7 +141,7 @@ namespace Ixrelin.Cinema
 
                             //成功発行するトリガー
                             var zoneTrigger = Zone.Api.GetZoneTriggerForSuccession(succession_data.GetValue1());
-                            if (zoneTrigger == ZoneStateMachine.ZoneTrigger.None) 
+                            if (zoneTrigger == ZoneStateMachine.ZoneTrigger.ZoneTrigger_NONE) 
                             {
                                 step = CONTEXT_STEP.STEP_TASK_WAIT_ZONE_STATE;                                
                                 break;
@@ -183,7 +183,7 @@ namespace Ixrelin.Cinema
 
                             //成功完了するステート
                             var zoneState = Zone.Api.GetZoneStateForSuccession(succession_data.GetValue2());
-                            if (zoneState == ZoneStateMachine.ZoneState.None) 
+                            if (zoneState == ZoneStateMachine.ZoneState.ZoneState_NONE) 
                             {
                                 step = CONTEXT_STEP.STEP_TASK_STANDBY_EXECUTE;                                
                                 break;
@@ -255,7 +255,7 @@ namespace Ixrelin.Cinema
 
                             //成功発行するトリガー
                             var zoneTrigger = Zone.Api.GetZoneTriggerForSuccession(succession_data.GetValue3());
-                            if (zoneTrigger == ZoneStateMachine.ZoneTrigger.None) 
+                            if (zoneTrigger == ZoneStateMachine.ZoneTrigger.ZoneTrigger_NONE) 
                             {
                                 step = CONTEXT_STEP.STEP_TASK_END_WAIT_ZONE_STATE;                                
                                 break;
@@ -296,7 +296,7 @@ namespace Ixrelin.Cinema
 
                             //成功完了するステート
                             var zoneState = Zone.Api.GetZoneStateForSuccession(succession_data.GetValue4());
-                            if (zoneState == ZoneStateMachine.ZoneState.None) 
+                            if (zoneState == ZoneStateMachine.ZoneState.ZoneState_NONE) 
                             {
                                 step = CONTEXT_STEP.STEP_TASK_END_EXECUTE;                                
                                 break;
@@ -436,7 +436,7 @@ namespace Ixrelin.Cinema
                     // Release runs one frame after RequestRelease, and the cinema effect layer is
                     // torn down with it.
                     CutScenePlayer.Instance.ReleaseScheduler();
-                    Effect.Api.DestroyEffectLayer(Constants.EffectLayer.Cinema);
+                    Effect.Api.DestroyEffectLayer(Effect.Constants.EffectLayer.Cinema);
                     _status = Status.WaitRelease;
                     break;
                 case Status.WaitRelease:

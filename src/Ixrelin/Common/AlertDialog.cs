@@ -1,7 +1,7 @@
 using System;
 
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 
 using UnityEngine;
 

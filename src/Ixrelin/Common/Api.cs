@@ -142,7 +142,7 @@ namespace Ixrelin.Common
             { 
                 secretCode = Network.NetworkManager.CreateSecretCode(); 
             };
-            IAsyncResult result = createSecretCodeAction.BeginInvoke(null, null);
+            var result = System.Threading.Tasks.Task.Run(() => createSecretCodeAction());
             while (!result.IsCompleted)
             {
                 // 受信するまで待つ
@@ -151,9 +151,9 @@ namespace Ixrelin.Common
             // スレッド使用終了.
             try
             {
-                // EndInvoke is what rethrows any exception from the worker, so it must run even
+                // GetResult is what rethrows any exception from the worker, so it must run even
                 // after completion.
-                createSecretCodeAction.EndInvoke(result);
+                result.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -200,7 +200,7 @@ namespace Ixrelin.Common
             { 
                 Network.NetworkManager.RestoreSecret(secretCode); 
             };
-            IAsyncResult result = restoreSecretAction.BeginInvoke(null, null);
+            var result = System.Threading.Tasks.Task.Run(() => restoreSecretAction());
             while (!result.IsCompleted)
             {
                 // 受信するまで待つ
@@ -209,7 +209,7 @@ namespace Ixrelin.Common
             // スレッド使用終了.
             try
             {
-                restoreSecretAction.EndInvoke(result);
+                result.GetAwaiter().GetResult();
             }
             catch (Network.IxrelinServerException e)
             {

@@ -474,6 +474,97 @@ namespace Ixrelin.DataSheet
             }
 
             public int GetStringCount() { return _strings.Length; }
+            // A battle chara spec under the names its callers use. Each element attribute is one bit
+            // column; each debuff has its invalid turn count here and its increment in the slot of the
+            // same index (BattleUtility); the job abilities are the texts.
+            public sbyte GetAttributeFire() { return GetParam1(); }
+            public sbyte GetFireElement() { return GetParam1(); }
+            public sbyte GetAttributeWater() { return GetParam2(); }
+            public sbyte GetWaterElement() { return GetParam2(); }
+            public sbyte GetAttributeWind() { return GetParam3(); }
+            public sbyte GetWindElement() { return GetParam3(); }
+            public sbyte GetAttributeSoil() { return GetParam4(); }
+            public sbyte GetSoilElement() { return GetParam4(); }
+            public sbyte GetAttributeHoly() { return GetParam5(); }
+            public sbyte GetLightElement() { return GetParam5(); }
+            public sbyte GetAttributeDark() { return GetParam6(); }
+            public sbyte GetDarkElement() { return GetParam6(); }
+            public sbyte GetAttributeRandomType() { return GetParam7(); }
+            public sbyte GetEnemyType0() { return GetParam8(); }
+            public sbyte GetType00() { return GetParam8(); }
+            public sbyte GetEnemyType() { return GetParam8(); }
+            public sbyte GetEnemyType1() { return GetParam9(); }
+            public sbyte GetType01() { return GetParam9(); }
+            public sbyte GetSubEnemyType() { return GetParam9(); }
+            public sbyte GetBossFlag() { return GetParam10(); }
+            public sbyte GetIconKind() { return GetParam11(); }
+            public sbyte GetBpSpecialCalc() { return GetParam12(); }
+            public sbyte GetAttribute() { return GetParam13(); }
+            public sbyte GetDebuffInvalidTurn() { return GetOption1(); }
+            public sbyte mb52cd8e10b168a8fedc79ef2ad18f0fb() { return GetOption1(); }
+            public sbyte GetStunInvalidTurn() { return GetOption2(); }
+            public sbyte m84dd666146aed7b0d69cdeaa9c506e09() { return GetOption2(); }
+            public sbyte GetDebarrierInvalidTurn() { return GetOption3(); }
+            public sbyte mc8df461050f4385491a200a19c101dfe() { return GetOption3(); }
+            public sbyte GetDebraveInvalidTurn() { return GetOption4(); }
+            public sbyte m8af5583fdf5857019892be84c5b7e134() { return GetOption4(); }
+            public sbyte GetSlowInvalidTurn() { return GetOption5(); }
+            public sbyte m2a5a367b6e7027582731491b9c7d0379() { return GetOption5(); }
+            public sbyte GetDesyncleInvalidTurn() { return GetOption6(); }
+            public sbyte mc132f4fea9484b33b921630b81ab988e() { return GetOption6(); }
+            public sbyte GetDesenceInvalidTurn() { return GetOption7(); }
+            public sbyte m0dc1cc1cbba4485c8ff550a3909fb753() { return GetOption7(); }
+            public sbyte GetDeshieldInvalidTurn() { return GetOption8(); }
+            public sbyte m92235e21541955081905685efc08af89() { return GetOption8(); }
+            public sbyte GetDeclitInvalidTurn() { return GetOption9(); }
+            public sbyte m654dd5c86bce4697942aa33927c73ed1() { return GetOption9(); }
+            public sbyte GetWeakInvalidTurn() { return GetOption10(); }
+            public sbyte m238f0e0775f89ddd5df40af23511cee3() { return GetOption10(); }
+            public sbyte GetBreakDefenseDownInvalidTurn() { return GetOption11(); }
+            public sbyte m182b71bdfe9f9bc03e4967ccb509f0d8() { return GetOption11(); }
+            public sbyte GetCriticalDefenseDownInvalidTurn() { return GetOption12(); }
+            public sbyte mfe901ad2da6cac4d4bbc5f7b914686c6() { return GetOption12(); }
+            public sbyte GetProvokeInvalidTurn() { return GetOption13(); }
+            public sbyte me9be1cfbe38544e78879d3bc2273e6ec() { return GetOption13(); }
+            public sbyte GetSleepInvalidTurn() { return GetOption14(); }
+            public sbyte GetDontUse() { return GetOption15(); }
+            public sbyte GetExciting() { return GetOption16(); }
+            public sbyte ma225879fc7f6778cf12d05d9caf0cda3() { return GetByteAt(14); }
+            public string GetJobAbility1() { return GetText1(); }
+            public string GetJobAbility2() { return GetText2(); }
+            public string GetJobAbility3() { return GetText3(); }
+            public string GetJobAbility4() { return GetText4(); }
+            public string GetJobAbility5() { return GetText5(); }
+            public string GetJobAbility6() { return GetText6(); }
+            public string GetJobAbility7() { return GetText7(); }
+            public string GetJobAbility8() { return GetText8(); }
+            public string GetJobAbility9() { return GetText9(); }
+            public string GetJobAbility10() { return GetText10(); }
+            public string GetJobAbility11() { return GetText11(); }
+            public string GetJobAbility12() { return GetText12(); }
+            public string GetJobAbility13() { return GetText13(); }
+            public string GetJobAbility14() { return GetText14(); }
+            public string GetJobAbility15() { return GetText15(); }
+            public string GetJobAbility16() { return GetText16(); }
+            public string GetJobAbility17() { return GetText17(); }
+            public string GetJobAbility18() { return GetText18(); }
+            public string GetJobAbility19() { return GetText19(); }
+            public string GetJobAbility20() { return GetText20(); }
+            public string GetJobAbility21() { return GetText21(); }
+            public string GetJobAbility22() { return GetText22(); }
+            public string GetJobAbility23() { return GetText23(); }
+            public string GetJobAbility24() { return GetText24(); }
+            public string GetJobAbility25() { return GetText25(); }
+            public string GetJobAbility26() { return GetText26(); }
+            public string GetJobAbility27() { return GetText27(); }
+            public string GetJobAbility28() { return GetText28(); }
+            public string GetJobAbility29() { return GetText29(); }
+            public string GetJobAbility30() { return GetText30(); }
+            public string GetJobAbility31() { return GetText31(); }
+            public string GetJobAbility32() { return GetText32(); }
+            public string GetAiName() { return GetText33(); }
+            public string GetAiId() { return GetText33(); }
+            public int CountStrings() { return GetStringCount(); }
         }
 
         /// <summary>

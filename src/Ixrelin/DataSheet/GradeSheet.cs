@@ -355,6 +355,8 @@ namespace Ixrelin.DataSheet
             {
                 return _names.Length;
             }
+            public int CountInts() { return CountIntTwo(); }
+            public int GetBgCommonNumber() { return GetLevel(); }
         }
     }
 }

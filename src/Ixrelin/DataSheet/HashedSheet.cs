@@ -341,6 +341,8 @@ hashSeed);
             public string GetDetail() { return detail; }
             public string GetComment() { return comment; }
             public string GetFooter() { return footer; }
+            public string GetImageString() { return GetIcon(); }
+            public sbyte GetRarity() { return GetFlag1(); }
         }
     }
 }

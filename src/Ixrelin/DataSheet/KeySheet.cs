@@ -1,7 +1,5 @@
 using Ionic.Zlib;
 using Ixrelin.DataSheet;
-using Ixrelin.Framework.DataSheet;
-using Ixrelin.Framework.DataSheet.Pack;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -126,6 +126,7 @@ namespace Ixrelin.DataSheet
             {
                 return values.Length;
             }
+            public int CountValue() { return CountValues(); }
         }
         public KeyedRecord[] dataLines;
         private int _refCounter;

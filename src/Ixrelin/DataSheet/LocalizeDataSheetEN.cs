@@ -69,12 +69,12 @@ namespace Ixrelin.DataSheet
 				this.id = id;
 			}
 			
-			public string getStringValue1 ()
+			public string GetStringValue1 ()
 			{
 				return stringValue1;
 			}
 			
-			public int getIntValue ()
+			public int GetIntValue ()
 			{
 				return intValue;
 			}
@@ -257,6 +257,7 @@ namespace Ixrelin.DataSheet
 			/// </summary>
 			[UnityEngine.SerializeField, FormerlySerializedAs("me5ef87be11624f7e32bacb72ac14e2c2")] private string[] primaryTexts = new string[4];
 			[UnityEngine.SerializeField, FormerlySerializedAs("mbca6d2d261a5902cdeed0f15091dbc55")] private string[] secondaryTexts = new string[4];
+			[UnityEngine.SerializeField] private string messageText;
 
 
 			public void init()
@@ -359,6 +360,17 @@ namespace Ixrelin.DataSheet
 			{
 				return secondaryTexts.Length;
 			}
+
+			// An entry table: its name, and one row per job with the job and its management id.
+			// Without an entry name the first row names the only job, and the message is shown
+			// when a deck does not match it.
+			public string GetEntryName() { return stringValue1; }
+			public string GetJobName() { return getPrimaryText(0); }
+			public string GetJobName(int index) { return getPrimaryText(index); }
+			public string GetManagementId(int index) { return getSecondaryText(index); }
+			public int GetCount() { return countPrimaryTexts(); }
+			public string GetMessageTitle() { return stringValue2; }
+			public string GetMessageText() { return messageText; }
 }
 		
 		public ArrayRecord[] dataLines;
@@ -726,27 +738,27 @@ namespace Ixrelin.DataSheet
 				this.id = id;
 			}
 			
-			public int getIntValue1 ()
+			public int GetTotalExperience ()
 			{
 				return intValue1;
 			}
 			
-			public int getIntValue2 ()
+			public int GetNextExperience ()
 			{
 				return intValue2;
 			}
 			
-			public short getShortValue ()
+			public short GetStaminaMax ()
 			{
 				return shortValue;
 			}
 			
-			public sbyte getSbyteValue ()
+			public sbyte GetCardSetNum ()
 			{
 				return sbyteValue;
 			}
 			
-			public float getFloatValue ()
+			public float GetCardExp ()
 			{
 				return floatValue;
 			}

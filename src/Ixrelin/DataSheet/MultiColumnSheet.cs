@@ -473,6 +473,7 @@ namespace Ixrelin.DataSheet
 			public int CountIntC () {
 				return intsC.Length;
 			}
+			public int CountStringsA() { return CountStringA(); }
 		}
 
 

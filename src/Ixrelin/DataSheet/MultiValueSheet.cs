@@ -228,6 +228,7 @@ namespace Ixrelin.DataSheet
             {
                 return numbers.Length;
             }
+            public int GetCount() { return countTexts(); }
         }
 
     }

@@ -670,5 +670,12 @@ namespace Ixrelin.DataSheet
 				}
 			}
 		}
+		/// <summary>
+		/// Priority of a map node (GetAmount); 0 is an ordinary node.
+		/// </summary>
+		public enum PriorityType
+		{
+			ONLY = 1,
+		}
 	}
 }

@@ -1,7 +1,5 @@
 using Ionic.Zlib;
 using Ixrelin.DataSheet;
-using Ixrelin.Framework.DataSheet;
-using Ixrelin.Framework.DataSheet.Pack;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -276,6 +274,33 @@ namespace Ixrelin.DataSheet
             public	sbyte		GetQuality()		{ return mdb6d790a29e881e58c1a6efd7815d3a7; }
             public	sbyte		GetSlot()		{ return m4311dd2795ad9d5b6be1afde6109bc20; }
             public	string		GetTag()		{ return m955c09502da5b6ae4b3b28f9cef21b3c; }
+            // Columns of an action under the names its callers use. The type is the level column
+            // (Field.ActionInfo); the icon column names what the action runs (battle scene, talk,
+            // foot hold), and the title column holds a text parameter read by the kind of action.
+            public int GetActionType() { return GetLevel(); }
+            public string actionId { get { return GetIcon(); } }
+            public string m3dd07754649a1e43955998e34289003c() { return GetIcon(); }
+            public string GetParameter1() { return GetIcon(); }
+            public string GetParamText() { return GetTitle(); }
+            public string GetParameter() { return GetTitle(); }
+            public string m57804671548549f75a433d28698e5d1f() { return GetTitle(); }
+            public string GetActionName() { return GetModel(); }
+            public string GetTopBgm() { return GetScript(); }
+            public string m91e6a331d5ec22b58b96fcc04375134c() { return GetScript(); }
+            public string GetBottomBgm() { return GetPrefab(); }
+            public string m097866f1118d7f9304b7e72288586ca3() { return GetPrefab(); }
+            public string GetTriggerSoundName() { return GetSprite(); }
+            public string GetSpotId() { return GetExtra(); }
+            public string GetOnEffectName() { return GetTag(); }
+            public int GetCameraSequence() { return GetPower(); }
+            public int GetCameraMode() { return GetDefense(); }
+            public int GetTutorialStepResult() { return GetSpeed(); }
+            public int GetRefNumber() { return GetRange(); }
+            public int m40b187fa78f2e4b8cd2a1fb84bb7462e() { return GetDuration(); }
+            public sbyte GetStartBgmFadeType() { return GetTier(); }
+            public sbyte GetEndBgmFadeType() { return GetFlags(); }
+            public sbyte GetKeepCutSceneBgm() { return GetQuality(); }
+            public sbyte GetDisplay3DModel() { return GetSlot(); }
 		}
 	}
 }

@@ -973,6 +973,7 @@ namespace Ixrelin.DataSheet
 			{
 				return this.m0e6571a5798e78ef6749b088adaa802d.Length;
 			}
+			public int GetTertiaryValueCount() { return CountTertiaryValues(); }
 		}
 		/// <summary>
 		/// Filled from the serialized asset. Register reads it in full, so it must be non-null and

@@ -506,6 +506,14 @@ public class RecordSheet17 : DatasheetBase {
    return m5e2373c09aae9c7d5e989304685b930d.Length;
   }
  
+  // One motion sequence step per index: the motion, whether the player plays it too, the facial
+  // expression, the camera and the look-at type.
+  public string GetMotion(int index) { return GetStringItem(index); }
+  public string motionName(int index) { return GetStringItem(index); }
+  public int GetPlayerAction(int index) { return GetIntItemA(index); }
+  public int GetFacialType(int index) { return GetIntItemB(index); }
+  public int GetCameraType(int index) { return GetIntItemC(index); }
+  public int GetLookAtType(int index) { return GetIntItemD(index); }
  }
 
  public SheetRecord[] dataLines;

@@ -890,6 +890,11 @@ namespace Ixrelin.DataSheet
 			{
 				return this.m6a4368b5fe6aba2db679cb8d847e76b1.Length;
 			}
+			// A region's route locks and boss encounters.
+			public int CountRouteLocks() { return CountListA(); }
+			public string GetRouteLockAt(int index) { return GetListA(index); }
+			public int CountBossEncounts() { return CountListB(); }
+			public string GetBossEncountAt(int index) { return GetListB(index); }
 		}
 	}
 }

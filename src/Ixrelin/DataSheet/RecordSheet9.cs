@@ -520,6 +520,18 @@ namespace Ixrelin.DataSheet {
 				_rt_mastery = getHash( mastery.GetHashCode() * _hashSalt );
 				_rt_grace = getHash( grace.GetHashCode() * _hashSalt );
 			}
+			// The job's role is its class code (DbManager.JobCardInfo.getJobSlotType). Its name text id, its
+			// display name (the image id after three letters), and its chara and weapon (as DbPartyManager
+			// reads them) stand under these names too.
+			public int GetRoleType() { return GetClassCode(); }
+			public string GetJobName() { return GetSoundName(); }
+			public string getJobNameTextId() { return GetSoundName(); }
+			public string m43a225f95722d6c5dc7f5fe6f7083dad() { return GetSoundName(); }
+			public string GetParentDispName() { return GetName(); }
+			public string m293ab5c86c3157596fd9889d9de244b1() { return GetName(); }
+			public string getCharaId() { return GetIconPath(); }
+			public string getPurpose() { return GetTooltip(); }
+			public int m9704a55ee28a3e8d29373c1de3ceb1de() { return GetSlot(); }
 		}
 	}
 } //namespace Ixrelin.DataSheet

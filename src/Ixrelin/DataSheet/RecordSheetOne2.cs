@@ -170,6 +170,21 @@ namespace Ixrelin.DataSheet
                 return md90af18db8e19831f65ca493a4ec7015;
             }
             #endregion
+            // ガチャ: its texts, banner and link, and its price, draw count and tickets.
+            public int GetSpecialSymbol() { return GetIntValue1(); }
+            public int GetMaseki() { return GetIntValue2(); }
+            public int GetFriendTicket() { return GetIntValue3(); }
+            public int GetCount() { return GetIntValue4(); }
+            public string GetName() { return GetTextValue1(); }
+            public string GetDesc() { return GetTextValue2(); }
+            public string GetButton01() { return GetTextValue3(); }
+            public string GetSpecialSymbolLabel() { return GetTextValue4(); }
+            public string GetBannerIcon() { return GetTextValue5(); }
+            public string GetDescUnique() { return GetTextValue6(); }
+            public string GetRequireItem() { return GetTextValue7(); }
+            public string GetBodyText() { return GetTextValue8(); }
+            public string GetButtonOk() { return GetTextValue9(); }
+            public string GetUrl() { return GetTextValue10(); }
         }
         private int _refCounter;
         /// <summary>

@@ -120,6 +120,17 @@ namespace Ixrelin.DataSheet
                 return m7074f7fd8cfbf698c6622607cc14b02e;
             }
             #endregion
+            // スタンプ: its server index and sort order, its image and text, and its sound effect with
+            // the voice flag of the sound.
+            public int GetServerUniqueIndex() { return GetIntValue1(); }
+            public int GetSortNo() { return GetIntValue2(); }
+            public string GetImage() { return GetTextValue1(); }
+            public string GetImageName() { return GetTextValue1(); }
+            public string GetText() { return GetTextValue2(); }
+            public string GetLabel() { return GetTextValue2(); }
+            public int GetSoundEffectId() { return GetIntValue4(); }
+            public string GetSound() { return GetTextValue3(); }
+            public string GetSoundEffectPath() { return GetTextValue3(); }
         }
         private int _refCounter;
         private System.Collections.Generic.Dictionary<string, RecordSheetTwo2.SheetRecordTwo> _recordDic = new System.Collections.Generic.Dictionary<string, RecordSheetTwo2.SheetRecordTwo>();

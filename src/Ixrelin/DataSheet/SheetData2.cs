@@ -363,6 +363,7 @@ namespace Ixrelin.DataSheet
                     }
 
                     public int CountChoices() { return m6fef5b9ff680a62f157812d0200504d0.Length; }
+                    public int GetChoiceCount() { return CountChoices(); }
             }
 
         /// <summary>

@@ -137,6 +137,8 @@ namespace Ixrelin.DataSheet
                     return m0664b05ddc00783bd49d321e0b61048e.Length;
                 }
 
+                public int GetConditionCount() { return GetTagCount(); }
+                public int CountTags() { return GetTagCount(); }
         }
         
         public SkillRecord[] dataLines;

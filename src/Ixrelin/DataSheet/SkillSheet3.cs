@@ -181,6 +181,7 @@ namespace Ixrelin.DataSheet {
 			public string GetText03() {
 				return m27c4c629cc2598e484164f2f261147bb;
 			}
+			public sbyte GetDevelopStory() { return GetFlag05(); }
 		}
 	}
 }

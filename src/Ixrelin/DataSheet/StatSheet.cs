@@ -582,5 +582,33 @@ namespace Ixrelin.DataSheet
                 return this.m_ds;
             }
         }
+        /// <summary>
+        /// Values of a slot's kind (GetSlotKind): what moves the camera sequence on to that slot.
+        /// </summary>
+        public static class ProgressType
+        {
+            public const byte Zero = 0;
+            public const byte Time = 1;
+            public const byte DamageNumberWeak = 2;
+            public const byte DamageNumberHit = 3;
+            public const byte ManaAbsorbEnd = 4;
+            public const byte MusclePlay_Rate = 5;
+        }
+
+        /// <summary>
+        /// Values of a slot's flag (GetSlotFlag).
+        /// </summary>
+        public static class LoopFlag
+        {
+            public const byte False = 0;
+        }
+
+        /// <summary>
+        /// Values of the sheet's rank (GetRank).
+        /// </summary>
+        public static class IncludeShield
+        {
+            public const byte False = 0;
+        }
     }
 }

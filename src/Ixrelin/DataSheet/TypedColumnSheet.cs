@@ -263,6 +263,8 @@ namespace Ixrelin.DataSheet
             {
                 return text.Length;
             }
+            public int GetTextCount() { return counttext(); }
+            public int CountTexts() { return counttext(); }
         }
 
     }

@@ -146,6 +146,17 @@ public class WebSheet : DatasheetBase {
   }
 
  
+  // A web list entry: its list type and the term that shows it, then its priority and texts.
+  public string GetId() { return GetRecordId(); }
+  public int GetListType() { return GetNumberA(); }
+  public string GetTerm() { return GetTextA(); }
+  public int GetPriority() { return GetNumberB(); }
+  public string GetTitle() { return GetTextB(); }
+  public string GetPictureName() { return GetTextC(); }
+  public string GetUrl() { return GetTextD(); }
+  public string GetDescriptionTitle() { return GetTextE(); }
+  public string GetSubTitle() { return GetTextF(); }
+  public string GetScheme() { return GetTextG(); }
  }
 
  public WebRecord[] dataLines;

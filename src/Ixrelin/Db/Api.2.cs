@@ -634,6 +634,27 @@ namespace Ixrelin.Db
 				restTime = TimeSpan.FromSeconds(0);
 			}
 		}
+		/// <summary>
+		/// Stamina comes back one point per interval (resident "recoverStaminaInterval", in
+		/// seconds) since decTime, up to max. remain is the time to the next point, zero at max.
+		/// Stamina at or above max is returned as it is.
+		/// </summary>
+		public static void GetStaminaInfo( out int stamina, int max, out TimeSpan remain, int current, ulong decTime )
+		{
+			stamina = current;
+			remain = TimeSpan.FromSeconds(0);
+			if ( current >= max )
+			{
+				return;
+			}
+			int interval = DataSheet.Api.GetResidentInteger("recoverStaminaInterval", 300);
+			int elapsed = (int)( GetUTCDate() - GetAppUTCTimeFromTime(decTime) ).TotalSeconds;
+			stamina = Math.Min( max, current + elapsed / interval );
+			if ( stamina < max )
+			{
+				remain = TimeSpan.FromSeconds( interval - elapsed % interval );
+			}
+		}
 		public static int GetBattleContinueCost()
 		{
 			string dsid = Ixrelin.App.Api.GetTermString("battleContinueCost", null);
@@ -865,13 +886,13 @@ namespace Ixrelin.Db
 			return true;
 		}
 
-		public static bool IsAutoSaleCardFlag( string name )
+		public static bool IsAutoSaleCardFlag( string gconst )
 		{
-			return IsCollectionCardFlag(name, DbManager.Instance._cardSaleTable);
+			return IsCollectionCardFlag(gconst, DbManager.Instance._cardSaleTable);
 		}
-		public static void SetAutoSaleCardFlag( string name, bool value )
+		public static void SetAutoSaleCardFlag( string gconst, bool flag )
 		{
-			SetCollectionCardFlag(name, DbManager.Instance._cardSaleTable, value);
+			SetCollectionCardFlag(gconst, DbManager.Instance._cardSaleTable, flag);
 		}
 		public static bool IsAutoSaleCardValid( DbManager.CardInfo card )
 		{

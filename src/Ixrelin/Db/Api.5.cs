@@ -845,10 +845,10 @@ namespace Ixrelin.Db
 			return DbManager.Instance._revivalBoost;
 		}
 		//!@brief	蘇生カード設定
-		public static void SetRevivalCard(int target, bool boost = false){
-			// The value is stored as ushort, so a target outside the ushort range wraps.
-			DbManager.Instance._revivalCard = (ushort)target;
-			DbManager.Instance._revivalBoost = boost;
+		public static void SetRevivalCard(int cardId, bool isBoost = false){
+			// The value is stored as ushort, so a card id outside the ushort range wraps.
+			DbManager.Instance._revivalCard = (ushort)cardId;
+			DbManager.Instance._revivalBoost = isBoost;
 		}
 
 

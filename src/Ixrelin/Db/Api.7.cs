@@ -584,7 +584,9 @@ namespace Ixrelin.Db
             ShopListType_REVIVAL_TICKET,
             ShopListType_FAIRY_TICKET,
             ShopListType_CRYSTAL,
-            ShopListType_ALL
+            ShopListType_ALL,
+            SheetSkip,
+            SheetFinishSkip,
         }
 
         /// <summary>
@@ -789,6 +791,7 @@ namespace Ixrelin.Db
 			, CARD_ABILITY_TARGET_TYPE_RANGE = 1
 			, CARD_ABILITY_TARGET_TYPE_ALL = 2
 			, CARD_ABILITY_TARGET_TYPE_MAX = 3
+			, CARD_ABILITY_TARGET_TYPE_NONE = -1
 		};
 
         /// <summary>
@@ -806,7 +809,9 @@ namespace Ixrelin.Db
             CARD_ATTRIBUTE_TYPE_SUPPORT = 6,
             CARD_ATTRIBUTE_TYPE_NONE = 7,
             CARD_ATTRIBUTE_TYPE_FULL = 8,
-			CARD_ATTRIBUTE_TYPE_MAX
+			CARD_ATTRIBUTE_TYPE_MAX,
+			MAX = CARD_ATTRIBUTE_TYPE_MAX,
+			CARD_ATTRIBUTE_TYPE_NORMAL = CARD_ATTRIBUTE_TYPE_NONE,
         }
 
 
@@ -834,7 +839,8 @@ namespace Ixrelin.Db
 			COLOR_STONE_TYPE_DARK = 5,
 			COLOR_STONE_TYPE_NONE = 6,
 			COLOR_STONE_TYPE_CRYSTAL = 7,
-			COLOR_STONE_TYPE_MAX
+			COLOR_STONE_TYPE_MAX,
+			TYPE_NULL = COLOR_STONE_TYPE_NONE,
 		};
 
 		public enum COLOR_STONE_TYPE_OLD_____
@@ -958,6 +964,13 @@ namespace Ixrelin.Db
 			JOB_TYPE_MATERIAL,
 			JOB_TYPE_MARTIAL,   // 専門ジョブ
 			JOB_TYPE_MAX,
+			JOB_TYPE_KNIGHT,
+			JOB_TYPE_MOTION,
+			JOB_TYPE_EXPLOSION,
+			JOB_TYPE_WEST,
+			// Job 0 under the names of its weapons (s_weapon, GetWeaponNewCount) and its auto ability (cs1326).
+			JOB_TYPE_STRONG = JOB_TYPE_FORCE,
+			JOB_TYPE_FIGHTER = JOB_TYPE_FORCE,
 		};
 
         //
@@ -967,6 +980,7 @@ namespace Ixrelin.Db
         {
             GachaCardResultType_JOB,
             GachaCardResultType_ABILITY,
+            JOB = GachaCardResultType_JOB,
         }
 
         //
@@ -1012,6 +1026,7 @@ namespace Ixrelin.Db
         {
             WebListItemType_Web,
             WebListItemType_Code,
+            WebListItemType_Link,
         }
 
 
@@ -1030,6 +1045,8 @@ namespace Ixrelin.Db
 			REGION_CAMPAIGN_GILL,
 			REGION_CAMPAIGN_EXPERIENCE,
 			REGION_CAMPAIGN_MAX,
+			REGION_CAMPAIGN_EXP_STONE = REGION_CAMPAIGN_EXPERIENCE,
+			REGION_CAMPAIGN_GIL_STONE = REGION_CAMPAIGN_GILL,
 		}
 
 		public enum FieldTutorialStep
@@ -1042,6 +1059,58 @@ namespace Ixrelin.Db
 		{
 			GIFT_BENEFIT_GOLD,
 			GIFT_BENEFIT_RAINBOW,
+		}
+
+		//
+		// ジョブのコスト属性 (GetCostElement). 0 is an element the job cannot use; the other
+		// values mark light and dark costs that depend on the awakening.
+		//
+		public enum CARD_ELEMENT
+		{
+			NONE = 0,
+			WAKE_LIGHT = 2,
+			USER_LIGHT,
+			WAKE_DARK,
+			USER_DARK,
+		}
+
+		//
+		// 自動売却フラグ (card column Sbyte3).
+		//
+		public enum AUTO_SALE_STATUS
+		{
+			ENABLE = 1,
+		}
+
+		//
+		// Job groups of a job card under their role names; the same numbers as JOB_TYPE
+		// (icons as in GuiBattleMenu.GetJobTypeIcon).
+		//
+		public enum CARD_JOB_TYPE
+		{
+			CARD_JOB_TYPE_ATTACK = 0,
+			CARD_JOB_TYPE_DEFENCE = 1,
+			CARD_JOB_TYPE_HEAL = 2,
+			CARD_JOB_TYPE_SUPPORT = 5,
+		}
+
+		//
+		// Skins of the card composition screen; the revival (warehouse) skin is 3.
+		//
+		public enum CARD_COMP_SKIN_TYPE
+		{
+			CARD_COMP_SKIN_DEFAULT = 0,
+			CARD_COMP_SKIN_WAREHOUSE = 3,
+		}
+
+		//
+		// Item groups (item column IntValue1); accessories and A materials use the management icons.
+		//
+		public enum ITEM_GROUP
+		{
+			ITEM_GROUP_NORMAL = 0,
+			ITEM_GROUP_ACCESSORY = 4,
+			ITEM_GROUP_MATERIAL_ARESULT = 11,
 		}
 
 

@@ -580,7 +580,7 @@ namespace Ixrelin.Db
             public byte add_job_type;
             public bool new_flag;
             public uint job_new;
-            public uint get_count;
+            public uint count;
             public bool classChange;
             public bool classChangeNew;
             public bool jobMaster;
@@ -627,7 +627,7 @@ namespace Ixrelin.Db
                     this.elementSheet[i] = 0;
                 }
                 this.job_new = 0;
-                this.get_count = 0;
+                this.count = 0;
 
                 this.classChange = false;
                 this.classChangeNew = false;
@@ -663,7 +663,7 @@ namespace Ixrelin.Db
                     this.elementSheet[i] = from.elementSheet[i];
                 }
                 this.job_new = from.job_new;
-                this.get_count = from.get_count;
+                this.count = from.count;
 
                 this.classChange = from.classChange;
                 this.classChangeNew = from.classChangeNew;

@@ -800,7 +800,7 @@ namespace Ixrelin.Db
 				return Ixrelin.DataSheet.ReferencedRecordSheet.Find(str);
             }
 
-		    public int GetNextLevelExperience(int offset)
+		    public int GetNextLevelExperience(int offset = 0)
             {
                 Ixrelin.DataSheet.ReferencedRecordSheet.ReferencedRecord data = getCardExperience(offset);
 

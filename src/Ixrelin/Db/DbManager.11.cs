@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Ionic.Zlib;
 using Ixrelin.DataSheet;
-using DirectSql;
 
 namespace Ixrelin.Db
 {

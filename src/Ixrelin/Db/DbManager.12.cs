@@ -347,6 +347,14 @@ namespace Ixrelin.Db
 			public byte		lastEventRankingRankIndex;	//直近の結果が出たイベントランキングのインデックス
 
 			public OuterPlayerFlag	flags;
+
+			/// <summary>
+			/// The bits of flags under their OuterPlayer name.
+			/// </summary>
+			public static class Flag
+			{
+				public const OuterPlayerFlag SUPPORTER = OuterPlayerFlag.SUPPORTER;
+			}
 			
 			public string	facebookId;			// facebook_user_id
 
@@ -619,6 +627,7 @@ namespace Ixrelin.Db
 				/// field below them.
 				/// </summary>
 				Unknown					=	1<<28,
+				SequenceEnd				=	1<<29,
 			};
 		}
 
@@ -668,6 +677,15 @@ namespace Ixrelin.Db
 				Active						=	1<<16,		// 稼働
 				PlayStartFirstActionSequence=	1<<17,		// 遭遇演出を再生済み
 				PlayEndFirstActionSequence	=	1<<18,		// 除外演出を再生済み
+				UseFlag						=	1<<19,
+			}
+
+			/// <summary>
+			/// Type column of a boss record (GetPoints); 0 is a plain boss.
+			/// </summary>
+			public enum BossType
+			{
+				Hidden = 1,
 			}
 
 			public bool IsExist()

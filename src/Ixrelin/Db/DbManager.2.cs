@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Ixrelin.DataSheet;
-using Ixrelin.Connect;
-using Ixrelin.Connect.AppData;
 
 namespace Ixrelin.Db
 {
 	public partial class DbManager : IManager
 	{
-		public JobCardParameter GetJobParam(int slot, JobCardInfo tjcard, string job, int add_level = 0)
+		public JobCardParameter GetJobParam(int slot, JobCardInfo tjcard = null, string job = "", int add_level = 0)
 		{
 			JobCardParameter	rc = null;
 			if (tjcard == null) {

@@ -5,8 +5,6 @@ namespace Ixrelin.Db
 	using Ixrelin.Party;
 	using Ixrelin.DataSheet;
 	using Ixrelin.Field;
-	using Ixrelin.Town;
-	using MessagePack;
 	using Ixrelin.Network;
 
 	public partial class DbManager : IManager

@@ -150,7 +150,7 @@ namespace Ixrelin.Db
 				++offset;
 				jobCard.break_count = data[offset];
 				++offset;
-				jobCard.get_count = data[offset];
+				jobCard.count = data[offset];
 				++offset;
 				jobCard.add_job_type = data[offset];
 				++offset;

@@ -185,7 +185,7 @@ namespace Ixrelin.Db
 			sb.Append(_selectFilterBook[2]);
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}
@@ -211,7 +211,7 @@ namespace Ixrelin.Db
 			for ( int i=0 ; i<STORY_FLAG_MAX ; ++ i){ sb.Append( openRegion[i].ToString() ); }
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}
@@ -331,7 +331,7 @@ namespace Ixrelin.Db
 			}
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}
@@ -393,7 +393,7 @@ namespace Ixrelin.Db
 			}
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}
@@ -449,7 +449,7 @@ namespace Ixrelin.Db
 			}
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}
@@ -479,7 +479,7 @@ namespace Ixrelin.Db
 			}
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}
@@ -545,7 +545,7 @@ namespace Ixrelin.Db
 			sb.Append(_job_master[2]);
 
 			string str = sb.ToString();
-			str = Api.GetMd5FromString( str );
+			str = App.Api.GetMd5FromString( str );
 
 			return str;
 		}

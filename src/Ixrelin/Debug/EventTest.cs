@@ -1,11 +1,5 @@
 using UnityEngine;
-using Netsy;
 using Ixrelin.Field;
-using Ixrelin.CharacterController;
-using Ixrelin.SaveDataManager;
-using Ixrelin.App.User;
-using Ixrelin.Field.ExploreMap;
-using Ixrelin.Messagebox;
 namespace Ixrelin.Debug
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Netsy;
 
 namespace Ixrelin.Debug
 {

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.IO;
-using Netsy;
-using Spine;
-using Spine.Unity;
 using Ixrelin.Debug;
 
 namespace Ixrelin.Debug

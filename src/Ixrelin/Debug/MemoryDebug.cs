@@ -1,6 +1,4 @@
 using Ixrelin.Debug;
-using Ixrelin.App.User;
-using Ixrelin.CharacterController;
 using UnityEngine;
 
 namespace Ixrelin.Debug

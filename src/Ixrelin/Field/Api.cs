@@ -11,7 +11,6 @@ using Ixrelin.Network;
 using Ixrelin.Script;
 using Ixrelin.Party;
 using Ixrelin.Talk;
-using Ixrelin.Task;
 using Ixrelin.Zone;
 using Ixrelin.Field.Util;
 

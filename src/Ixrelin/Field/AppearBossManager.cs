@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 
 using Ixrelin.Debug;
-using Ixrelin.Event;
 using Ixrelin.Sound;
 using Ixrelin.Common;
 using Ixrelin.Battle;
@@ -13,7 +12,6 @@ using Ixrelin.DataSheet;
 using Ixrelin.Zone;
 using Ixrelin.App;
 using Ixrelin.Loader;
-using Ixrelin.Render;
 
 namespace Ixrelin.Field
 {

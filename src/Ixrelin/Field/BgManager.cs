@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Ixrelin.App;
 using Ixrelin.Common;
-using fastJSON;
 
 
 namespace Ixrelin.Field

@@ -1,9 +1,6 @@
 using UnityEngine;
-using fastJSON;
 using Ixrelin.App;
 using Ixrelin.Field;
-using Ixrelin.Field.EventCommand;
-using Ixrelin.Input;
 using Ixrelin.Renderer;
 using Ixrelin.Common;
 using Ixrelin.Loader;

@@ -4,9 +4,7 @@ using UnityEngine;
 
 using Ixrelin;
 using Ixrelin.Common;
-using Ixrelin.ApplicationStart;
 
-using Ixrelin.Asset;
 using Ixrelin.Motion;
 using Ixrelin.DataSheet;
 

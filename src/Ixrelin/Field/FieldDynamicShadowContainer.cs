@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Ixrelin.App;
 using Ixrelin.Common;
 using Ixrelin.Renderer;
-using fastJSON;
 using System.Linq;
 
 

@@ -9,21 +9,12 @@ namespace Ixrelin.Field
 	using Ixrelin.Gui;
 	using Ixrelin.Debug.DebugMenu;
 	using Ixrelin.Battle;
-	using Ixrelin.Temple;
-	using Ixrelin.Action;
 	using Ixrelin.Network;
 	using Ixrelin.Script;
-	using Ixrelin.Fsm;
 	using Ixrelin.Sound;
-	using Ixrelin.Panda;
 	using Ixrelin.Lobi;
-	using Ixrelin.Danger;
-	using Ixrelin.Facility;
-	using Ixrelin.Hunting;
 	using Ixrelin.Field;
 	using Ixrelin.Effect;
-	using Ixrelin.Npc;
-	using Ixrelin.Collision;
 	using Ixrelin.Party;
 
 	
@@ -1767,7 +1758,7 @@ namespace Ixrelin.Field
 		{
 			if (fieldActive) {
 				Ixrelin.Gui.Api.EndEncountFilter();
-				Ixrelin.Gui.Api.SetFieldMenuMode(Ixrelin.Gui.GuiFieldMenu.Mode.MapAdvantage, true);
+				Ixrelin.Gui.Api.SetFieldMenuMode(GuiFieldMenu.Mode.MapAdvantage, true);
 				
 				App.Api.RemoveLayerCamera( App.CameraLayer.CameraLayer_CINEMA );
 				

@@ -3,7 +3,7 @@ using Ixrelin.DataSheet;
 using Ixrelin.Renderer;
 using Ixrelin.Sound;
 using Ixrelin.Zone;
-using PathFinder;
+using static Ixrelin.Field.PathFinder;
 using System;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace Ixrelin.Field {
 	using Ixrelin;
-	using Ixrelin.Cachable;
 	using Ixrelin.Common;
 	
 	public class MonsterFsm {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Ixrelin.Common;
 using Ixrelin.Db;
-using Ixrelin.Hit;
 
 namespace Ixrelin.Field
 {

@@ -4,7 +4,6 @@ using Ixrelin.Gui;
 using Ixrelin.App;
 using Ixrelin.Common;
 using Ixrelin.Db;
-using Ixrelin.Hit;
 
 namespace Ixrelin.Field {
 public class OuterPlayerActor : IDisposable, IBaseActor

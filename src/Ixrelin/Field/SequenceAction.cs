@@ -1985,7 +1985,7 @@ namespace Ixrelin.Field
 
                 case ActionInfo.Type.Sequence_DisplayText :
                 {
-                    Ixrelin.Gui.GuiFieldMenu.Mode regionMapType = Ixrelin.Gui.GuiFieldMenu.Mode.MapAdvantage;
+                    GuiFieldMenu.Mode regionMapType = GuiFieldMenu.Mode.MapAdvantage;
                     string regionMapTypeString = currentAction.GetElementAction().GetSound();
                     if ( regionMapTypeString != null )
                     {
@@ -2008,17 +2008,17 @@ namespace Ixrelin.Field
                             {
                                 case 0 :
                                 {
-                                    regionMapType = Ixrelin.Gui.GuiFieldMenu.Mode.MapAdvantage;
+                                    regionMapType = GuiFieldMenu.Mode.MapAdvantage;
                                     break;
                                 }
                                 case 1 :
                                 {
-                                    regionMapType = Ixrelin.Gui.GuiFieldMenu.Mode.ViewAdvantage;
+                                    regionMapType = GuiFieldMenu.Mode.ViewAdvantage;
                                     break;
                                 }
                                 case 2 :
                                 {
-                                    regionMapType = Ixrelin.Gui.GuiFieldMenu.Mode.ViewFull;
+                                    regionMapType = GuiFieldMenu.Mode.ViewFull;
                                     break;
                                 }
                             }

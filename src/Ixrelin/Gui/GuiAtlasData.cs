@@ -92,7 +92,7 @@ namespace Ixrelin.Gui
             {
                 // The slot is kept so the unload releases the same slot the load used.
                 m_LoadSlot = Ixrelin.Loader.Api.GetLoadGuiResourceThumEmptySlot(m_Id);
-                return Ixrelin.Loader.Api.LoadGuiResourceThum((int)m_LoadSlot, resourcePath, "Gui/" + resourcePath);
+                return Ixrelin.Loader.Api.LoadGuiResourceThum((int)m_LoadSlot, resourcePath, "Gui/" + resourcePath, false, false, false);
             }
             else
             {

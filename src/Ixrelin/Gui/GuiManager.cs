@@ -1326,7 +1326,7 @@ namespace Ixrelin.Gui
 			
 			m_IsIOS = (Ixrelin.App.Api.GetPlatoformName() == "_iOS");
 
-			m_GuiCam = CameraManager.GetInstance().GetMenuCameraGameObject().GetComponent<Camera>();
+			m_GuiCam = Ixrelin.Renderer.CameraManager.GetInstance().GetMenuCameraGameObject().GetComponent<Camera>();
 
 			if (m_GuiCam != null)
 			{
@@ -2864,7 +2864,7 @@ namespace Ixrelin.Gui
 			m_ActiveTab = tab;
 			m_MenuMode = mode;
 
-			Ixrelin.Zone.Api.SendZoneTrigger(Zone.ZoneStateMachine.ZoneTrigger.ZoneTrigger_MENU_ON_FIELD_OUT_REQ);
+			Ixrelin.Zone.Api.SendZoneTrigger(Zone.ZoneStateMachine.ZoneTrigger.ZoneTrigger_MENU_ON_FIELD_OUT_REQ, "suc_Default", 0u);
 		}
 
 		public void _OnZoneStatePrevMenuFinish(bool bIsFail)

@@ -28,7 +28,7 @@ namespace Ixrelin.Gui
 
         override protected uint _LoadResource(string resourcePath)
         {
-            return Ixrelin.Sound.Api.LoadResource(m_strName, resourcePath);
+            return Ixrelin.Sound.Api.LoadResource(m_strName, resourcePath, false);
         }
 
         override protected uint _UnLoadResource(string resourceName)

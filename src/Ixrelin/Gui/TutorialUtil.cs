@@ -1089,12 +1089,12 @@ namespace Ixrelin.Gui
 		public	void	CreateSelectCardHighLightFrame( int[] local_indexArray, bool cursorRight = false )
 		{
 			GuiCardThumbnailList thumbnailList = GuiManager.Instance.selectCard.m_ThumbnailList;
-			GuiCardThumbnailList.Item item = thumbnailList.GetItem(0);
+			GuiCardThumbnailList.Item item = (GuiCardThumbnailList.Item)thumbnailList.GetItem(0);
 			for ( int i = 0; i < local_indexArray.Length; ++i )
 			{
 				for ( int ii = 0; ii < thumbnailList.ItemCount; ++ii )
 				{
-					GuiCardThumbnailList.ItemInfo info = thumbnailList.GetItemInfo(ii);
+					GuiCardThumbnailList.ItemInfo info = (GuiCardThumbnailList.ItemInfo)thumbnailList.GetItemInfo(ii);
 					if ( (info.Card != null && info.Card.local_index == local_indexArray[i])
 						|| (info.JobCard != null && info.JobCard.local_index == local_indexArray[i]) )
 					{

@@ -223,7 +223,7 @@ namespace Ixrelin.Loader
 			return AssetBundleManager.Instance.bgLoader.getResourceCount();
 		}
 
-		public static uint LoadSystemResource( int slot, string name, string path, bool resident, bool stream, bool blockload, AssetBundleManager.LoadCommandCallBack callback = null )
+		public static uint LoadSystemResource( int slot, string name, string path, bool resident = false, bool stream = false, bool blockload = false, AssetBundleManager.LoadCommandCallBack callback = null )
 		{
 			return AssetBundleManager.Instance.loadResource( slot, name, path, AssetBundleManager.AssetBundleType.AssetBundleType_System, resident, stream, blockload, callback );
 		}
@@ -248,7 +248,7 @@ namespace Ixrelin.Loader
 			return AssetBundleManager.Instance.systemLoader.getResourceCount();
 		}
 
-		public static uint LoadSystemTextResource( int slot, string name, string path, bool resident, bool stream )
+		public static uint LoadSystemTextResource( int slot, string name, string path, bool resident = false, bool stream = false )
 		{
 			// The path argument here is a folder, not a full path. The full path is built the same
 			// way as in GetSystemTextResourcePath, so change both together. For example, name

@@ -656,7 +656,7 @@ namespace Ixrelin.Loader
 		{
 			public string path;
 			public AssetBundle asset;
-			public System.Object mainAsset;
+			public UnityEngine.Object mainAsset;
 			public int	reference;
 		};
 		/// <summary>
@@ -689,7 +689,7 @@ namespace Ixrelin.Loader
 				return false;
 			}
 			/* ------------------------------------------------------------------------- */
-			public void addResource(string name, string path, AssetBundle asset, System.Object mainAsset)
+			public void addResource(string name, string path, AssetBundle asset, UnityEngine.Object mainAsset)
 			{
 				// Adding a name already present does nothing and does not raise its count;
 				// incrementReference must be used for that.

@@ -441,9 +441,9 @@ namespace Ixrelin.Lobi
 
         void Start()
         {
-            Debug.Log("LobiRecWipe.Start()");
+            UnityEngine.Debug.Log("LobiRecWipe.Start()");
             Vector2 mini = GetViewSize();
-            Debug.Log("Size: " + mini.x.ToString() + "x" + mini.y.ToString());
+            UnityEngine.Debug.Log("Size: " + mini.x.ToString() + "x" + mini.y.ToString());
         }
 
         void OnEnable()

@@ -18,6 +18,7 @@ namespace Ixrelin.Lobi
         /// Each _MAX entry counts the values above it; new ones go before it.
         /// </summary>
         LobiWebViewTypeJob_MAX,
+        LobiWebViewTypeJob_OFF,              ///< 絞り込まない
     };
 
     public enum LobiWebViewTypeArea
@@ -27,6 +28,7 @@ namespace Ixrelin.Lobi
 
 
         LobiWebViewTypeArea_MAX,
+        LobiWebViewTypeArea_OFF,              ///< 絞り込まない
     };
 
     public enum LobiWebViewTypeRegion
@@ -35,6 +37,7 @@ namespace Ixrelin.Lobi
         LobiWebViewTypeRegion_NOW,
 
         LobiWebViewTypeRegion_MAX,
+        LobiWebViewTypeRegion_OFF,              ///< 絞り込まない
     };
 
     public enum LobiWebViewTypeScore
@@ -47,5 +50,6 @@ namespace Ixrelin.Lobi
         LobiWebViewTypeScore_TYPE5,
 
         LobiWebViewTypeScore_MAX,
+        LobiWebViewTypeScore_OFF,              ///< 絞り込まない
     };
 }

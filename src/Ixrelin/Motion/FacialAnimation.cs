@@ -36,5 +36,16 @@ namespace Ixrelin.Motion
 		public AnimationCurve sx;
 		public AnimationCurve sy;
 		public AnimationCurve sz;	
+
+		/// <summary>
+		/// The pose at a frame: translation and scale per axis, rotation from Euler angles in
+		/// degrees.
+		/// </summary>
+		public void Evaluate(float frame, out Vector3 translation, out Quaternion rotation, out Vector3 scaling)
+		{
+			translation = new Vector3(tx.Evaluate(frame), ty.Evaluate(frame), tz.Evaluate(frame));
+			rotation = Quaternion.Euler(rx.Evaluate(frame), ry.Evaluate(frame), rz.Evaluate(frame));
+			scaling = new Vector3(sx.Evaluate(frame), sy.Evaluate(frame), sz.Evaluate(frame));
+		}
 	}
 }

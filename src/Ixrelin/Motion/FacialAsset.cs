@@ -28,7 +28,7 @@ namespace Ixrelin.Motion
 			float time = (int)type * 2;
 			
 			// Each expression owns two frames. Frame 2*type is the open-eye pose, and the next
-			// frame is the pose that blinking blends toward. Smile (1) reads frames 2 and 3.
+			// frame is the pose that blinking blends toward. Smile (3) reads frames 6 and 7.
 			node.Evaluate (time, out translation, out rotation, out scaling);
 			
 			if (blendRate > 0.0f)

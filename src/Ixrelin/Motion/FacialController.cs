@@ -7,19 +7,6 @@ using Ixrelin.Loader;
 
 namespace Ixrelin.Motion
 {
-	/// <summary>
-	/// The numeric value selects the frame pair in the expression curves, so reordering changes
-	/// which poses are used.
-	/// </summary>
-	public enum FacialExpressionType
-    {
-		Normal = 0,
-        Smile,
-        Trouble,
-        Angry,
-        Happy,
-    }
-	
 	public class FacialController : MonoBehaviour
     {
         public FacialAsset facialAsset;

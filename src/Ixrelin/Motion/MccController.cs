@@ -157,7 +157,7 @@ namespace Ixrelin.Motion
 					Ixrelin.Common.PreciseTime deltaTime = new Ixrelin.Common.PreciseTime(deltaSecond);
 					
 					float time = motionController.GetPlaySecond(s.stateName, 0);
-					if(s.GetLength() < s.TimeLineFrame + deltaTime.Get())
+					if(s.GetLength() < (long)s.TimeLineFrame + deltaTime.Get())
 					{
 						// 強制flushのフレーム数が一周期に収まっている場合
 						if(motionController.IsLoop(0))
@@ -265,7 +265,7 @@ namespace Ixrelin.Motion
 
 				// When this step would reach the block end, it flushes, replays if looping, and
 				// catches up to the full play time.
-				if(schedulerMotion.GetLength() < schedulerMotion.TimeLineFrame + delta.Get()) {
+				if(schedulerMotion.GetLength() < (long)schedulerMotion.TimeLineFrame + delta.Get()) {
 					var schedulerMotion2 = schedulers[(int)MccLayer.MccLayer_MOTION];
 					schedulerMotion2.Flush();
 					//ループならばリプレイ

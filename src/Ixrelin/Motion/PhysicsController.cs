@@ -236,7 +236,7 @@ namespace Ixrelin.Motion
             float rayDistance = buffer[3];
             Vector3 rayDirection = new Vector3(buffer[4], buffer[5], buffer[6]);
 
-            Debug.DrawLine(origin, origin + rayDirection * rayDistance, Color.cyan);
+            UnityEngine.Debug.DrawLine(origin, origin + rayDirection * rayDistance, Color.cyan);
             RaycastHit info;
 
             // Only the "Phy Bg" layer is hit.

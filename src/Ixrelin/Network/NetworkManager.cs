@@ -222,6 +222,7 @@ namespace Ixrelin.Network
         public enum SessionResultType
         {
             SessionResultType_NONE = 0,
+            SessionResultType_OK = SessionResultType_NONE,
             SessionResultType_CANCEL = 1,
             SessionResultType_INPUT_ERROR = 2,
             SessionResultType_EMPTY_ACCOUNT = 3,
@@ -279,7 +280,7 @@ namespace Ixrelin.Network
             public AsyncCommandManager.AsyncCommandCallBack callback;
             public object tag;
 
-            public OriginalCommandArg(AsyncCommandManager.AsyncCommandCallBack cb, object arg)
+            public OriginalCommandArg(AsyncCommandManager.AsyncCommandCallBack cb, object arg = null)
             {
                 callback = cb;
                 tag = arg;
@@ -1185,9 +1186,9 @@ namespace Ixrelin.Network
 
             RegisterFunc registerFunc = Register;
 
-            // Register runs on a thread-pool thread through BeginInvoke. The coroutine checks
+            // Register runs on a thread-pool thread through Task.Run. The coroutine checks
             // IsCompleted once per frame so the main loop is never blocked.
-            var registerCtx = registerFunc.BeginInvoke(null, null);
+            var registerCtx = System.Threading.Tasks.Task.Run(() => registerFunc());
             while (registerCtx.IsCompleted == false)
             {
                 yield return null;
@@ -1195,9 +1196,9 @@ namespace Ixrelin.Network
 
             try
             {
-                // EndInvoke rethrows any exception from the worker thread. That is why the error
-                // handling sits around this call and not around BeginInvoke.
-                registerFunc.EndInvoke(registerCtx);
+                // GetResult rethrows any exception from the worker thread. That is why the error
+                // handling sits around this call and not around Task.Run.
+                registerCtx.GetAwaiter().GetResult();
 
                 Api.ClearSessionNoneAccount();
             }
@@ -1272,7 +1273,7 @@ namespace Ixrelin.Network
 
             LoginFunc loginFunc = Login;
 
-            var loginCtx = loginFunc.BeginInvoke(null, null);
+            var loginCtx = System.Threading.Tasks.Task.Run(() => loginFunc());
             while (loginCtx.IsCompleted == false)
             {
                 yield return null;
@@ -1280,7 +1281,7 @@ namespace Ixrelin.Network
 
             try
             {
-                Instance.sessionId = loginFunc.EndInvoke(loginCtx);
+                Instance.sessionId = loginCtx.GetAwaiter().GetResult();
                 Instance.userId = IxrelinClient.GetUserId();
 
                 // An empty session id from the server is treated as "no account yet", which routes
@@ -1839,7 +1840,7 @@ namespace Ixrelin.Network
 			// reused here.
 			ExecCommandFunc func = ExecPartyCommand;
 
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -1847,7 +1848,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -2737,7 +2738,7 @@ namespace Ixrelin.Network
             }
 
             ExecCommandFunc func = ExecCommand;
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -2745,7 +2746,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -2918,7 +2919,7 @@ namespace Ixrelin.Network
             }
 
             ExecCommandFunc func = ExecWareHouse;
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -2926,7 +2927,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -3006,7 +3007,7 @@ namespace Ixrelin.Network
             }
 
             ExecCommandFunc func = ExecPartyItem;
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3014,7 +3015,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -3050,7 +3051,7 @@ namespace Ixrelin.Network
             }
 
             ExecCodeCreaterFunc func = ExecCodeCreater;
-            var ctx = func.BeginInvoke(null, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(null));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3058,7 +3059,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -3151,7 +3152,7 @@ namespace Ixrelin.Network
             }
 
             ExecListPlayersFunc func = ExecListPlayers;
-            var ctx = func.BeginInvoke(param, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(param));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3159,7 +3160,7 @@ namespace Ixrelin.Network
 
             try
             {
-                List<byte[]> players = func.EndInvoke(ctx);
+                List<byte[]> players = ctx.GetAwaiter().GetResult();
                 switch (param.command)
                 {
                     case "Following":
@@ -3248,7 +3249,7 @@ namespace Ixrelin.Network
             }
 
             ExecFindPlayerFunc func = ExecFindPlayer;
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3256,7 +3257,7 @@ namespace Ixrelin.Network
 
             try
             {
-                byte[] player = func.EndInvoke(ctx);
+                byte[] player = ctx.GetAwaiter().GetResult();
                 string userid = tag as string;
                 if (string.IsNullOrEmpty(userid))
                 {
@@ -3377,7 +3378,7 @@ namespace Ixrelin.Network
             }
 
             ExecGetRankingFunc func = ExecGetRanking;
-            var ctx = func.BeginInvoke(RankingType.Weekly, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(RankingType.Weekly));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3385,7 +3386,7 @@ namespace Ixrelin.Network
 
             try
             {
-                RankingData data = func.EndInvoke(ctx);
+                RankingData data = ctx.GetAwaiter().GetResult();
                 Ixrelin.Db.Api.SetWeeklyRanking(data);
                 connect_execWeeklyRanking = Ixrelin.Db.Api.GetLocalDate();
             }
@@ -3427,7 +3428,7 @@ namespace Ixrelin.Network
             }
 
             ExecGetRankingFunc func = ExecGetRanking;
-            var ctx = func.BeginInvoke(RankingType.Event, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(RankingType.Event));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3435,7 +3436,7 @@ namespace Ixrelin.Network
 
             try
             {
-                RankingData data = func.EndInvoke(ctx);
+                RankingData data = ctx.GetAwaiter().GetResult();
                 Ixrelin.Db.Api.SetEventRanking(data);
                 connect_execEventRanking = Ixrelin.Db.Api.GetLocalDate();
             }
@@ -3466,7 +3467,7 @@ namespace Ixrelin.Network
             }
 
             ExecGetRankingFunc func = ExecGetRanking;
-            var ctx = func.BeginInvoke(RankingType.Facebook, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(RankingType.Facebook));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3474,7 +3475,7 @@ namespace Ixrelin.Network
 
             try
             {
-                RankingData data = func.EndInvoke(ctx);
+                RankingData data = ctx.GetAwaiter().GetResult();
                 Ixrelin.Db.Api.SetWeeklyRankingFacebook(data);
             }
             catch (Exception e)
@@ -3504,7 +3505,7 @@ namespace Ixrelin.Network
             }
 
             ExecGetRankingFunc func = ExecGetRanking;
-            var ctx = func.BeginInvoke(RankingType.LastWeekly, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(RankingType.LastWeekly));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3512,7 +3513,7 @@ namespace Ixrelin.Network
 
             try
             {
-                RankingData data = func.EndInvoke(ctx);
+                RankingData data = ctx.GetAwaiter().GetResult();
                 Ixrelin.Db.Api.SetLastWeeklyRanking(data);
             }
             catch (Exception e)
@@ -3542,7 +3543,7 @@ namespace Ixrelin.Network
             }
 
             ExecGetRankingFunc func = ExecGetRanking;
-            var ctx = func.BeginInvoke(RankingType.LastEvent, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(RankingType.LastEvent));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3550,7 +3551,7 @@ namespace Ixrelin.Network
 
             try
             {
-                RankingData data = func.EndInvoke(ctx);
+                RankingData data = ctx.GetAwaiter().GetResult();
                 Ixrelin.Db.Api.SetLastEventRanking(data);
             }
             catch (Exception e)
@@ -3580,7 +3581,7 @@ namespace Ixrelin.Network
             }
 
             ExecGetRankingFunc func = ExecGetRanking;
-            var ctx = func.BeginInvoke(RankingType.LastFacebook, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(RankingType.LastFacebook));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3588,7 +3589,7 @@ namespace Ixrelin.Network
 
             try
             {
-                RankingData data = func.EndInvoke(ctx);
+                RankingData data = ctx.GetAwaiter().GetResult();
                 Ixrelin.Db.Api.SetLastWeeklyRankingFacebook(data);
             }
             catch (Exception e)
@@ -3635,7 +3636,7 @@ namespace Ixrelin.Network
             }
 
             ExecFollowFunc func = ExecFollow;
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3643,7 +3644,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -3672,7 +3673,7 @@ namespace Ixrelin.Network
             }
 
             ExecFollowFunc func = ExecUnfollow;
-            var ctx = func.BeginInvoke(tag, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(tag));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -3680,7 +3681,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -3711,7 +3712,7 @@ namespace Ixrelin.Network
                 yield break;
             }
 
-            if (StoreService.GetPurchaseResult() != StoreResult.Success)
+            if (StoreService.GetPurchaseResult() != StoreResult.OK)
             {
                 Api.SetSessionResult(SessionResultType.SessionResultType_ERROR);
                 yield break;
@@ -4391,7 +4392,7 @@ namespace Ixrelin.Network
                 if (bindedAccountData.userid != accountData.userid || bindedAccountData.password != accountData.password || bindedAccountData.hostname != accountData.hostname)
                 {
                     Func<AccountData, byte[]> func = ExecGetServerSaveData;
-                    IAsyncResult ctx = func.BeginInvoke(bindedAccountData, null, null);
+                    var ctx = System.Threading.Tasks.Task.Run(() => func(bindedAccountData));
 
                     while (ctx.IsCompleted == false)
                     {
@@ -4401,7 +4402,7 @@ namespace Ixrelin.Network
                     byte[] serverSaveData = null;
                     try 
                     { 
-                        serverSaveData = func.EndInvoke(ctx);
+                        serverSaveData = ctx.GetAwaiter().GetResult();
                     }
                     catch (Exception e)
                     {
@@ -4593,7 +4594,7 @@ namespace Ixrelin.Network
             }
 
 			ExecBindFacebookUserFunc func = ExecBindFacebookUser;
-            var ctx = func.BeginInvoke(facebookId, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(facebookId));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -4601,7 +4602,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -4640,7 +4641,7 @@ namespace Ixrelin.Network
             }
 
             ExecUpdateFacebookFriendsFunc func = ExecUpdateFacebookFriends;
-            var ctx = func.BeginInvoke(facebookIds, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(facebookIds));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -4648,7 +4649,7 @@ namespace Ixrelin.Network
 
             try
             {
-                func.EndInvoke(ctx);
+                ctx.GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -4691,7 +4692,7 @@ namespace Ixrelin.Network
             }
 
             ExecFindFacebookUsersFunc func = ExecFindFacebookUsers;
-            var ctx = func.BeginInvoke(facebookIds, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(facebookIds));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -4699,7 +4700,7 @@ namespace Ixrelin.Network
 
             try
             {
-                List<string> userIds = func.EndInvoke(ctx); ;
+                List<string> userIds = ctx.GetAwaiter().GetResult(); ;
                 // The lookup results are index-aligned with the input ids. Add throws on a
                 // duplicate Facebook id, which lands in the error branch.
                 FacebookId2UserId.Clear();
@@ -4751,7 +4752,7 @@ namespace Ixrelin.Network
             }
 
             ExecFindFacebookUserFacebookIdsFunc func = ExecFindFacebookUserFacebookIds;
-            var ctx = func.BeginInvoke(userIds, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(userIds));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -4759,7 +4760,7 @@ namespace Ixrelin.Network
 
             try
             {
-                List<string> facebookIds = func.EndInvoke(ctx);
+                List<string> facebookIds = ctx.GetAwaiter().GetResult();
                 UserId2FacebookId.Clear();
                 int idCount = userIds.Count;
                 for (int i = 0; i < idCount; i++)
@@ -4969,14 +4970,14 @@ namespace Ixrelin.Network
                 if (Ixrelin.Db.Api.IsEnableMessage())
                 {
                     DeviceTokenFunc func = AddDeviceToken;
-                    var ctx = func.BeginInvoke(AppNotification.deviceToken, null, null);
+                    var ctx = System.Threading.Tasks.Task.Run(() => func(AppNotification.deviceToken));
                     while (ctx.IsCompleted == false)
                     {
                         yield return null;
                     }
                     try
                     {
-                        func.EndInvoke(ctx);
+                        ctx.GetAwaiter().GetResult();
                         connect_execInitRemoteNotification = Ixrelin.Db.Api.GetLocalDate();
                         DbManager.Instance._dirty_disable_message = false;
                         Ixrelin.Db.Api.UpdateAppNotification();
@@ -4994,14 +4995,14 @@ namespace Ixrelin.Network
                 else
                 {
                     DeviceTokenFunc func = RemoveDeviceToken;
-                    var ctx = func.BeginInvoke(AppNotification.deviceToken, null, null);
+                    var ctx = System.Threading.Tasks.Task.Run(() => func(AppNotification.deviceToken));
                     while (ctx.IsCompleted == false)
                     {
                         yield return null;
                     }
                     try
                     {
-                        func.EndInvoke(ctx);
+                        ctx.GetAwaiter().GetResult();
                         connect_execInitRemoteNotification = Ixrelin.Db.Api.GetLocalDate();
                         DbManager.Instance._dirty_disable_message = false;
                         Ixrelin.Db.Api.UpdateAppNotification();
@@ -5044,7 +5045,7 @@ namespace Ixrelin.Network
             table.Keys.CopyTo(names, 0);
 
             ExecGetCounterValuesFunc func = ExecGetCounterValues;
-            var ctx = func.BeginInvoke(names, null, null);
+            var ctx = System.Threading.Tasks.Task.Run(() => func(names));
             while (ctx.IsCompleted == false)
             {
                 yield return null;
@@ -5052,7 +5053,7 @@ namespace Ixrelin.Network
 
             try
             {
-                var values = func.EndInvoke(ctx);
+                var values = ctx.GetAwaiter().GetResult();
                 // Values come back in the same order as the names sent, so each value is written
                 // back under its own key.
                 for (int i = 0; i < names.Length; i++)

@@ -172,20 +172,20 @@ namespace Ixrelin.Renderer {
     /// 1.5 and far-plane edges divided by 2. Alpha is divided too.
     /// </summary>
     public void Draw(Color color) {
-      Debug.DrawLine(positionContainer0, positionContainer1, color / 1.0f);
-      Debug.DrawLine(positionContainer1, positionContainer2, color / 1.0f);
-      Debug.DrawLine(positionContainer2, positionContainer3, color / 1.0f);
-      Debug.DrawLine(positionContainer3, positionContainer0, color / 1.0f);
+      UnityEngine.Debug.DrawLine(positionContainer0, positionContainer1, color / 1.0f);
+      UnityEngine.Debug.DrawLine(positionContainer1, positionContainer2, color / 1.0f);
+      UnityEngine.Debug.DrawLine(positionContainer2, positionContainer3, color / 1.0f);
+      UnityEngine.Debug.DrawLine(positionContainer3, positionContainer0, color / 1.0f);
 
-      Debug.DrawLine(positionContainer4, positionContainer5, color / 2.0f);
-      Debug.DrawLine(positionContainer5, positionContainer6, color / 2.0f);
-      Debug.DrawLine(positionContainer6, positionContainer7, color / 2.0f);
-      Debug.DrawLine(positionContainer7, positionContainer4, color / 2.0f);
+      UnityEngine.Debug.DrawLine(positionContainer4, positionContainer5, color / 2.0f);
+      UnityEngine.Debug.DrawLine(positionContainer5, positionContainer6, color / 2.0f);
+      UnityEngine.Debug.DrawLine(positionContainer6, positionContainer7, color / 2.0f);
+      UnityEngine.Debug.DrawLine(positionContainer7, positionContainer4, color / 2.0f);
 
-      Debug.DrawLine(positionContainer0, positionContainer4, color / 1.5f);
-      Debug.DrawLine(positionContainer1, positionContainer5, color / 1.5f);
-      Debug.DrawLine(positionContainer2, positionContainer6, color / 1.5f);
-      Debug.DrawLine(positionContainer3, positionContainer7, color / 1.5f);
+      UnityEngine.Debug.DrawLine(positionContainer0, positionContainer4, color / 1.5f);
+      UnityEngine.Debug.DrawLine(positionContainer1, positionContainer5, color / 1.5f);
+      UnityEngine.Debug.DrawLine(positionContainer2, positionContainer6, color / 1.5f);
+      UnityEngine.Debug.DrawLine(positionContainer3, positionContainer7, color / 1.5f);
     }
 
     /// <summary>

@@ -3,17 +3,6 @@ using System;
 
 namespace Ixrelin.Scheduler
 {
-    [Flags]
-    internal enum ClipFlags : byte
-    {
-        RunOnce = 1 << 0,
-        Referenced = 1 << 1,
-        Skip = 1 << 2,
-        NoneSkip = 1 << 3,
-        Executed = 1 << 4,
-        IsKilled = 1 << 5,
-    }
-
     public abstract class ClipBase : ScriptableObject
     {
         /// <summary>

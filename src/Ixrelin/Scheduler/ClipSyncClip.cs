@@ -19,8 +19,8 @@ namespace Ixrelin.Scheduler
             SubStatus = ClipSubStatus.Normal;
             for(int i = 0; i < TargetClips.Length; ++i)
             {
-                // The hold lasts until every target clip has reached Exit or a later status.
-                if(TargetClips[i].Status < StatusType.Exit)
+                // The hold lasts until every target clip has reached End (set by Exit) or a later status.
+                if(TargetClips[i].Status < ClipStatus.End)
                 {
                     SubStatus = ClipSubStatus.Sync;
                     break;

@@ -32,7 +32,7 @@ namespace Ixrelin.Scheduler {
             return null;
         }
 
-        public int GetNextBlockInstanceIndex(IEnumerable<ClipBase> clips)
+        public int GetNextBlockInstanceIndex(IEnumerable<ClipBase> clips = null)
         {
             return _nextBlockInstance;
         }

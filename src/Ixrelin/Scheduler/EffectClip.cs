@@ -30,7 +30,7 @@ namespace Ixrelin.Scheduler
 			string pack = PackName;
 			// Event schedulers take their pack from the scheduler name plus "Vfx"; PackName
 			// applies only to other scheduler types.
-			if ((Scheduler.SchedulerType.Event == clipParameter.Scheduler.SchedulerType))
+			if ((SchedulerType.Event == clipParameter.Scheduler.SchedulerType))
 			{
 				pack = clipParameter.Scheduler.Name + "Vfx";
 			}

@@ -941,6 +941,7 @@ namespace Ixrelin.Script
             PreEntry,
             Entry,
             FootHoldEnd_Wait,
+            None = Exit,            // 足場の外 (Exit と同じ)
         };
         /// <summary>
         /// These are static and shared: the root object and component of the foot-hold in use. They

@@ -68,8 +68,8 @@ namespace Ixrelin.ScriptApi
 		                                  string	cinema,		//	演出シーン
 		                                  string  endCinema,    //  演出終了処理
 		                                  string 	succession,	//	継承コード
-		                                  string	arg1,			//	修飾パラメータ１
-		                                  string	arg2			//	修飾パラメータ２
+		                                  string	arg1 = null,			//	修飾パラメータ１
+		                                  string	arg2 = null			//	修飾パラメータ２
 		                                  ) {
 			// A null scene name leaves its ScriptInfo null, so that phase is handed to the cinema
 			// with no script.

@@ -9,6 +9,7 @@ using Ixrelin.Field;
 
 using UnityEngine;
 using Object = UnityEngine.Object;
+using CameraManager = Ixrelin.Renderer.CameraManager;
 
 namespace Ixrelin.Sound
 {
@@ -24,7 +25,15 @@ namespace Ixrelin.Sound
             Field,
             Field_3D,
 
-            Max
+            Max,
+
+            // 呼び出し側の別名 (2D は Field, 3D は Field_3D, ボイスは Voice)
+            SoundCategory_2DEffect = Field,
+            SoundCategory_3DEffect = Field_3D,
+            DireSe = Field,
+            BattleSE3d = Field_3D,
+            CutVoice = Voice,
+            Voice2d = Voice,
         }
 
         public class CreateSoundArg

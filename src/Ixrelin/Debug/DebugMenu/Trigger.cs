@@ -1,6 +1,5 @@
 using UnityEngine;
 using Ixrelin.Debug;
-using Ixrelin.Trigger;
 
 namespace Ixrelin.Debug.DebugMenu
 {

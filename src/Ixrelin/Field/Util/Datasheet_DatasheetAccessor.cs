@@ -1,5 +1,4 @@
 using Ixrelin.DataSheet;
-using Ixrelin.TownMap;
 
 namespace Ixrelin.Field.Util
 {

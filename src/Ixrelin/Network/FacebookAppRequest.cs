@@ -1,0 +1,10 @@
+namespace Ixrelin.Network
+{
+	/// <summary>
+	/// The answer to a sent app request: the id of the request.
+	/// </summary>
+	public class FacebookAppRequest
+	{
+		public string Request;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Ixrelin.Network
+{
+	/// <summary>
+	/// Thrown by a social network client step that the user cancelled.
+	/// </summary>
+	public class FacebookCancelledException : Exception
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace Ixrelin
+{
+	namespace Scheduler
+	{
+		#region
+		public interface ICutMotionListener
+		{
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,84 @@
+using Ixrelin.DataSheet;
+using Ixrelin.Db;
+using DsApi = Ixrelin.DataSheet.Api;
+using Ixrelin.Loader;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Data
+{
+	[Collection("DbManager statics")]
+	public class DataJobTests
+	{
+		// Loading a sheet pack registers its sheets: their records are found by id, and a record
+		// reference looks again once the pack changes. Unloading the pack removes them.
+		[Fact]
+		public void PackRegistersItsSheetsAndUnloadingRemovesThem()
+		{
+			var record = new BasicRecordSheet.BasicRecord();
+			record.setId("dsTestRecord");
+			BasicRecordSheet sheet = ScriptableObject.CreateInstance<BasicRecordSheet>();
+			sheet.dataLines = new BasicRecordSheet.BasicRecord[] { record };
+			var pack = new GameObject("DsPack");
+			pack.AddComponent<ScriptableResourceComponent>().scriptableData = new ScriptableObject[] { sheet };
+			int index = DsApi.GetDsPackIndex();
+
+			DsApi.RegisterDsPackCallBack("DsPack", pack, null);
+			Assert.True(DsApi.IsExistResidentDatasheet());
+			Assert.NotEqual(index, DsApi.GetDsPackIndex());
+			Assert.Same(record, BasicRecordSheet.Find("dsTestRecord"));
+			Assert.Null(BasicRecordSheet.Find("dsOtherRecord"));
+
+			DsApi.UnregisterDsPackCallBack("DsPack", pack, null);
+			Assert.False(DsApi.IsExistResidentDatasheet());
+			Assert.Null(BasicRecordSheet.Find("dsTestRecord"));
+		}
+
+		// A deck edit can be taken back: PopCardDeck restores the deck PushCardDeck saved, which
+		// the deck fingerprint sent to the server shows, and a second pop changes nothing.
+		[Fact]
+		public void PushedDeckComesBackOnPopOnce()
+		{
+			DbManager db = DbManager.Instance;
+			Ixrelin.Db.Api.PushCardDeck();
+			ushort saved = db._mainCardDeck[3];
+			string fingerprint = db.GetCardDeckMd5();
+
+			db._mainCardDeck[3] = (ushort)(saved + 1);
+			Assert.NotEqual(fingerprint, db.GetCardDeckMd5());
+			Ixrelin.Db.Api.PopCardDeck();
+			Assert.Equal(saved, db._mainCardDeck[3]);
+			Assert.Equal(fingerprint, db.GetCardDeckMd5());
+
+			db._mainCardDeck[3] = (ushort)(saved + 2);
+			Ixrelin.Db.Api.PopCardDeck();
+			Assert.Equal((ushort)(saved + 2), db._mainCardDeck[3]);
+			db._mainCardDeck[3] = saved;
+		}
+
+		// The client save holds the battle in progress: what is written is read back, and a save
+		// of another client version is not read at all.
+		[Fact]
+		public void ClientSaveReadsBackAndIgnoresOtherVersions()
+		{
+			DbManager db = DbManager.Instance;
+			db._current_hp = 321;
+			db._battleData.turnNum = 7;
+			db._battleData.enemyHps[3] = 4500;
+			byte[] save = db.SaveClientSaveData();
+
+			db._current_hp = 1;
+			db._battleData.turnNum = 0;
+			db._battleData.enemyHps[3] = 0;
+			db.LoadClientSaveData(save);
+			Assert.Equal(321u, db._current_hp);
+			Assert.Equal(7, db._battleData.turnNum);
+			Assert.Equal(4500, db._battleData.enemyHps[3]);
+
+			save[0] ^= 0xff;
+			db._current_hp = 1;
+			db.LoadClientSaveData(save);
+			Assert.Equal(1u, db._current_hp);
+		}
+	}
+}
