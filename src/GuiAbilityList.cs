@@ -12,6 +12,7 @@ using AbilitySkillItem = Ixrelin.Db.DbManager.AbilitySkillItem;
 using CARD_ATTRIBUTE_TYPE = Ixrelin.Db.Api.CARD_ATTRIBUTE_TYPE;
 using CARD_ABILITY_TARGET_TYPE = Ixrelin.Db.Api.CARD_ABILITY_TARGET_TYPE;
 using JOB_TYPE = Ixrelin.Db.Api.JOB_TYPE;
+using Api = Ixrelin.Db.Api;
 
 public class GuiAbilityList : GuiCycleList
 {

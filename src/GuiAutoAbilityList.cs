@@ -9,7 +9,6 @@ using DbManager = Ixrelin.Db.DbManager;
 
 using GuiManager = Ixrelin.Gui.GuiManager;
 using WrapperApi = Ixrelin.Gui.Api;
-using GameDataUtil = Ixrelin.DataSheet.Util;
 using ConstValue = Ixrelin.Gui.Constants;
 
 using uint32 = System.UInt32;

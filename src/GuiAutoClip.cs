@@ -1,5 +1,6 @@
 using Ixrelin.Common;
 using Ixrelin.Gui;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// イベントクリップ画像を表示するUI部品です.

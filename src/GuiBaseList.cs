@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using Ixrelin;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin.Effect;
 using Util = Ixrelin.Gui.Util;
 using Api = Ixrelin.Gui.Api;

@@ -2,11 +2,9 @@ using UnityEngine;
 
 using Ixrelin.Common;
 using Ixrelin.Gui;
-using Ixrelin.Info;
 using Ixrelin.Network;
 using Ixrelin.Field;
 using Ixrelin.Sound;
-using Ixrelin.Tutorial;
 
 
 /// <summary>

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Ixrelin.Gui;
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 
 /// <summary>
 /// Damage number popup: Init hides everything, Show arms it, Update waits out the delay, counts the

@@ -2,6 +2,7 @@ using UnityEngine;
 using Ixrelin.Gui;
 
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 
 /// <summary>
 /// 指カーソルUI(敵ゲージ直下: 攻撃番号)

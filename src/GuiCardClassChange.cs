@@ -10,6 +10,7 @@ using Ixrelin.Network;
 using App = Ixrelin.App;
 using Db = Ixrelin.Db;
 using Effect = Ixrelin.Effect;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// カードクラスチェンジ画面のGUIクラス

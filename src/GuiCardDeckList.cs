@@ -5,7 +5,7 @@ using UnityEngine;
 using Ixrelin.Db;
 using Ixrelin.DataSheet;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Api = Ixrelin.Db.Api;
 using Util = Ixrelin.Gui.Util;
 using GuiResidentResource = Ixrelin.Gui.GuiManager.ResidentResource;

@@ -2787,6 +2787,8 @@ public class GuiCardThumbnailList : GuiCycleList
                 }
             }
         }
+
+        CardDisplayItem m_CardDisplayItem;
     }
 
     public enum Kind

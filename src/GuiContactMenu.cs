@@ -1,18 +1,13 @@
 using UnityEngine;
 using Ixrelin.Gui;
 using Ixrelin.Sound;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Gui.Product;
-using Ixrelin.Sound.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin;
 using Ixrelin.Field;
 using Ixrelin.Db;
-using Ixrelin.Gacha;
-using Ixrelin.Date;
 using Ixrelin.Zone;
-using Ixrelin.Gui.detail;
-using Ixrelin.Devil;
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 
 /// <summary>
 /// Contact menu that stretches to the full screen, waits for its show animation, then closes on

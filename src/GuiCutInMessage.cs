@@ -3,10 +3,8 @@ using UnityEngine;
 using Ixrelin;
 using Ixrelin.Common;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin.Sound;
-using Ixrelin.Sound.Constants;
-using Ixrelin.Device;
 
 /// <summary>
 /// Banner message that plays a sound, stays up for a fixed time, then hides itself; it starts

@@ -2,16 +2,13 @@ using System;
 using UnityEngine;
 using Ixrelin.Gui;
 using Ixrelin.Sound;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Gui.Product;
-using Ixrelin.Sound.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin;
 using Ixrelin.Field;
 using Ixrelin.Db;
 using Ixrelin.Zone;
-using Ixrelin.Devil;
 using Ixrelin.Effect;
-using Ixrelin.Gacha;
+using Util = Ixrelin.Gui.Util;
 using Ixrelin.Common;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using Ixrelin.Gui;
 using Ixrelin.Sound;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Gui.Product;
-using Ixrelin.Sound.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin;
 using Ixrelin.Field;
 using Ixrelin.Db;

@@ -1,15 +1,11 @@
 using UnityEngine;
 using Ixrelin.Gui;
 using Ixrelin.Sound;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Gui.Product;
-using Ixrelin.Sound.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin;
 using Ixrelin.Common;
-using Ixrelin.Unit;
 using Ixrelin.Effect;
-using Ixrelin.Device;
-using Ixrelin.Device.Constants;
+using Util = Ixrelin.Gui.Util;
 using Ixrelin.Field;
 using Ixrelin.Zone;
 
@@ -85,7 +81,7 @@ public class GuiDisplayTextAction : GuiProduct
 				};
 
 				string addName = Ixrelin.Gui.Util.GetGuiText (a.GetElementAction ().GetActionName ()).GetText();
-				switch (a.GetElementAction().GetActionType()) {
+				switch (((Ixrelin.Field.ActionInfo.Type)a.GetElementAction().GetActionType()).ToString()) {
 					case "SpecificJob":
 						// For "SpecificJob" the action name is a format string, filled with the
 						// text of the main job from the current deck.

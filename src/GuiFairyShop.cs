@@ -13,6 +13,7 @@ using Ixrelin.Sound;
 using Api = Ixrelin.Db.Api;
 using Util = Ixrelin.Gui.Util;
 using Constants = Ixrelin.Gui.Constants;
+using CameraManager = Ixrelin.Renderer.CameraManager;
 
 public class GuiFairyShop : GuiBaseMenu {
 	//------------------------------------

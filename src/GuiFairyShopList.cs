@@ -6,6 +6,7 @@ using Ixrelin.DataSheet;
 using Gui = Ixrelin.Gui;
 using Network = Ixrelin.Network;
 using App = Ixrelin.App;
+using Api = Ixrelin.Db.Api;
 
 /*===========================================================================*/
 /*! 妖精ショップ：リスト

@@ -289,7 +289,7 @@ public partial class GuiFieldMenu : GuiProduct
 								UILabel label = trans.gameObject.GetComponent<UILabel>();
 								if (label != null)
 								{
-									string guiString = Ixrelin.Gui.Util.GetGuiText(elemRegionMapIcon.GetTitle(j));
+									var guiString = Ixrelin.Gui.Util.GetGuiText(elemRegionMapIcon.GetTitle(j));
 									Ixrelin.Gui.Util.SetText(label, guiString, true);
 								}
 							}

@@ -12,6 +12,7 @@ using Ixrelin.Effect;
 using Ixrelin.Field;
 using Ixrelin.Sound;
 using Ixrelin.Zone;
+using Util = Ixrelin.Gui.Util;
 
 
 public partial class GuiFieldMenu : GuiProduct
@@ -550,7 +551,7 @@ public partial class GuiFieldMenu : GuiProduct
 		if (null == m_TapSprite) {
 			if (Ixrelin.Zone.Api.GetZoneState() == ZoneStateMachine.ZoneState.ZoneState_FIELD_IDLE
 			 || Ixrelin.Zone.Api.GetZoneState() == ZoneStateMachine.ZoneState.ZoneState_MENU_ON_FIELD_IDLE) {
-				if (FieldManager.Instance.PlayActionSequenceStep == Sequence.PlayStep.None) {
+				if (FieldManager.Instance.PlayActionSequenceStep == FieldManager.PLAY_ACTIONSEQUENCE_STEP.NONE) {
 					if (m_Status == Status.WaitSelect 
 					 || IsTutorialStatus() 
 					 || !Ixrelin.Gui.Api.IsFinishTutorial(Ixrelin.Gui.Constants.TutorialKind.FieldMenuTelepo)) {

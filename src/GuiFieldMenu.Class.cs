@@ -19,6 +19,8 @@ public partial class GuiFieldMenu : GuiProduct {
         MapAdvantage,
         ViewAdvantage,
         ViewFull,
+        TalkFromFullScreen = ViewFull,          // 全画面会話
+        TalkFromWindow = ViewAdvantage,         // ウィンドウ会話
     }
 
     /// <summary>
@@ -27,6 +29,7 @@ public partial class GuiFieldMenu : GuiProduct {
     public enum ChangeMenuModeStep {
         None,
         Blend,
+        End = None,
     }
 
     /// <summary>
@@ -92,6 +95,8 @@ public partial class GuiFieldMenu : GuiProduct {
         /// its own.
         /// </summary>
         Max,
+        UserLv = Level,
+        RaidBattlePlayerLv = PartyLevel,
     }
     /// <summary>
     /// 状態遷移ライト状態列挙型
@@ -192,6 +197,7 @@ public partial class GuiFieldMenu : GuiProduct {
         TapWait,
         FadeOut,
         FadeOutWait,
+        Init = Free,
     }
 
     /// <summary>
@@ -202,6 +208,7 @@ public partial class GuiFieldMenu : GuiProduct {
         Enable2DisableWait,
         Disable,
         Disable2Enable,
+        Init = Enable,
     }
 
     /// <summary>
@@ -211,6 +218,7 @@ public partial class GuiFieldMenu : GuiProduct {
         Free,
         MovePlayer, // キャラに移動
         MovePlayerWait,
+        End = Free,
     }
 
     /// <summary>
@@ -221,6 +229,7 @@ public partial class GuiFieldMenu : GuiProduct {
         Enable2DisableWait,
         Disable,
         Disable2Enable,
+        Init = Enable,
     }
 
 
@@ -252,6 +261,16 @@ public partial class GuiFieldMenu : GuiProduct {
         /// Max is a count sentinel, not a window state.
         /// </summary>
         Max,
+    }
+
+    /// <summary>
+    /// 地域MAPアイコンの種類 (ギミックの Capacity 値)。偶数が大アイコン、6/7 はアリーナ。
+    /// </summary>
+    public enum RegionMapIconType {
+        Visit = 0,
+        Move = 2,
+        SearchMove = 4,
+        Treasure = 8,
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Field = Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Api = Ixrelin.Field.Api;
 
 public class GuiFieldMenu0Tutorial : GuiFieldMenuBaseTutorial

@@ -2,8 +2,7 @@ using UnityEngine;
 using Field = Ixrelin.Field;
 using Api = Ixrelin.Field.Api;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Message;
+using static Ixrelin.Gui.Constants;
 
 public class GuiFieldMenu2Tutorial : GuiFieldMenuBaseTutorial
 {

@@ -1,8 +1,7 @@
 using UnityEngine;
 using Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Message;
+using static Ixrelin.Gui.Constants;
 using Api = Ixrelin.Field.Api;
 
 /// <summary>

@@ -9,6 +9,7 @@ using Ixrelin.Effect;
 using Ixrelin.Party;
 
 using Util = Ixrelin.Gui.Util;
+using Constants = Ixrelin.Gui.Constants;
 using PartyItem = Ixrelin.Party.PartyManager.PartyItem;
 using PartyItemType = Ixrelin.Party.PartyManager.PartyItemType;
 

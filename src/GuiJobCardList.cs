@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Ixrelin.Scene;
 using Ixrelin.Gui;
 using Ixrelin.Db;
-using Ixrelin.Quest;
 using Ixrelin.Effect;
-using Ixrelin.DataTable;
 using System;
 using Ixrelin.Battle;
 

@@ -4,9 +4,7 @@ using Ixrelin.App;
 using Ixrelin.Cinema;
 using Ixrelin.Db;
 using Ixrelin.Gui;
-using Ixrelin.Io;
 using Ixrelin.Network;
-using Ixrelin.Util;
 using Api = Ixrelin.Gui.Api;
 using Cmn = Ixrelin.Gui.Constants;
 

@@ -3,6 +3,7 @@ using System;
 
 using Ixrelin.Gui;
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 
 [ExecuteInEditMode]
 public class GuiLayoutControl : MonoBehaviour {

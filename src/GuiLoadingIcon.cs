@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Ixrelin.Common;
 using Ixrelin.Gui;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// Loading indicator with two rotating rings, a blinking mark and a blinking text, faded in and out

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Ixrelin.Common;
 using Ixrelin.Gui;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// Shared "transmitting" box: nested Create/End calls are counted, and only one box is shown at a

@@ -1,7 +1,7 @@
 using Ixrelin.Db;
 using Ixrelin.Effect;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Ixrelin.Lobi;
 using UnityEngine;
 using Api = Ixrelin.Gui.Api;

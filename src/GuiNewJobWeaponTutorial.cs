@@ -3,6 +3,8 @@ using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.App;
 using Ixrelin.Db;
+using App = Ixrelin.App;
+using Db = Ixrelin.Db;
 
 /// <summary>
 /// Tutorial step that shows a title, records the step as seen, then points at one deck button and

@@ -4,6 +4,8 @@ using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.App;
 using Ixrelin.Common;
+using App = Ixrelin.App;
+using Db = Ixrelin.Db;
 
 /// <summary>
 /// Loading screen showing the user ID and a looping loading icon.
@@ -37,7 +39,7 @@ public class GuiNowLoading : GuiProduct
 			GuiSetScreenSize GuiSetScreenSize = Util.ExAttachComponent<GuiSetScreenSize>( bgObj );
 		}
 
-		GuiLoadingIcon.GuiInit( gameObject, out _circle1Sprite, out _circle2Sprite, out _markSprite, out _textLabel, out _show, out _hide, out _allSprites, out _allLabels, out _allSpriteBaseAlphas );
+		GuiLoadingIcon.GuiInit( gameObject, out _circle1Sprite, out _circle2Sprite, out _markSprite, out _textLabel, out _show, out _hide, out _allSprites, out _allLabels, out _allSpriteBaseAlphas, "Sprite_circle1", "Sprite_circle2", "Sprite_Mark", "Label_Text" );
 
 		base.OnStartProduct();
 	}

@@ -2,12 +2,8 @@ using UnityEngine;
 using System;
 using Ixrelin.Gui;
 using Ixrelin.Db;
-using Ixrelin.Log;
 using Ixrelin.Network;
 using Ixrelin.App;
-using Ixrelin.Inventory;
-using Ixrelin.Flow;
-using Ixrelin.Asset;
 using Util = Ixrelin.Gui.Util;
 using Constants = Ixrelin.Gui.Constants;
 

@@ -128,7 +128,7 @@ public class GuiQuestLvList
 			// Bonus campaigns are polled only for rows with a campaign id that are visible in the
 			// hierarchy.
 			if (!string.IsNullOrEmpty(_campaignId) && gameObject.activeInHierarchy)
-				_bonusContainer.Update(_product, _campaignId);
+				_bonusContainer.Update(_product, _campaignId, false);
 			base.OnUpdate();
 		}
 	}

@@ -605,7 +605,7 @@ public partial class GuiQuestReception : GuiBaseMenu {
 		
 		// Cancelling sends a different status depending on whether the member had already picked a
 		// role.
-		m_Status = (m_Status == Status.WaitSelectPartyRole ? Status.CancelSelectPartyRole : Status.CancelJoinParty);
+		m_Status = (m_Status == Status.WaitSelectPartyRole ? Status.AskLeaveParty : Status.AskLeaveParty2);
 	}
 	/// <summary>
 	/// This toggles the member's ready state. WaitJoinParty becomes ready, and WaitJoinPartyReady

@@ -21,7 +21,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 			m_PartyHeaderSaveData = data;
 			
 			Ixrelin.Gui.Util.SetText( m_Label_header, Ixrelin.Gui.Util.GetGuiText(quest.title), true);
-			Ixrelin.Gui.Util.SetText( m_LabelPartyId, Ixrelin.Gui.Util.GetGuiText(GuiQuestReception.PartyIdToStr(data.magic)), true);
+			Ixrelin.Gui.Util.SetText( m_LabelPartyId, Ixrelin.Gui.Util.GetGuiText(RecruitParty.PartyIdToStr(data.magic)), true);
 			
 			
 			m_RaidBattleQuestComment.Set(Ixrelin.Party.Api.GetPartyComment(slot));

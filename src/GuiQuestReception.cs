@@ -111,7 +111,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 		get
 		{
 			int iDeckOffset = GuiCardDeckList.GetDeckOffset(Api.GetCurrentCardDeck2(), GuiCardDeckList.DeckKind.Party);
-			int iJobId = Api.GetEquipment(iDeckOffset, Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_JOB);
+			string iJobId = Api.GetEquipment(iDeckOffset, Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_JOB);
 			return(RecordSheet9.Find(iJobId));
 		}
 	}
@@ -272,7 +272,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 				// An open slot accepts anyone when its type is NONE, a player whose deck job
 				// matches the slot type, or a reserved slot only when the party was reached by
 				// party ID.
-				res[i] = (nSlotType == Party.Api.PARTY_SLOT_TYPE.PARTY_SLOT_TYPE_NONE ||
+				res[i] = (nSlotType == Party.Api.PARTY_SLOT_TYPE.PARTY_SLOT_TYPE_AUTO ||
 						  nSlotType == DbManager.JobCardInfo.getJobSlotType(pDeckJobCard) ||
 						  (IsUsePartyId && nSlotType == Party.Api.PARTY_SLOT_TYPE.PARTY_SLOT_TYPE_RESERVE));
 				break;

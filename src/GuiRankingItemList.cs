@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using Ixrelin.Db;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 
 /// <summary>
 /// Ranking list that fills the player's own panel (score, rank, next border, rank icons), lays out

@@ -8,6 +8,7 @@ using Ixrelin.DataSheet;
 using App = Ixrelin.App.Api;
 using Db = Ixrelin.Db.Api;
 using Field = Ixrelin.Field.Api;
+using Api = Ixrelin.Gui.Api;
 
 // 管理鍵情報
 public class GuiRegionInfo : GuiProduct {

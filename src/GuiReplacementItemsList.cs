@@ -5,6 +5,7 @@ using UnityEngine;
 using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.Db;
+using Api = Ixrelin.Db.Api;
 
 /// <summary>
 /// Recycled list of consumable or exchangeable mail items; a fixed pool of row objects is reused

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Ixrelin.Gui;
 using Ixrelin.Sound;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// Confirmation dialog for unlocking a field route; the OK and Cancel handlers run only in

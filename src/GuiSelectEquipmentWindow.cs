@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.DataSheet;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// ギル・ジョブ・武器・モンスターを選ぶ為のリスト

@@ -7,6 +7,7 @@ using UnityEngine;
 using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.DataSheet;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// レアカード確認ウィンドウを作る.

@@ -4,6 +4,7 @@ using Ixrelin;
 using Ixrelin.Gui;
 using Ixrelin.Db;
 using Ixrelin.DataSheet;
+using Api = Ixrelin.Gui.Api;
 
 public class GuiSellRareCardList : GuiPageList
 {

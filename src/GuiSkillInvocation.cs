@@ -1,7 +1,6 @@
 using UnityEngine;
 using Ixrelin.Gui;
 using Ixrelin.DataSheet;
-using Ixrelin.DataSheet.Internal;
 using D = Ixrelin.Db;
 using DbManager = Ixrelin.Db.DbManager;
 
@@ -171,7 +170,7 @@ public class GuiSkillInvocation : GuiProduct
 						)
 					);
 					_skillInvocationPlayerInfo = new GuiOuterPlayerInfo.GuiPlayerInfomation();
-					_skillInvocationPlayerInfo.Create( Ixrelin.Gui.GuiOuterPlayerInfo.GuiPlayerInfomation.ResourceType.Skill, _skillInvocationObject );
+					_skillInvocationPlayerInfo.Create( GuiOuterPlayerInfo.GuiPlayerInfomation.ResourceType.Skill, _skillInvocationObject );
 				}
 				
 				// Matches the popup's 3010 depth so taps on it reach the fall-through handler.

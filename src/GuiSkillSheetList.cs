@@ -1,6 +1,5 @@
-using gudi.array;
 using Ixrelin.Gui;
-using Ixrelin.Db.DbManager;
+using static Ixrelin.Db.DbManager;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using gudi.array;
 using Ixrelin.Gui;
 using Ixrelin.Effect;
 using System.Collections;

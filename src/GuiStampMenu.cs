@@ -90,7 +90,7 @@ public class GuiStampMenu : GuiBaseMenu
 
             //------------------------------------
             {
-                string alias = GuiManager.ResidentResource.g_LayoutStampMenu;
+                string alias = GuiManager.ResidentResource.g_LayoutStampMenu.ToString();
                 GameObject obj = parent.CreateControl(GuiManager.ResourcePack.ResidentPack, alias, null, new GuiProduct.CreateControlInstanceArg(this.m_WindowAnim, 0));
                 GuiProduct obj_product = obj.GetComponent<GuiProduct>();
                 this.m_Product = obj_product;
@@ -395,6 +395,12 @@ public class GuiStampMenu : GuiBaseMenu
     //***********************************************************************************
     // Private enum.
     //***********************************************************************************
+    // メインメニュータブ画面のレイアウト制御番号
+    private enum MainMenuTabLayout
+    {
+        Title,
+    }
+
     private enum Status
     {
         Init,

@@ -2041,8 +2041,8 @@ public partial class GuiStepResult : GuiProduct
 
 		case Status.CoopStoneItemShowWait:
 			{
-			GuiProduct product1 = Util.GetProduct<GuiProduct>(this._stoneItem);
-			if( product1.IsShowHideLoopLayoutControl(true) ){
+			GuiProduct coopProduct1 = Util.GetProduct<GuiProduct>(this._stoneItem);
+			if( coopProduct1.IsShowHideLoopLayoutControl(true) ){
 				this._InitStoneCountup();
 				this._Status = Status.CoopCountupStone;
 			}
@@ -2054,8 +2054,8 @@ public partial class GuiStepResult : GuiProduct
 		
 		case Status.CoopCountupStone:
 			{
-			bool countupEnd = this._updateStoneCountup( delta );
-			if( countupEnd ){
+			bool coopCountupEnd = this._updateStoneCountup( delta );
+			if( coopCountupEnd ){
 				this._FinishStoneCountup();
 				this._Status = Status.CoopItemOpen;
 			}

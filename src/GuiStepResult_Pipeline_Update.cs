@@ -246,7 +246,7 @@ public partial class GuiStepResult
 		{
 			var it = this._rewardItem[this._itemOpenIndex];
 			
-			if( it.ItemCategory == Ixrelin.Db.Api.ITEM_GROUP.ITEM_GROUP_NORMAL )
+			if( (int)it.ItemCategory == (int)Ixrelin.Db.Api.ITEM_GROUP.ITEM_GROUP_NORMAL )
 			{
 				GuiFieldMenu menu = Ixrelin.Gui.Api.GetFieldMenu();
 		    	if ( it.itemId == (uint)Ixrelin.Field.Constants.ITEM_ID_MASKS.MAGIC_CRYSTAL )

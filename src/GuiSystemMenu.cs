@@ -53,6 +53,12 @@ public class GuiSystemMenu : GuiProduct
         CommonDataSameOS,                   // データ引き継ぎして、OSが同じ
         CommonDataOtherOS,                  // データ引き継ぎして、OSが異なる
         Has_SaveData,
+
+        // Names the boot sequence uses for the answers to the reconnect, other-device and
+        // save-data prompts.
+        ReconnectInput_Reconnect = Connecting_Error,
+        DataTransFer_Retry = Other_Device,
+        DataRestore_Continue = Has_SaveData,
     }
     private void _SetMenuButtonLeftRight(int idx, bool bIsShowHide) {
         TweenPosition tp = TweenPosition.Begin(this.m_HomeButtonObjs[idx], 0.25f, bIsShowHide ? this.m_HomeButtonIns[idx] : this.m_HomeButtonOuts[idx]);
@@ -1197,6 +1203,11 @@ public class GuiSystemMenu : GuiProduct
         UserPolicy_Begin,
         UserPolicy_End,
         StartTrial,
+
+        // Names the boot sequence uses for the reconnect, other-device and save-data prompts.
+        ReconnectInput_Begin = Connecting_Error,
+        DataTransFer_Begin = Other_Device,
+        DataRestore_Error = Has_SaveData,
     }
 
     // SystemStatusごとの結果取得

@@ -1,24 +1,14 @@
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
-using Ixrelin.Dir;
 using Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Player;
-using Ixrelin.Server;
+using static Ixrelin.Gui.Constants;
 using UnityEngine;
 using Random = System.Random;
-using Ixrelin.File;
 using Ixrelin.Sound;
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 using Ixrelin.App;
-using Holoville.HOTween;
-using Ixrelin.Card;
-using Ixrelin.Gim;
-using Ixrelin.Course;
-using Ixrelin.TrailEdit;
-using Ixrelin.Store;
-using Ixrelin.WorldMap;
 using Api = Ixrelin.Gui.Api;
 using Constants = Ixrelin.Gui.Constants;
 

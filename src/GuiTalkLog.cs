@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using UnityEngine;
 using Random = System.Random;
 using System;
-using Ixrelin.Dir;
 using Ixrelin.Sound;
-using Ixrelin.File;
 using Ixrelin.Db;
 using Ixrelin.Field;
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 
 /// <summary>
 /// Speech-balloon log that shows one balloon at a time; tapping anywhere skips the current talk.

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Ixrelin.Gui;
 using Ixrelin.Party;
+using Api = Ixrelin.Gui.Api;
 
 /// <summary>
 /// Keeps two fixed pools, one for tap effects and one for chat stamps, each filled lazily from a

@@ -9,6 +9,7 @@ using Ixrelin.Sound;
 using Ixrelin.Effect;
 using Ixrelin.App;
 using Api = Ixrelin.Gui.Api;
+using Util = Ixrelin.Gui.Util;
 
 /// <summary>
 /// Teleport confirmation window; the owner polls IsEnd and IsTelepo to learn whether the player

@@ -1,33 +1,15 @@
 using Ixrelin.DataSheet;
-using Ixrelin.Client;
 using Ixrelin.Db;
-using Ixrelin.Dir;
 using Ixrelin.Field;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
-using Ixrelin.Player;
-using Ixrelin.Server;
+using static Ixrelin.Gui.Constants;
 using UnityEngine;
 using Random = System.Random;
-using Ixrelin.File;
 using Ixrelin.Sound;
 using Ixrelin.Effect;
+using Util = Ixrelin.Gui.Util;
 using Ixrelin.App;
-using Holoville.HOTween;
-using Ixrelin.Card;
-using Ixrelin.Gim;
-using Ixrelin.Course;
-using Ixrelin.TrailEdit;
-using Ixrelin.Store;
-using Ixrelin.WorldMap;
-using Ixrelin.Event;
-using Ixrelin.Payment;
-using Ixrelin.Social;
-using Ixrelin.Server.Api;
-using Ixrelin.Scout;
-using Ixrelin.Resident;
 using GuiTutorialUtil = Ixrelin.Gui.TutorialUtil;
-using CommonTutorial = Ixrelin.Field.Const.Tutorial;
 using Api = Ixrelin.Gui.Api;
 
 /// <summary>

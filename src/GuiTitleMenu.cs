@@ -1,15 +1,11 @@
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
-using Ixrelin.Dir;
-using Ixrelin.Player;
-using Ixrelin.Server;
 using UnityEngine;
 using Random = System.Random;
-using Ixrelin.File;
 using Ixrelin.Sound;
 using Ixrelin.App;
 using Ixrelin.Gui;
-using Ixrelin.Gui.Constants;
+using static Ixrelin.Gui.Constants;
 using Api = Ixrelin.Gui.Api;
 using Constants = Ixrelin.Gui.Constants;
 

@@ -16,6 +16,7 @@ using Effect = Ixrelin.Effect;
 using Db = Ixrelin.Db;
 using Sound = Ixrelin.Sound;
 using Zone = Ixrelin.Zone;
+using CameraManager = Ixrelin.Renderer.CameraManager;
 
 /// ワールドマップに関するクラス
 public class GuiWorldMap : GuiProduct {

@@ -16,6 +16,7 @@ namespace UnityEngine
 			if (source == null)
 			{
 				Object copy = original.ShallowCopy();
+				if (copy is ScriptableObject) { CopySerialized(original, copy, new Dictionary<Object, Object>(), typeof(ScriptableObject)); }
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -61,7 +62,13 @@ namespace UnityEngine
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
 		{
 			if (from is Behaviour b) { ((Behaviour)to).m_Enabled = b.m_Enabled; }
-			for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			CopySerialized(from, to, map, typeof(Component));
+		}
+
+		// The fields declared below the given engine base: all of an engine class's, the serialized ones of a script's.
+		static void CopySerialized(Object from, Object to, Dictionary<Object, Object> map, Type stop)
+		{
+			for (Type t = from.GetType(); t != null && t != stop && t != typeof(MonoBehaviour) && t != typeof(Behaviour); t = t.BaseType)
 			{
 				bool engine = t.Assembly == typeof(Cloner).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

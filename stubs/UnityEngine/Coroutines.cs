@@ -38,29 +38,33 @@ namespace UnityEngine
 			Coroutine co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			Step(co);
-			if (!co.m_Done) { s_Running.Add(co); }
+			if (!co.m_Done) { lock (s_Running) { s_Running.Add(co); } }
 			return co;
 		}
 
 		internal static void StopAll(MonoBehaviour owner)
 		{
-			foreach (Coroutine co in s_Running)
+			lock (s_Running)
 			{
-				if (co.m_Owner == (object)owner) { co.m_Done = true; }
+				foreach (Coroutine co in s_Running)
+				{
+					if (co.m_Owner == (object)owner) { co.m_Done = true; }
+				}
+				s_Running.RemoveAll(c => c.m_Done);
 			}
-			s_Running.RemoveAll(c => c.m_Done);
 		}
 
 		internal static void Resume()
 		{
-			foreach (Coroutine co in s_Running.ToArray())
+			foreach (Coroutine co in Snapshot())
 			{
 				if (co.m_Done || co.m_StepFrame == Time.frameCount) { continue; }
 				if (co.m_Owner.m_Destroyed || !co.m_Owner.m_GameObject.activeInHierarchy) { co.m_Done = true; continue; }
 				if (Ready(co)) { Step(co); }
 			}
-			s_Running.RemoveAll(c => c.m_Done);
+			lock (s_Running) { s_Running.RemoveAll(c => c.m_Done); }
 		}
+		static Coroutine[] Snapshot() { lock (s_Running) { return s_Running.ToArray(); } }
 
 		static bool Ready(Coroutine co)
 		{
@@ -102,7 +106,7 @@ namespace UnityEngine
 		static void Finish(Coroutine co)
 		{
 			co.m_Done = true;
-			foreach (Coroutine w in s_Running.ToArray())
+			foreach (Coroutine w in Snapshot())
 			{
 				if (!w.m_Done && w.m_Wait == co) { Step(w); }
 			}

@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { DontSaveInEditor = 4, DontUnloadUnusedAsset = 32, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 	public enum Space { World = 0, Self = 1 }
 
@@ -81,11 +81,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public bool activeSelf { get { return m_ActiveSelf; } }
+		// The chain of activeSelf up to the root; scripts of assets (not in the scene) get no messages.
 		public bool activeInHierarchy
 		{
 			get
 			{
-				if (!m_InScene || m_Destroyed) { return false; }
+				if (m_Destroyed) { return false; }
 				for (Transform t = m_Transform; t != null; t = t.m_Parent) { if (!t.m_GameObject.m_ActiveSelf) { return false; } }
 				return true;
 			}
@@ -96,7 +97,7 @@ namespace UnityEngine
 			if (m_ActiveSelf == value) { return; }
 			bool before = activeInHierarchy;
 			m_ActiveSelf = value;
-			if (activeInHierarchy != before) { Lifecycle.ActiveChanged(this, !before); }
+			if (activeInHierarchy != before && m_InScene) { Lifecycle.ActiveChanged(this, !before); }
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -110,7 +111,7 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
-			if (c is MonoBehaviour mb && activeInHierarchy) { Lifecycle.Activate(mb); }
+			if (c is MonoBehaviour mb && m_InScene && activeInHierarchy) { Lifecycle.Activate(mb); }
 			return c;
 		}
 		internal void Attach(Component c)
@@ -200,7 +201,7 @@ namespace UnityEngine
 			{
 				if (m_Enabled == value) { return; }
 				m_Enabled = value;
-				if (this is MonoBehaviour mb && m_GameObject != null && m_GameObject.activeInHierarchy)
+				if (this is MonoBehaviour mb && m_GameObject != null && m_GameObject.m_InScene && m_GameObject.activeInHierarchy)
 				{
 					if (value) { Lifecycle.Activate(mb); } else { Lifecycle.Deactivate(mb); }
 				}

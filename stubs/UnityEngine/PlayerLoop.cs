@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the player loop (one frame per PlayerLoop.RunFrame call), the scene's object
 // lists, MonoBehaviour messages called by reflection, destruction at the end of the frame, and Time.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
@@ -47,16 +48,16 @@ namespace UnityEngine
 		internal static void BeginFrame(float dt) { frameCount++; deltaTime = dt; time += dt; }
 	}
 
+	// The lists are locked: scripts run on the main thread, but objects may be made on others (and tests run side by side).
 	internal static class Lifecycle
 	{
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Object> s_Pending = new List<Object>();
-		static readonly Dictionary<Type, int> s_OrderOf = new Dictionary<Type, int>();
 		static long s_Counter;
 
-		internal static void Register(GameObject go) { s_Objects.Add(go); }
-		internal static void Register(MonoBehaviour mb) { mb.m_Order = ++s_Counter; s_Behaviours.Add(mb); }
+		internal static void Register(GameObject go) { lock (s_Objects) { s_Objects.Add(go); } }
+		internal static void Register(MonoBehaviour mb) { lock (s_Behaviours) { mb.m_Order = ++s_Counter; s_Behaviours.Add(mb); } }
 
 		internal static void Activate(MonoBehaviour mb)
 		{
@@ -96,7 +97,8 @@ namespace UnityEngine
 
 		internal static List<MonoBehaviour> Sorted()
 		{
-			List<MonoBehaviour> list = new List<MonoBehaviour>(s_Behaviours);
+			List<MonoBehaviour> list;
+			lock (s_Behaviours) { list = new List<MonoBehaviour>(s_Behaviours); }
 			list.Sort((a, b) =>
 			{
 				int c = OrderOf(a.GetType()).CompareTo(OrderOf(b.GetType()));
@@ -106,14 +108,9 @@ namespace UnityEngine
 		}
 		static int OrderOf(Type t)
 		{
-			if (!s_OrderOf.TryGetValue(t, out int o))
-			{
-				o = PlayerLoop.ScriptOrder.IndexOf(t.Name);
-				if (o < 0) { o = PlayerLoop.ScriptOrder.IndexOf(t.FullName); }
-				if (o < 0) { o = int.MaxValue; }
-				s_OrderOf[t] = o;
-			}
-			return o;
+			int o = PlayerLoop.ScriptOrder.IndexOf(t.Name);
+			if (o < 0) { o = PlayerLoop.ScriptOrder.IndexOf(t.FullName); }
+			return o < 0 ? int.MaxValue : o;
 		}
 		static bool Live(MonoBehaviour mb) { return !mb.m_Destroyed && mb.m_OnEnableCalled && mb.m_GameObject.activeInHierarchy; }
 
@@ -144,7 +141,9 @@ namespace UnityEngine
 		{
 			string path = name.TrimStart('/');
 			int slash = path.IndexOf('/');
-			foreach (GameObject go in s_Objects.ToArray())
+			GameObject[] all;
+			lock (s_Objects) { all = s_Objects.ToArray(); }
+			foreach (GameObject go in all)
 			{
 				if (go.m_Destroyed) { continue; }
 				if (slash < 0)
@@ -159,13 +158,18 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static void ScheduleDestroy(Object obj) { if (!s_Pending.Contains(obj)) { s_Pending.Add(obj); } }
+		internal static void ScheduleDestroy(Object obj) { lock (s_Pending) { if (!s_Pending.Contains(obj)) { s_Pending.Add(obj); } } }
 		internal static void ProcessDestroys()
 		{
-			while (s_Pending.Count > 0)
+			while (true)
 			{
-				Object o = s_Pending[0];
-				s_Pending.RemoveAt(0);
+				Object o;
+				lock (s_Pending)
+				{
+					if (s_Pending.Count == 0) { return; }
+					o = s_Pending[0];
+					s_Pending.RemoveAt(0);
+				}
 				DestroyNow(o);
 			}
 		}
@@ -204,20 +208,20 @@ namespace UnityEngine
 			}
 			foreach (Transform child in go.transform.m_Children.ToArray()) { DestroyTree(child.m_GameObject); }
 			go.m_Destroyed = true;
-			s_Objects.Remove(go);
+			lock (s_Objects) { s_Objects.Remove(go); }
 		}
 		static void DestroyScript(MonoBehaviour mb)
 		{
 			Coroutines.StopAll(mb);
 			if (mb.m_Awoken) { Messages.Send(mb, "OnDestroy", null); }
-			s_Behaviours.Remove(mb);
+			lock (s_Behaviours) { s_Behaviours.Remove(mb); }
 		}
 	}
 
 	// Messages by name, found on the script's own class or any base class, private ones included.
 	internal static class Messages
 	{
-		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo[]> s_Cache = new Dictionary<KeyValuePair<Type, string>, MethodInfo[]>();
+		static readonly ConcurrentDictionary<KeyValuePair<Type, string>, MethodInfo[]> s_Cache = new ConcurrentDictionary<KeyValuePair<Type, string>, MethodInfo[]>();
 
 		static MethodInfo[] Lookup(Type type, string name)
 		{

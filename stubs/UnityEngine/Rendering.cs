@@ -85,6 +85,12 @@ namespace UnityEngine
 			float w = clip.w == 0f ? 1f : clip.w;
 			return new Vector3((clip.x / w + 1f) * 0.5f, (clip.y / w + 1f) * 0.5f, -c.z);
 		}
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 v = WorldToViewportPoint(position);
+			Rect p = pixelRect;
+			return new Vector3(p.x + v.x * p.width, p.y + v.y * p.height, v.z);
+		}
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			float x = position.x * 2f - 1f, y = position.y * 2f - 1f, d = position.z;
@@ -213,6 +219,7 @@ namespace UnityEngine
 		public bool IsCreated() { return m_Created; }
 		public void Release() { m_Created = false; }
 		public void DiscardContents() { }
+		public void DiscardContents(bool discardColor, bool discardDepth) { }
 		public void MarkRestoreExpected() { }
 	}
 

@@ -68,7 +68,7 @@ namespace UnityEngine
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
 				m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
-			if (m_GameObject.activeInHierarchy != before) { Lifecycle.ActiveChanged(m_GameObject, !before); }
+			if (m_GameObject.activeInHierarchy != before && m_GameObject.m_InScene) { Lifecycle.ActiveChanged(m_GameObject, !before); }
 		}
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 

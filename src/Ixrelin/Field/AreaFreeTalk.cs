@@ -660,7 +660,7 @@ namespace Ixrelin.Field
             {
                 // The relax action is started only when no action sequence is playing, so it never
                 // interrupts one.
-                if ((triggerRelax) && (FieldManager.Instance.PlayActionSequenceStep == FieldManager.PlayActionSequenceStepType_NONE))
+                if ((triggerRelax) && (FieldManager.Instance.PlayActionSequenceStep == FieldManager.PLAY_ACTIONSEQUENCE_STEP.NONE))
                 {
                     FieldPlayerActor fp = actor.actors[0] as FieldPlayerActor;
                     fp.OnOuterPlayerRelax();

@@ -333,7 +333,7 @@ namespace Ixrelin.Field
                 {
                     if (block.IsCreateInstance())
                     {
-                        GameObject obj = Api.FindBgGameObject(block.BlockName);
+                        GameObject obj = App.Api.FindBgGameObject(block.BlockName);
                         if (obj != null)
                         {
                             bool inDisplayList = false;
@@ -360,7 +360,7 @@ namespace Ixrelin.Field
                     BlockInfo block = _currentBlocks[i];
                     if( block.IsCreateInstance() )
                     {
-                        GameObject obj = Api.FindBgGameObject(block.BlockName);
+                        GameObject obj = App.Api.FindBgGameObject(block.BlockName);
                         if( obj != null )
                         {
                             bool inDisplayList = false;
@@ -693,7 +693,7 @@ namespace Ixrelin.Field
                             //|  リストに入っているインスタンスを削除していく
                             foreach (string resName in _removeResources)
                             {
-                                GameObject obj = Api.FindBgGameObject(resName);
+                                GameObject obj = App.Api.FindBgGameObject(resName);
                                 // The deactivate callback fires only for objects that are still
                                 // active, matching how _UpdateActive fires it.
                                 if( obj != null && obj.activeInHierarchy )
@@ -704,7 +704,7 @@ namespace Ixrelin.Field
                                         changeDeactiveCallback(obj);
                                     }
                                 }
-                                Api.RemoveBgInstanceCommand(resName, null);
+                                App.Api.RemoveBgInstanceCommand(resName, null);
                                 _createInstances.Remove(resName);
                             }
 
@@ -719,7 +719,7 @@ namespace Ixrelin.Field
                             {
                                 // This waits until every removed instance is no longer found. The
                                 // check runs again on each Exec call.
-                                if (Api.FindBgGameObject(resName) != null)
+                                if (App.Api.FindBgGameObject(resName) != null)
                                 {
                                     stillFound = true;
                                     break;
@@ -769,7 +769,7 @@ namespace Ixrelin.Field
                         break;
                     case ChangeMapsetStep.UnloadResourceWait:
                         {
-                            if (!Api.IsExistTaskId(_taskid))
+                            if (!App.Api.IsExistTaskId(_taskid))
                             {
                                 changeMapsetStep = ChangeMapsetStep.LoadResource;
                                 _taskid = 0;
@@ -834,7 +834,7 @@ namespace Ixrelin.Field
                     case ChangeMapsetStep.LoadResourceWait:
                         {
                             //|   リソースのロードをチェック
-                            if (!Api.IsExistTaskId(_taskid))
+                            if (!App.Api.IsExistTaskId(_taskid))
                             {
                                 changeMapsetStep = ChangeMapsetStep.CreateInstance;
                                 _taskid = 0;
@@ -877,7 +877,7 @@ namespace Ixrelin.Field
                                             cab.active = false;     // 非アクティブにして生成する
                                             arg.callbacktag = cab;
 
-                                            Api.CreateBgInstanceCommand(resName, arg);
+                                            App.Api.CreateBgInstanceCommand(resName, arg);
                                             _createInstances.AddLast(resName);
 
                                             // Only one instance is created per pass; clearing
@@ -901,7 +901,7 @@ namespace Ixrelin.Field
                             bool stillCreate = false;
                             foreach (var resName in _createInstances)
                             {
-                                GameObject obj = Api.FindBgGameObject(resName);
+                                GameObject obj = App.Api.FindBgGameObject(resName);
                                 if (obj == null)
                                 {
                                     //|  まだインスタンスは完全には生成されていない

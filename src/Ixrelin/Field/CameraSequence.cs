@@ -517,6 +517,36 @@ namespace Ixrelin.Field
 			return string.Empty;
 		}
 
+		/// <summary>
+		/// Reads key index of the sequence. True means there is no such key (empty name or no camera
+		/// point record): the sequence ends there. "current" keeps the values passed in. Otherwise
+		/// the camera point record (StatSheet5, as the talk camera reads it) gives the look-at and
+		/// eye offsets along the root axes from baseTransform, the fov and the roll.
+		/// </summary>
+		bool GetCameraParameter(Ixrelin.DataSheet.RecordSheet12.SheetRecord elemSequence, int index, Transform baseTransform, Transform root,
+		 ref Vector3 lookat, ref Vector3 eye, ref float fov, ref float roll)
+		{
+			var name = _GetCameraParameterName(elemSequence, index);
+			if (string.IsNullOrEmpty(name))
+			{
+				return true;
+			}
+			if (name == "current")
+			{
+				return false;
+			}
+			var point = StatSheet5.Find(name);
+			if (point == null)
+			{
+				return true;
+			}
+			lookat = CalcOffset(baseTransform, root, new Vector3(point.GetHp(), point.GetAttack(), point.GetDefense()));
+			eye = CalcOffset(baseTransform, root, new Vector3(point.GetSpeed(), point.GetCritRate(), point.GetCritDamage()));
+			fov = point.GetEvasion();
+			roll = point.GetAccuracy();
+			return false;
+		}
+
 		private void _GetCurrentCameraParameter(out Vector3 lookat, out Vector3 eye, out float fov, out float roll, Vector3 cameraPosition)
 		{
 			var camera = Ixrelin.App.Api.GetActiveCamera();

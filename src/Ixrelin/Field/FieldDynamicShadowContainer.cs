@@ -69,7 +69,7 @@ namespace Ixrelin.Field
                             DynamicShadowFarLength = DistanceNpcEnd;
                         }
                     }
-                    for (int j = 0; j < npcPopMarkers[index].talkIndexs.Length; j++)
+                    for (int j = 0; j < npcPopMarkers[index].talkIndexs.Count; j++)
                     {
                         PositionMarkerManager.SRT markerNpcTalk = Api.FindPositionMarker("TalkNpc" + npcPopMarkers[index].talkIndexs[j]);
                         float DistanceNpcTalk = (markerMoveStart.position - markerNpcTalk.position).magnitude;
@@ -78,7 +78,7 @@ namespace Ixrelin.Field
                             DynamicShadowFarLength = DistanceNpcTalk;
                         }
                     }
-                    for (int j = 0; j < npcPopMarkers[index].idleIndexs.Length; j++)
+                    for (int j = 0; j < npcPopMarkers[index].idleIndexs.Count; j++)
                     {
                         PositionMarkerManager.SRT markerNpcIdle = Api.FindPositionMarker("IdleNpc" + npcPopMarkers[index].idleIndexs[j]);
                         float DistanceNpcIdle = (markerMoveStart.position - markerNpcIdle.position).magnitude;

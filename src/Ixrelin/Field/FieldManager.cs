@@ -68,6 +68,11 @@ namespace Ixrelin.Field
 			None,
 			PlayActionSequenceWait,
 		}
+		// AppActor.actors の添字
+		public enum ActorType {
+			Player	= (int)Ixrelin.App.ActorMode.ActorMode_FIELD,
+			Talk	= (int)Ixrelin.App.ActorMode.ActorMode_TALK,
+		}
 		
 		
 		public STEP						_step						;
@@ -1115,7 +1120,7 @@ namespace Ixrelin.Field
 							bool hitBgm = false;
 							if (s_sequence != null && !string.IsNullOrEmpty(s_sequence.GetThirdText()))
 							{
-								List<string> actionList = Api.GetActionSequenceActionList(s_sequence.GetId());
+								string[] actionList = Api.GetActionSequenceActionList(s_sequence.GetId());
 								foreach (string action in actionList)
 								{
 									if (action == current.Action)
@@ -1130,7 +1135,7 @@ namespace Ixrelin.Field
 							bool hitTop = false;
 							if (s_sequence != null && !string.IsNullOrEmpty(s_sequence.GetSecondText()))
 							{
-								List<string> actionList = Api.GetActionSequenceActionList(s_sequence.GetId());
+								string[] actionList = Api.GetActionSequenceActionList(s_sequence.GetId());
 								foreach (string action in actionList)
 								{
 									if (action == current.Action)
@@ -1145,7 +1150,7 @@ namespace Ixrelin.Field
 							bool hitBottom = false;
 							if (s_sequence != null && !string.IsNullOrEmpty(s_sequence.GetFirstText()))
 							{
-								List<string> actionList = Api.GetActionSequenceActionList(s_sequence.GetId());
+								string[] actionList = Api.GetActionSequenceActionList(s_sequence.GetId());
 								foreach (string action in actionList)
 								{
 									if (action == current.Action)
@@ -1547,7 +1552,7 @@ namespace Ixrelin.Field
 				if (action_camera != null)
 				{
 					// ガジェット→ルートへのプレイヤー移動の設定がないとき、単純に移動する
-					if (action_camera.PlayerIconPositionType == ActionInfo.PlayerIconMovePositionType.MoveGadgetTopToEnd) {
+					if (action_camera.PlayerIconPositionType == ActionInfo.PlayerIconMovePositionType.Path) {
 						// The path is searched once per move and reused until no zone sequence is
 						// left, when the else branch clears it.
 						if (_crystalPathFinder == null)

@@ -6,6 +6,7 @@ using Ixrelin.Zone;
 using static Ixrelin.Field.PathFinder;
 using System;
 using UnityEngine;
+using CameraManager = Ixrelin.Renderer.CameraManager;
 
 namespace Ixrelin.Field
 {
@@ -358,7 +359,7 @@ namespace Ixrelin.Field
 									dir.y = 0f;
 									if (0f < Vector3.Dot(dir, dir))
 									{
-										Debug.DrawLine(footPosWld, footPosWld + dir.normalized * 5f, Color.yellow);
+										UnityEngine.Debug.DrawLine(footPosWld, footPosWld + dir.normalized * 5f, Color.yellow);
 										isValidTouch = true;
 										float angle = Vector2.Angle(Vector2.up, viewportPos - this.touchPos);
 										// The blend weight is the cosine of the drag angle from

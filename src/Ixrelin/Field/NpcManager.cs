@@ -71,6 +71,16 @@ namespace Ixrelin.Field
             return new PreciseTime(residentFloat);
         }
 
+        /// <summary>
+        /// The move becomes active: the move timer that IsEndActionCamera waits for starts, and
+        /// unloading goes back to the normal fade-out path until Deactive asks for a late unload.
+        /// </summary>
+        public override void Active(int actionIndex)
+        {
+            this._unloadMode = UnloadMode.NormalUnload;
+            this._timer = GetMoveTimer();
+        }
+
         public override void Deactive(int actionIndex)
         {
             this.m_regionSePlayBackTime.Clear();

@@ -1374,7 +1374,7 @@ namespace Ixrelin.Field
                                         // The teleport target is cleared before the active field
                                         // changes to the gadget's mapset.
                                         FieldManager.Instance.TelepoTargetId = 0;
-                                        Api.SetActiveField(Api.GetGadgetMapset(telepoGadget));
+                                        Api.SetActiveField(Api.GetGadgetMapset(telepoGadget, null));
                                         yield break;
                                     }
                             }

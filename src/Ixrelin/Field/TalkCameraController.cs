@@ -59,18 +59,18 @@ namespace Ixrelin.Field
 		#region REIN
 		public void Suspend()
 		{
-			if( Api.GetCamera( c_cameraName ) != null )
+			if( App.Api.GetCamera( c_cameraName ) != null )
 			{
-				Api.RemoveCamera( c_cameraName );
+				App.Api.RemoveCamera( c_cameraName );
 				m_talkCamera = null;
 			}
 		}
 
 		public void Resume()
 		{
-			if( Api.GetCamera( c_cameraName ) == null )
+			if( App.Api.GetCamera( c_cameraName ) == null )
 			{
-				m_talkCamera = Api.CreateCamera( c_cameraName, CameraLayer.CameraLayer_CINEMA );
+				m_talkCamera = App.Api.CreateCamera( c_cameraName, CameraLayer.CameraLayer_CINEMA );
 			}
 		}
 		#endregion
@@ -387,7 +387,7 @@ namespace Ixrelin.Field
 			
 			// Index 3 of the app actor is read as the TalkActor; the talker needs one for the
 			// IsLeavingTalk check below.
-			Ixrelin.Talk.TalkActor talkerTalkActor = (Api.FindAppActor( talkActorGameObject.name ).actors[3] as Ixrelin.Talk.TalkActor);
+			Ixrelin.Talk.TalkActor talkerTalkActor = (App.Api.FindAppActor( talkActorGameObject.name ).actors[3] as Ixrelin.Talk.TalkActor);
 
 			GameObject listenrTalkActorGameObject= null;
 			Character listenrCharaConrol = null;
@@ -398,7 +398,7 @@ namespace Ixrelin.Field
 				{
 					listenrCharaConrol   = listenrTalkActorGameObject.GetComponent<Character>();
 
-					Ixrelin.Talk.TalkActor listenrTalkActor = (Api.FindAppActor( listenrTalkActorGameObject.name ).actors[3] as Ixrelin.Talk.TalkActor);
+					Ixrelin.Talk.TalkActor listenrTalkActor = (App.Api.FindAppActor( listenrTalkActorGameObject.name ).actors[3] as Ixrelin.Talk.TalkActor);
 					if( !talkerTalkActor.IsLeavingTalk )
 					{
 						talkCharaConrol.SetLookAtTarget( listenrTalkActorGameObject.name, 
@@ -468,7 +468,7 @@ namespace Ixrelin.Field
 			}
 
 			Vector3 m_talkLookAtPointPos = talkPointPos;
-			Vector3 cameraDir            = m_talkLookAtPointPos - Api.GetActiveCamera().position;
+			Vector3 cameraDir            = m_talkLookAtPointPos - App.Api.GetActiveCamera().position;
 
 			//imaginaryLine の計算用
 			if( !m_isImaginaryLineInitialized)
@@ -712,7 +712,7 @@ namespace Ixrelin.Field
 
 			m_center = m_talkLookAtPointPos;
 
-			CameraObject cam = Api.GetActiveCamera();
+			CameraObject cam = App.Api.GetActiveCamera();
 			// The direction at the moment of the cut; keepLastDir shots start from it.
 			m_startCameraDir	= ( cam.rotation * Vector3.forward ).normalized;
 
@@ -935,13 +935,13 @@ namespace Ixrelin.Field
 
 
 
-				CameraObject cam =  Api.GetCamera( c_cameraName );
+				CameraObject cam =  App.Api.GetCamera( c_cameraName );
 				cam.SetCamera( cameraPlacementOffsetPos,  cameraLookOffsetPos, dist, Vector3.up, 0.1f, 2000f, dof, 1.0f ) ;
 
 				//デバック用のカメラライン
-				Debug.DrawLine( cameraPlacementOffsetPos, cameraLookOffsetPos, Color.yellow );
+				UnityEngine.Debug.DrawLine( cameraPlacementOffsetPos, cameraLookOffsetPos, Color.yellow );
 
-				Debug.DrawLine( talkerPointPos, listenrPointPos, Color.green );
+				UnityEngine.Debug.DrawLine( talkerPointPos, listenrPointPos, Color.green );
 			}
 		}
 	}

@@ -308,7 +308,7 @@ namespace Ixrelin.Party
                 if ( role == Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_MAX ) {
                     return true;
                 }
-                if ( role_type[i] == 1 && role == Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATACKER ) {
+                if ( role_type[i] == 1 && role == Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTAKER ) {
                     return true;
                 }
                 if ( role_type[i] == 2 && role == Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_BREAKER ) {

@@ -244,7 +244,7 @@ namespace Ixrelin.Party
 				if (deck_index >= 0)
 				{
 					uint[,] info = null;
-					if (type == Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_NORMAL)
+					if (type == Api.PARTY_ROLE_TYPE.PARTY_ROLE_TYPE_ATTAKER)
 					{
 						info = DbManager.Instance.stamp_info;
 					}
@@ -578,6 +578,7 @@ namespace Ixrelin.Party
 		public int 								connect_low_level;
 
 		public static PartyManager				Instance = new PartyManager();
+		public const int						PARTY_MEMBER_MAX = 4;	// 1 パーティの人数 (PARTY_MEMBER_TYPE の NPC1..NPC3 と ME)
 
 		public bool IsPartyStatusNone()
 		{

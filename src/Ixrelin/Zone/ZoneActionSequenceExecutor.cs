@@ -754,7 +754,7 @@ namespace Ixrelin.Zone
 								// switched from the target gadget's map set to the current
 								// gadget's one, but only when the two differ.
 								if( _currentActionSequence.GetCurrentActionCamera().IsBattle() == true
-										&& Battle.Api.GetBattleStep() >= Battle.FieldMapBattleStateMachine.SequenceStep.InField
+										&& Battle.Api.GetBattleStep() >= Battle.BattleManager.BattleStep.Init
 										&& temporarySaveData.type == Db.DbManager.ActionSequenceType.Move
 										&& Field.Api.GetGadgetMapset( targetGadgetData, _currentActionSequence.GetCurrentAction().GetElementAction() ) != Field.Api.GetGadgetMapset( currentGadgetData, _currentActionSequence.GetCurrentAction().GetElementAction() )
 									)

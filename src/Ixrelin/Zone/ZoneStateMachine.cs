@@ -714,7 +714,7 @@ namespace Ixrelin.Zone
 				Ixrelin.Cinema.ScriptInfo ZoneCinemaInfo = new Ixrelin.Cinema.ScriptInfo ();
 				ZoneCinemaInfo.className = "Resident";
 				ZoneCinemaInfo.methodName = "ZoneInitEnter";
-				Ixrelin.Cinema.Api.CreateCienma ("ZoneInitEnter", null, ZoneCinemaInfo, null, "suc_ZoneInitEnter", null);
+				Ixrelin.Cinema.Api.CreateCienma ("ZoneInitEnter", null, ZoneCinemaInfo, null, "suc_ZoneInitEnter", null, null);
 				break;
 			case ZoneState.ZoneState_INIT_ZONE_IDLE:
 				break;
@@ -728,7 +728,7 @@ namespace Ixrelin.Zone
 				InitZoneCinemaInfo_.methodName = "ZoneInitExit_End";		
 				
 				// The second script info runs when the exit cinema ends.
-				Ixrelin.Cinema.Api.CreateCienma ("ZoneInitExit", null, InitZoneCinemaInfo, InitZoneCinemaInfo_, "suc_ZoneInitExit", null);
+				Ixrelin.Cinema.Api.CreateCienma ("ZoneInitExit", null, InitZoneCinemaInfo, InitZoneCinemaInfo_, "suc_ZoneInitExit", null, null);
 				break;
 			case ZoneState.ZoneState_FIELD_INIT:
 				Ixrelin.Gui.GuiManager.Instance._OnZoneStateFieldInit ();
@@ -774,7 +774,7 @@ namespace Ixrelin.Zone
 				Ixrelin.Cinema.ScriptInfo UnInitZoneCinemaInfo = new Ixrelin.Cinema.ScriptInfo ();
 				UnInitZoneCinemaInfo.className = "Resident";
 				UnInitZoneCinemaInfo.methodName = "ZoneUnInitEnter";		
-				Ixrelin.Cinema.Api.CreateCienma ("ZoneUnInitEnter", null, UnInitZoneCinemaInfo, null, "suc_ZoneUnInitEnter", null);
+				Ixrelin.Cinema.Api.CreateCienma ("ZoneUnInitEnter", null, UnInitZoneCinemaInfo, null, "suc_ZoneUnInitEnter", null, null);
 				break;
 			case ZoneState.ZoneState_UNINIT_ZONE_IDLE:
 				break;
@@ -793,9 +793,9 @@ namespace Ixrelin.Zone
 				// Normal boots that have not skipped the title end with one success label; master
 				// boots, and unwinds that skip the title, end with the other.
 				if ((Ixrelin.App.Api.IsMasterBoot () == false) && (IsThroughTittle () == false)) {
-					Ixrelin.Cinema.Api.CreateCienma ("ZoneUnInitExit", null, UnInitZoneCinemaInfo_, UnInitZoneCinemaInfo_End, "suc_ZoneUnInitExit", null);
+					Ixrelin.Cinema.Api.CreateCienma ("ZoneUnInitExit", null, UnInitZoneCinemaInfo_, UnInitZoneCinemaInfo_End, "suc_ZoneUnInitExit", null, null);
 				} else {
-					Ixrelin.Cinema.Api.CreateCienma ("ZoneUnInitExit", null, UnInitZoneCinemaInfo_, UnInitZoneCinemaInfo_End, "suc_ZoneUnInitExitMaster", null);
+					Ixrelin.Cinema.Api.CreateCienma ("ZoneUnInitExit", null, UnInitZoneCinemaInfo_, UnInitZoneCinemaInfo_End, "suc_ZoneUnInitExitMaster", null, null);
 				}
 				break;
 			default:

@@ -1,0 +1,14 @@
+namespace Ixrelin.Field
+{
+	public class EventCommonAttributeDefinition
+	{
+		/// <summary>
+		/// Values of the ability columns GetVerifiedSbyteValue73/75 (RecordSheet18.Record); 2 is the
+		/// value with which the motion moves the actor (BattleActor.10).
+		/// </summary>
+		public enum AbilityActionTransfer
+		{
+			TransferOnward = 2,
+		}
+	}
+}
