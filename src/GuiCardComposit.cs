@@ -2277,7 +2277,7 @@ public class GuiCardComposit : GuiBaseMenu, GuiTouchEventComponent.IPressEvent
 			switch ((CheckKind)m_CheckKind)
 			{
 			case CheckKind.RareCard:
-				if (m_SellRareCardConfrimWindow._OnClickButton (bIsCancel: false))
+				if (m_SellRareCardConfrimWindow._OnClickButton (false))
 				{
 					return true;
 				}
@@ -2460,7 +2460,7 @@ public class GuiCardComposit : GuiBaseMenu, GuiTouchEventComponent.IPressEvent
 				}
 				_TutorialSelectCardEventDelegate ();
 			}
-			selectCard.m_ThumbnailList.OnCardClickSelect (item, bIsTutorial: true);
+			selectCard.m_ThumbnailList.OnCardClickSelect (item, true);
 			_UpdateMaterialCardList ();
 			_UpdateCompositInfo ();
 			// Returns false so the caller plays no decide sound. Material toggles play their own
@@ -2744,7 +2744,7 @@ public class GuiCardComposit : GuiBaseMenu, GuiTouchEventComponent.IPressEvent
 	{
 		if (bIsShow)
 		{
-			var cards = m_MaterialCardList.GetCards (bIsLock : true );
+			var cards = m_MaterialCardList.GetCards (true );
 			selectCard.m_ThumbnailList.m_SelectCardList.Clear ();
 			selectCard.m_ThumbnailList.m_LockCardList.Clear ();
 

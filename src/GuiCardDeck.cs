@@ -418,7 +418,7 @@ public class GuiCardDeck : GuiProduct
                     {
                         GuiNewJobWeaponTutorial.IsJobChangeMode = false;
                         GuiNewJobWeaponTutorial.IsJobMode = false;
-                        GuiNewJobWeaponTutorial tutorialMenu = Ixrelin.Gui.Util.CreateSingleton<GuiNewJobWeaponTutorial>(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_DummyControl.ToString(), Ixrelin.Gui.Constants.SortId.MessageBox);
+                        Ixrelin.Gui.Api.GuiHandle tutorialMenu = Ixrelin.Gui.Util.CreateSingleton<GuiNewJobWeaponTutorial>(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_DummyControl.ToString(), Ixrelin.Gui.Constants.SortId.MessageBox);
                         this.m_bIsCreateWeaponTutorial = true;
                     }
                 }
@@ -435,7 +435,7 @@ public class GuiCardDeck : GuiProduct
                     {
                         GuiNewJobWeaponTutorial.IsJobChangeMode = false;
                         GuiNewJobWeaponTutorial.IsJobMode = true;
-                        GuiNewJobWeaponTutorial tutorialMenu = Ixrelin.Gui.Util.CreateSingleton<GuiNewJobWeaponTutorial>(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_DummyControl.ToString(), Ixrelin.Gui.Constants.SortId.MessageBox);
+                        Ixrelin.Gui.Api.GuiHandle tutorialMenu = Ixrelin.Gui.Util.CreateSingleton<GuiNewJobWeaponTutorial>(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_DummyControl.ToString(), Ixrelin.Gui.Constants.SortId.MessageBox);
                         this.m_bIsCreateJobTutorial = true;
                     }
                 }
@@ -452,7 +452,7 @@ public class GuiCardDeck : GuiProduct
                     {
                         GuiNewJobWeaponTutorial.IsJobChangeMode = true;
                         GuiNewJobWeaponTutorial.IsJobMode = false;
-                        GuiNewJobWeaponTutorial tutorialMenu = Ixrelin.Gui.Util.CreateSingleton<GuiNewJobWeaponTutorial>(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_DummyControl.ToString(), Ixrelin.Gui.Constants.SortId.MessageBox);
+                        Ixrelin.Gui.Api.GuiHandle tutorialMenu = Ixrelin.Gui.Util.CreateSingleton<GuiNewJobWeaponTutorial>(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_DummyControl.ToString(), Ixrelin.Gui.Constants.SortId.MessageBox);
                         this.m_bIsCreateJobChangeTutorial = true;
                     }
                 }
@@ -1499,9 +1499,8 @@ public class GuiCardDeck : GuiProduct
     private bool _OnCardDeckClickEvent(bool bIsLongPress)
     {
         if (_IsUserDisable()) { return false; }
-        // Clicks count only while the deck list is waiting for a decision and not dragging or
-        // scrolling.
-        if (m_DeckList.status != GuiCycleList.Status.WaitDecide) { return false; }
+        // Clicks count only while the deck list is idle, not dragging an ability card.
+        if (m_DeckList.status != GuiCardDeckList.Status.Idle) { return false; }
         GuiCardDeckList.Item item = (GuiCardDeckList.Item)m_DeckList.GetSelectItem();
         GameObject clickObj = m_DeckList.ClickObj;
         m_SelectDeckItem = null;

@@ -73,7 +73,7 @@ public class GuiCardDeckTutorial2 : GuiProduct
 		
 		// The rebuild is pumped one step per frame by this coroutine, and it runs while the screen
 		// is faded out.
-		IEnumerator ie = Ixrelin.Db.DbPartyManager.rebulidPlayer();
+		IEnumerator ie = Ixrelin.Db.DbPartyManager.rebulidPlayer(null);
 		while (ie.MoveNext())
 			yield return null;
 
@@ -420,11 +420,11 @@ public class GuiCardDeckTutorial2 : GuiProduct
 		Ixrelin.Db.DbManager.JobCardInfo oCurrentJob = Ixrelin.Gui.Util.GetCurrentJobCard();
 		int n = 0;
 		bool isIntellectTypeJust = false; 
-		// This scans the four support slots, Support0 through Support0+3. A slot is offered when
+		// This scans the four support slots, Support1 through Support4. A slot is offered when
 		// it is empty or when the equipped job cannot use its card. With 5 - 1 = 4, the main slot
 		// is never included.
 		for (int i = 0; i < (5 - 1); ++i) {
-			GuiCardDeckList.CardKind cardType = GuiCardDeckList.CardKind.Support0 + i;
+			GuiCardDeckList.CardKind cardType = GuiCardDeckList.CardKind.Support1 + i;
 			int index = (int)cardType;
 			Ixrelin.Db.DbManager.CardInfo oCardInfo = oDeckItemInfo.m_ItemInfoArray[index].Card;
 			bool isCheck = false;

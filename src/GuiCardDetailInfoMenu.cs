@@ -538,7 +538,7 @@ public class GuiCardDetailInfoMenu : GuiProduct, GuiTouchEventComponent.IDragEve
         }
 
         Ixrelin.DataSheet.ItemSheet12.ItemRecord partyInfo = itemInfo.Sheet;
-        Ixrelin.DataSheet.RecordSheet9.Record cardInfo = itemInfo.RecordSheet9Card;
+        Ixrelin.DataSheet.RecordSheet9.Record cardInfo = itemInfo.JobSheet;
         if (partyInfo == null && cardInfo == null) {
             Ixrelin.Gui.Util.ConsoleLogWarning(MainLoop.IsTTY() ? "__OnCardLongPress() Select card ItemRecord not found" : string.Empty);
             return false;

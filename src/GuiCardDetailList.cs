@@ -1350,7 +1350,7 @@ public class GuiCardDetailList : GuiBaseList
 					{
 						// The post-increment advances to the next star only after this one has
 						// been looked up.
-						GameObject	go = m_RareAnimProduct.GetLayoutControl(m_CurrentRareIndex++);
+						go = m_RareAnimProduct.GetLayoutControl(m_CurrentRareIndex++);
 						GuiProduct	cmp = go.GetComponent<GuiProduct>();
 
 						cmp.Show();

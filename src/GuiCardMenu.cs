@@ -573,7 +573,7 @@ public class GuiCardMenu : GuiProduct {
         int ticketCount = (int)Ixrelin.Db.Api.getTicketCount(Ixrelin.Db.Api.TICKET_TYPE.TICKET_TYPE_REVIVAL);
         this.m_RevivalDialog.m_Card = this.m_RevivalItemInfo.CardId;
         Ixrelin.Gui.Util.PlayDecideSE(true);
-        this.m_RevivalDialog.m_ItemInfo.SetDictionary(cardId:  this.m_RevivalDialog.m_Card, isMine:  false, isOld:  false, isBoost:  GuiCardThumbnailList.IsBoostRevival, isCounter:  GuiCardThumbnailList.IsBoostRevival, isSend:  false);
+        this.m_RevivalDialog.m_ItemInfo.SetDictionary(this.m_RevivalDialog.m_Card, false, false, GuiCardThumbnailList.IsBoostRevival, GuiCardThumbnailList.IsBoostRevival, false);
         this.m_RevivalDialog.m_Item.SetItem(0, itemInfo:  this.m_RevivalDialog.m_ItemInfo);
         this.m_RevivalDialog.m_Item.CardDisplayItem.SetStatusSimple(GuiSortCardWindow.SortKind.Rare, this.m_RevivalDialog.m_ItemInfo.Sheet);
         this.m_RevivalDialog.m_CardDetailJobDisplay.Set(card:  this.m_RevivalDialog.m_ItemInfo.Card);
@@ -581,7 +581,7 @@ public class GuiCardMenu : GuiProduct {
         string messageId = GuiCardThumbnailList.IsBoostRevival != false ? "$revival_009" : "$revival_002";
         string messageFormat = new Ixrelin.Gui.GuiText(messageId).GetText();
         string cardName = new Ixrelin.Gui.GuiText(this.m_RevivalItemInfo.Sheet.GetNameTextId()).GetDisplayText() + Ixrelin.Gui.Util.GetRareStr(this.m_RevivalDialog.m_ItemInfo.Sheet.GetRare(), this.m_RevivalDialog.m_ItemInfo.Sheet.GetRareStyle() != 0).ToString();
-        Ixrelin.Gui.Util.SetText(label:  this.m_RevivalDialog.m_Label_Message, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  string.Format(messageFormat, cardName, new Ixrelin.Gui.GuiFormatArg(category:  "$item_0033", value:  this.m_RevivalDialog.m_CardCount), new Ixrelin.Gui.GuiFormatArg(category:  "$item_0033", value:  ticketCount))), isColorStyleCache:  true);
+        Ixrelin.Gui.Util.SetText(label:  this.m_RevivalDialog.m_Label_Message, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  string.Format(messageFormat, cardName, new Ixrelin.Gui.GuiFormatArg("$item_0033", this.m_RevivalDialog.m_CardCount), new Ixrelin.Gui.GuiFormatArg("$item_0033", ticketCount))), isColorStyleCache:  true);
         this.m_RevivalDialog.ShowHide(true);
         Ixrelin.Gui.Api.PlaySE(Ixrelin.Gui.Constants.SoundEffectKind.system_se_window_in, false);
         this.m_Status = GuiCardMenu.Status.AskRevivalCard2;
@@ -666,7 +666,7 @@ public class GuiCardMenu : GuiProduct {
         Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Cost, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  (saleGil > 0) ? ((Ixrelin.Gui.Util.GetGuiText(text:  "$card_info_003").GetText() + ":") + Ixrelin.Gui.Util.GetGilStr(gil:  saleGil, isUnit:  true)) : (string.Empty)), isColorStyleCache:  true);
         Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Select, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  Ixrelin.Gui.Util.GetGuiText(text:  "$card_info_004").GetText() + ":" + selectCards.Length.ToString() + "/" + MAX_SELL_CARD.ToString()), isColorStyleCache:  true);
         this.selectCard.UpdateHaveCardLabel();
-        this.selectCard.UpdateWarehouseButtonStatus(isWareHouse:  true);
+        this.selectCard.UpdateWarehouseButtonStatus(true);
         this.selectCard.m_ThumbnailList._OnFinishEditSort();
         return;
     }
@@ -715,8 +715,8 @@ public class GuiCardMenu : GuiProduct {
     }
     private void _CreateWarehouse()
     {
-        this.selectCard._CreateWarehouse(buttonMessageList:  this.m_ButtonMessageList, father:  this.gameObject, taskId:  ref  this.m_TaskId);
-        this.m_ShopBgObj = Ixrelin.Gui.GuiManager.Instance.CreateMainMenuBg(product:  this, kind:  GuiMainMenu.TabKind.Shop);
+        this.selectCard._CreateWarehouse(this.m_ButtonMessageList, this.gameObject, ref  this.m_TaskId);
+        this.m_ShopBgObj = Ixrelin.Gui.GuiManager.Instance.CreateMainMenuBg(this, GuiMainMenu.TabKind.Shop);
         Ixrelin.Gui.Util.SetActive(obj:  this.m_ShopBgObj, bActive:  false);
     }
     /// <summary>
@@ -731,7 +731,7 @@ public class GuiCardMenu : GuiProduct {
         }
         
         this.selectCard.m_ThumbnailList.MaxSelect = this.selectCard.m_ThumbnailList.MaxMoveCardCount;
-        this.selectCard.UpdateWarehouseButtonStatus(isWareHouse:  false);
+        this.selectCard.UpdateWarehouseButtonStatus(false);
         this.selectCard.m_ThumbnailList._UpdateSelect();
         this.selectCard.UpdateHaveCardLabel();
     }
@@ -752,11 +752,11 @@ public class GuiCardMenu : GuiProduct {
         switch(this.m_Param.m_Kind)
         {
         case Ixrelin.Gui.GuiManager.MenuMode.CardSell:
-            this.selectCard.OnCardClickSelect(itemInfo:  item, isClick:  true);
+            this.selectCard.OnCardClickSelect(item, true);
             this._UpdateSellSelect();
             break;
         case Ixrelin.Gui.GuiManager.MenuMode.CardWarehouse:
-            this.selectCard.OnCardClickSelect(itemInfo:  item, isClick:  true);
+            this.selectCard.OnCardClickSelect(item, true);
             this._UpdateWarehouse();
             break;
         case Ixrelin.Gui.GuiManager.MenuMode.AbilityCard:
@@ -822,7 +822,7 @@ public class GuiCardMenu : GuiProduct {
                 Ixrelin.Gui.Api.PlaySE(Ixrelin.Gui.Constants.SoundEffectKind.system_se_cursor_01, false);
                 if(this.selectCard.m_ThumbnailList.SortKindList.Contains(GuiSortCardWindow.SortKind.AutoSale))
                 {
-                    this.selectCard.m_ThumbnailList.ReBuild(isRefresh:  false);
+                    this.selectCard.m_ThumbnailList.ReBuild(false);
                 }
                 return;
             }
@@ -832,7 +832,7 @@ public class GuiCardMenu : GuiProduct {
             return;
         }
         
-        if(this.m_CardDetailInfo.ShowCardDetail(itemInfo:  item))
+        if(this.m_CardDetailInfo.ShowCardDetail(item))
         {
             Ixrelin.Gui.Util.PlayDecideSE(isOk:  true);
             this.m_Status = GuiCardMenu.Status.WaitCardPreviewBegin;

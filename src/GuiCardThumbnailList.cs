@@ -55,8 +55,10 @@ public class GuiCardThumbnailList : GuiCycleList
 
             Rare,
 
-            Max
+            Max,
 
+            // Outside the status parts: a keep list holding only this keeps none of them.
+            DEAD_SHIFT,
         }
 
         public static string[] StatusObjString = new string[]{
@@ -1970,6 +1972,9 @@ public class GuiCardThumbnailList : GuiCycleList
             }
         }
 
+        // The detail list reads the job card's record under this name.
+        public RecordSheet9.Record C912567889466ef0cf80daa8b03815affCard { get { return JobSheet; } }
+
         public Constants.CardFrameId GetCardFrameId()
         {
             // Unknown rarity values and entries with neither card nor job keep the Rare1_2 frame.
@@ -2821,7 +2826,9 @@ public class GuiCardThumbnailList : GuiCycleList
         Revival,
         Sell,
         Awake,
-        Max
+        Max,
+        // A deck's own view, which shows no list status (the deck list uses Max for it).
+        Deck = Max,
     }
 
     public const string SPRITE_NAME_QUESTION = "icon_question";

@@ -308,12 +308,12 @@ public class GuiLoginBonus : GuiProduct
 			}
 
 			// 表示
-			ShowHideLayoutControl();
+			ShowHideLayoutControl(true);
 			m_Status	= Status.WaitShow;
 		}break;
 		// タブボタンの表示待ち
 		case Status.WaitShow:
-			if(IsShowHideLoopLayoutControl() == true){
+			if(IsShowHideLoopLayoutControl(true) == true){
 				// The next menu step is reported as finished only after the show animation reaches
 				// its loop.
 				GuiManager.Instance.SetNextMenuFinish();

@@ -2347,7 +2347,7 @@ public class GuiMainMenu : GuiProduct
 	{
 		// Skin 0 is for a single deck, skin 1 for multiple decks.
 		int skin = bIsSingleDeck ? 0 : 1;
-		m_DeckList.deckKind = (bIsSingleDeck ? GuiCardDeckList.DeckKind.Single : GuiCardDeckList.DeckKind.Multiple);
+		m_DeckList.deckKind = (bIsSingleDeck ? GuiCardDeckList.DeckKind.Main : GuiCardDeckList.DeckKind.Party);
 
         int idx = m_DeckList.GetCurrentCardDeck();
 		m_DeckList.SetDeckInfo( idx, false );

@@ -16,6 +16,8 @@ public class GuiMessageBox : GuiProduct
 		SystemMenu,
 		Default,
 		RaidBattle,
+		// The resident pack's skin, which Default already takes (see GetPack).
+		Resident = Default,
 	}
 
 	/// <summary>
@@ -45,6 +47,7 @@ public class GuiMessageBox : GuiProduct
 		RetryCancel,
 		Retry,
 		FromText,
+		PurchaseCancel,
 	}
 
 

@@ -791,7 +791,7 @@ public class GuiProduct : MonoBehaviour
         { Hide(); }
     }
 
-    public void ShowHideLayoutControl(bool bIsShow, bool bIsAnimSkip = false)
+    public void ShowHideLayoutControl(bool bIsShow, bool bIsSkipLayout = false)
     {
         // Recorded so Update can deactivate the panel once every layout control has finished
         // hiding.
@@ -819,7 +819,7 @@ public class GuiProduct : MonoBehaviour
             }
 
             product.ShowHide(bIsShow);
-            if ( bIsAnimSkip )
+            if ( bIsSkipLayout )
             {
                 UITweener[] tweenArray = product.m_PlayTween.GuiPlayTweens;
                 for (int ii = 0; ii < tweenArray.Length; ii++)

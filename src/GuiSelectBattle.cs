@@ -86,7 +86,9 @@ public class GuiSelectBattle : GuiProduct
 		Hide,
 		WaitHide,
 		// 終
-		End
+		End,
+		// 戦闘設定の表示以降 (チュートリアルの待ち合わせ)
+		SelectBattleShow = SelectDeckShow,
 	}
 
 	/// <summary>

@@ -441,7 +441,7 @@ public class GuiSelectCardWindow : GuiProduct {
         get {
             // Picks the sort window by list type in this order: skill card first, then dictionary,
             // otherwise default. The chosen value is used as the array index.
-            int idx = m_ThumbnailList.IsSkillCard() ? (int)GuiSortCardWindow.Kind.SkillCard : (m_ThumbnailList.IsDictionary() ? (int)GuiSortCardWindow.Kind.Dictionary : (int)GuiSortCardWindow.Kind.Default);
+            int idx = m_ThumbnailList.IsSkillCard() ? (int)GuiSortCardWindow.Kind.SkillCard : (m_ThumbnailList.IsDictionary() ? (int)GuiSortCardWindow.Kind.Dictionary : (int)GuiSortCardWindow.Kind.Card);
             return m_SortCardWindowArray[idx];
         }
     }

@@ -86,6 +86,7 @@ namespace Ixrelin.Gui {
 				FieldMenu = StepResult + 10,
 				SelectCard = FieldMenu + 1,
                 TalkIcon = SelectCard + 1,
+				AreaSelectWindow = TalkIcon + 1,
 			BeginCardDetail = Constants.PANEL_SORT_DIFF * 2,
 				CardDetail = BeginCardDetail  +   50,
 			BeginMainMenuBackTab = Constants.PANEL_SORT_DIFF * 3,
@@ -108,8 +109,11 @@ namespace Ixrelin.Gui {
 				MainMenu = BeginScreen + 50,
 				BattleResult = BeginScreen + 50,
 				TalkLog = BattleResult + 50,
+				Window_In_Menu = TalkLog + 10,
+				SceenMessageCommonDataShare = Window_In_Menu + 10,
 			BeginFade = Constants.PANEL_SORT_DIFF * 7,
 				Corporate = BeginFade + 0,
+				Fade = BeginFade + 0,
 				FadeFilter = BeginFade + 10,
 				CinemaMessage = FadeFilter+10,
 				CinemaController = CinemaMessage+10,
@@ -236,6 +240,8 @@ namespace Ixrelin.Gui {
 			Rare5,
 			Rare6,
 			Rare7,
+			Job,
+			JobChange,
 			Max
 		}
 		
@@ -331,6 +337,14 @@ namespace Ixrelin.Gui {
 			system_se_party_out,
 			system_se_party_complete,
 			system_se_raidbattle_win,
+			system_se_decide,
+			system_se_cancel,
+			system_se_enchant,
+			system_se_selling,
+			system_se_Equip_01,
+			victory03,
+			click,
+			ok01,
 
 			Max
 		}
@@ -432,6 +446,27 @@ namespace Ixrelin.Gui {
 			Telepo,
 			NewJobWeapon,
 			Max,
+		}
+
+		public enum GroupId
+		{
+			START,
+			RESTING,
+			ENHANCEMENT,
+			END,
+		}
+
+		/// <summary>
+		/// WAIT is what Util.CheckMessageBox returns while the box is open.
+		/// </summary>
+		public enum Result
+		{
+			WAIT = -1,
+		}
+
+		public enum ElementInfluenceType
+		{
+			Default,
 		}
 
 		public enum CardSkillAbilityType

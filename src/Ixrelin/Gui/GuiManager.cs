@@ -210,6 +210,11 @@ namespace Ixrelin.Gui
 			Copyright = Begin_OtherMenu + 16,
 			End_OtherMenu = Begin_OtherMenu + 17,
 			Max_OtherMenu = End_OtherMenu - Begin_OtherMenu - 1,
+			/// <summary>
+			/// Titles of the login bonus lists; outside every tab range.
+			/// </summary>
+			ListLoginBonusTop = 600,
+			ListLoginBonusSpecialRewardTop,
 		};
 
 		private GuiMainMenu.TabKind m_ActiveTab = GuiMainMenu.TabKind.Home;
@@ -1222,6 +1227,12 @@ namespace Ixrelin.Gui
 			g_LayoutCardSellSortWindow,
 			g_LayoutCardCompositionRevivalInfo,
 			g_LayoutCardCompositionRevivalList,
+			g_ConfigSliderSeparator,
+			g_ConfigSliderNoSeparator,
+			g_LayoutCardDetailAbility,
+			g_LayoutCardDetailJobAbility,
+			g_LayoutCardDetailTrait,
+			g_LayoutCardDetailTraitJob,
 			Max
 		};
 
@@ -1498,6 +1509,13 @@ namespace Ixrelin.Gui
 			ResidentAtlasSpline,
 			ResidentIcon,
 			RaidBattleAtlas,
+			SkillIcon,
+			Build,
+			FieldIcon,
+			RaidBattleIcon,
+			ResidentManagement,
+			battle_menu,
+			battle_menu_c,
 			Max
 		}
 
@@ -1518,7 +1536,14 @@ namespace Ixrelin.Gui
 			AtlasResource.ResidentAtlas2.ToString(),
 			AtlasResource.ResidentAtlasSpline.ToString(),
 			AtlasResource.ResidentIcon.ToString(),
-			AtlasResource.RaidBattleAtlas.ToString()
+			AtlasResource.RaidBattleAtlas.ToString(),
+			AtlasResource.SkillIcon.ToString(),
+			AtlasResource.Build.ToString(),
+			AtlasResource.FieldIcon.ToString(),
+			AtlasResource.RaidBattleIcon.ToString(),
+			AtlasResource.ResidentManagement.ToString(),
+			AtlasResource.battle_menu.ToString(),
+			AtlasResource.battle_menu_c.ToString(),
 		};
 
 		private static string[] s_FontResourceString =

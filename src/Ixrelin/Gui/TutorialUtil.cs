@@ -677,7 +677,7 @@ namespace Ixrelin.Gui
 		/// <summary>
 		/// 生成
 		/// </summary>
-		public static TutorialUtil Create( GameObject parent, string strName )
+		public static TutorialUtil Create( GameObject parent, string strName = "__TutorialUtil" )
 		{
 			GameObject go	= GuiManager.Instance.CreateGameObject( strName );
 			TutorialUtil tp	= go.AddComponent<TutorialUtil>();

@@ -217,6 +217,16 @@ namespace Ixrelin.Gui
 			SetActive(cmp.gameObject, bIsActive);
 		}
 
+		/// <summary>
+		/// Sets the active state of go's direct children (go itself is left as it is).
+		/// </summary>
+		public static void SetActiveChild(this GameObject go, bool bIsActive)
+		{
+			if (go == null) return;
+			Transform t = go.transform;
+			for (int i = 0; i < t.childCount; i++) SetActive(t.GetChild(i).gameObject, bIsActive);
+		}
+
 		public static void SetEnable(this MonoBehaviour cmp, bool bIsEnable)
 		{
 			if (cmp == null) return;
@@ -946,7 +956,7 @@ namespace Ixrelin.Gui
 		/// The GUI world position over a 3D point: target plus vOffset3D, seen by the view camera,
 		/// then moved by vOffsetGui GUI units. False when the point is behind the camera.
 		/// </summary>
-		public static bool GetWorldGuiPos(out Vector3 vPos, Transform target, Vector3 vOffset3D, Vector2 vOffsetGui)
+		public static bool GetWorldGuiPos(out Vector3 vPos, Transform target, Vector3 vOffset3D, Vector2 vOffsetGui = default(Vector2))
 		{
 			vPos = Vector3.zero;
 			if (target == null) return false;

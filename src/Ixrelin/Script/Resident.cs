@@ -137,7 +137,7 @@ namespace Ixrelin.Script
             }
             // When the gadget's mapset is already active, the whole fade and swap block is
             // skipped.
-            string mapset = FLD.Api.GetGadgetMapset(elemGadget);
+            string mapset = FLD.Api.GetGadgetMapset(elemGadget, null);
             if(FLD.Api.GetActiveMapsetField() != mapset){
                 if (showLoading){
                     GUI.Api.AddLoadingIcon(GUI.NowLoadingManager.Layer.Resource, "ChangeMapset");
@@ -892,7 +892,7 @@ namespace Ixrelin.Script
                     
                     // リソース差し替え 行動装備
                     {
-                        IEnumerator enumerator = DB.DbPartyManager.rebulidPlayer();
+                        IEnumerator enumerator = DB.DbPartyManager.rebulidPlayer(null);
                         while (enumerator.MoveNext()) {
                             yield return null;
                         }
@@ -1005,7 +1005,7 @@ namespace Ixrelin.Script
             // リソース差し替え 行動装備とサブパーティー
             if (App.Api.IsPartyMode()) {
                 if (DB.Api.IsRefreshResource() || DB.Api.IsRefreshSubResource()) {
-                    IEnumerator enumerator = DB.DbPartyManager.rebulidPlayer();
+                    IEnumerator enumerator = DB.DbPartyManager.rebulidPlayer(null);
                     while (enumerator.MoveNext()) {
                         yield return null;
                     }
@@ -1016,7 +1016,7 @@ namespace Ixrelin.Script
                 if (Ixrelin.Db.Api.IsRefreshSubResource()) {
                     // リソース差し替え サブパーティー
                     {
-                        IEnumerator enumerator = DB.DbPartyManager.rebulidSubPlayer();
+                        IEnumerator enumerator = DB.DbPartyManager.rebulidSubPlayer(null);
                         while (enumerator.MoveNext()) {
                             yield return null;
                         }
@@ -1308,7 +1308,7 @@ namespace Ixrelin.Script
             // アクションシーケンス再生で表示を変えてくる場合があるため
             bool play = FLD.FieldManager.Instance.PlayFootHoldEnterActionSequence();
             if(play) {
-                ZONE.ZoneActionSequenceExecutor.Instance.AddActionFade(GUI.FadeManager.FadeLayer.FadeLayer_Default, Color.black);
+                ZONE.ZoneActionSequenceExecutor.Instance.AddActionFade(GUI.FadeManager.FadeLayer.FadeLayer_Default, Color.black, 1.0f);
             }
             GUI.Api.SetEnableTalkIcon(true);
             footHoldStep = FootHoldStep.PreEntry;
@@ -1453,7 +1453,7 @@ namespace Ixrelin.Script
             if (App.Api.IsPartyMode()) {
                 if (DB.Api.IsRefreshResource() || DB.Api.IsRefreshSubResource()) {
                     {
-                        IEnumerator enumerator = DB.DbPartyManager.rebulidPlayer();
+                        IEnumerator enumerator = DB.DbPartyManager.rebulidPlayer(null);
                         while (enumerator.MoveNext()) {
                             yield return null;
                         }
@@ -1869,7 +1869,7 @@ namespace Ixrelin.Script
                 // リソース差し替え サブパーティー
                 if (DB.Api.IsRefreshSubResource()) {
                     {
-                        IEnumerator partyCoroutine = DB.DbPartyManager.rebulidSubPlayer();
+                        IEnumerator partyCoroutine = DB.DbPartyManager.rebulidSubPlayer(null);
                         while (partyCoroutine.MoveNext()) {
                             yield return null;
                         }
@@ -1954,7 +1954,7 @@ namespace Ixrelin.Script
             if (!string.IsNullOrEmpty (currentGadgetName)) {
                 TABLE.RecordSheet10.DataRecord elemCurrentGadget = TABLE.RecordSheet10.Find(currentGadgetName);
                 if (elemCurrentGadget != null) {
-                    string currentMapsetWrapper = FLD.Api.GetGadgetMapset(elemCurrentGadget);
+                    string currentMapsetWrapper = FLD.Api.GetGadgetMapset(elemCurrentGadget, null);
                     string backgroundCurrentMapsetWrapper = FLD.Api.GetGadgetBackgroundMapset(elemCurrentGadget);
                     // When there is no separate background mapset, the main mapset is used for
                     // both.

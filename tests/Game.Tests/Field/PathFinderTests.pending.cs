@@ -1,0 +1,52 @@
+using Ixrelin.Field;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Field
+{
+	public class PathFinderTests
+	{
+		static PathNode Node(GameObject root, string route, float x)
+		{
+			var go = new GameObject("node" + x);
+			go.transform.parent = root.transform;
+			go.transform.position = new Vector3(x, 0, 0);
+			var node = go.AddComponent<PathNode>();
+			node.route = route;
+			return node;
+		}
+
+		static PathFinder.Finder Search(PathFinder finder, Vector3 from, Vector3 to, string route)
+		{
+			var search = new PathFinder.Finder { Slot = PathNode.SLOT.SLOT0, StartPosition = from, EndPosition = to, Route = route };
+			for (int i = 0; i < 50 && !search.IsEnd() && !search.IsNotFound(); i++)
+			{
+				search.UpdateFindPath(finder);
+			}
+			return search;
+		}
+
+		[Fact]
+		public void FindsTheRouteAlongLinkedNodesOfItsOwnRouteOnly()
+		{
+			var root = new GameObject("paths");
+			var finder = root.AddComponent<PathFinder>();
+			PathNode a = Node(root, "r1", 0), b = Node(root, "r1", 10), c = Node(root, "r1", 20);
+			PathNode other = Node(root, "r2", 10);
+			PathNode lone = Node(root, "r1", 40);
+			a.nodes = new[] { b, other };
+			b.nodes = new[] { a, c };
+			c.nodes = new[] { b };
+			other.nodes = new[] { a, c };
+
+			var found = Search(finder, new Vector3(1, 0, 0), new Vector3(19, 0, 0), "r1");
+			Assert.True(found.IsEnd());
+			Assert.Equal(new[] { a.transform.position, b.transform.position, c.transform.position }, found.pathPositionList.ToArray());
+
+			// the nearest end node is not linked to the start: the open list runs dry
+			var lost = Search(finder, new Vector3(1, 0, 0), new Vector3(39, 0, 0), "r1");
+			Assert.True(lost.IsNotFound());
+			Assert.Empty(lost.pathPositionList);
+		}
+	}
+}
