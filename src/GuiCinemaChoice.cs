@@ -103,7 +103,7 @@ public class GuiCinemaChoice : GuiProduct
 					Ixrelin.Gui.GuiText guiText = new Ixrelin.Gui.GuiText( textIds[i] );
 					// The index in the name is the column slot i, not the button count, so the
 					// name stays the same when earlier slots are empty.
-					GameObject go = CreateControl( Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_ButtonControl.ToString(), "__SelectionButton:" + textIds[i] + ":" + texts[i] + ":" + i.ToString() );
+					GameObject go = CreateControl( Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_ButtonControl.ToString(), "__SelectionButton:" + textIds[i] + ":" + texts[i] + ":" + i.ToString(), new CreateControlInstanceArg( gameObject ) );
 					Ixrelin.Gui.Util.SetUpButton( go, gameObject, "__OnClickSelectionButton", guiText.GetText(), "Button" );
 					// With a divisor of 1, x is always 0 and y equals cnt, giving a single column,
 					// e.g. the third button sits at +240 in y.

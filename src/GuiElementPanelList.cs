@@ -28,7 +28,7 @@ public class GuiElementPanelList : GuiBaseList
 			var item = new Item();
 			this.AddItem(item);
 
-			var obj = this._SetUpButton(item.gameObject, gameObject, this.CLICK_BUTTON_FUNC);
+			var obj = this._SetUpButton(item.gameObject, gameObject, CLICK_BUTTON_FUNC);
 			// Clicks play no sound effect.
 			Util.SetUpButtonSE(obj, Constants.SoundEffectKind.None);
 		}

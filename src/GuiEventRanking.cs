@@ -149,7 +149,7 @@ public class GuiEventRanking : GuiProduct
             {
                 // Names continue from the current count, so with 8 existing items a new one is
                 // named "ranking8", and names stay unique across calls.
-                item = new GuiRankingItemList.Item("ranking" + (i + current).ToString());
+                item = new GuiRankingItemList.Item("ranking" + (i + current).ToString(), null, 0, 0, 0, true);
                 this._itemList.AddItem(item);
                 item.gameObject.AddComponent<GuiProduct>();
                 item.Initialize();

@@ -588,7 +588,7 @@ public class GuiFairyShop : GuiBaseMenu {
 								// unlock.
 								Util.SetText(numLabel);
 
-								m_selectedItemConfirmInfo = new GuiFairyShopList.EquipmentItemInfo(itemInfo);
+								m_selectedItemConfirmInfo = new GuiFairyShopList.EquipmentItemInfo(itemInfo, null);
 								m_selectedItemConfirm.SetItem(0, m_selectedItemConfirmInfo);
 								m_selectedItemConfirm.SetFrame(itemInfo, Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_FAIRY);
 							}

@@ -124,7 +124,7 @@ public class GuiJobCardMenu : GuiProduct
     m_TitleObj = GetLayoutControl( 0 );
 
 		UILabel pTitleLabel = Util.GetComponent<UILabel>( m_TitleObj, "Label_Title" );
-		int nMainMenuTitle = GuiManager.Instance.GetMainMenuTitleTextId( GuiManager.MenuMode.JobCard );
+		string nMainMenuTitle = GuiManager.Instance.GetMainMenuTitleTextId( GuiManager.MenuMode.JobCard );
 
 		Util.SetText( pTitleLabel, Util.GetGuiText( nMainMenuTitle ), true );
     

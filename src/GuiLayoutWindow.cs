@@ -30,7 +30,7 @@ public class GuiLayoutWindow : GuiProduct
 	/// </summary>
 	public class Param
 	{
-		public GuiManager.ResourcePack	m_ResourcePack				= null;
+		public GuiManager.ResourcePack	m_ResourcePack;
 		public string					m_SubRes					= "";
 		public Constants.SortId			m_SortId					= Constants.SortId.Default;
 		

@@ -72,7 +72,7 @@ public class GuiLoadingMessage : GuiProduct
 		}
 		
 		CreateInstanceArg arg = new CreateInstanceArg( param );
-		GuiManager.ResourcePack pack		= param.m_Skin == Skin.Default ? GuiManager.ResourcePack.ResidentResource : GuiManager.ResourcePack.SystemMenuResource;
+		GuiManager.ResourcePack pack		= param.m_Skin == Skin.Default ? GuiManager.ResourcePack.ResidentPack : GuiManager.ResourcePack.SystemMenuPack;
 		string			subRes				= param.m_Skin == Skin.Default ? GuiManager.ResidentResource.g_TransmittingBox.ToString() : GuiManager.SystemMenuResource.g_TransmittingBox.ToString();
 		string			assetName			= param.m_instanceName;
 		// ここから先処理するのは派生クラスのインスタンス生成

@@ -1627,7 +1627,7 @@ public class GuiScratchMenu : GuiProduct {
                             } else {
                                 Util.SetSprite(m_CardBackList[cardIndex], "Job", null);
                             }
-                            m_CardItemList[cardIndex].CardDisplayItem.SetStatusSimple(GuiSortCardWindow.SortKind.Rare);
+                            m_CardItemList[cardIndex].CardDisplayItem.SetStatusSimple(GuiSortCardWindow.SortKind.Rare, null);
                         } else {
                             Db.DbManager.CardInfo abilityCard = Ixrelin.Db.Api.GetGachaAbilityCardResultInfo(i);
                             _info.SetCard(abilityCard);
@@ -2441,7 +2441,7 @@ public class GuiScratchMenu : GuiProduct {
                 Ixrelin.Field.CameraSequence.BlendCamera(ref blendEye, ref blendAim, ref blendFov, ref blendRoll,
                         m_interpAim, m_interpEye, m_interpFov, m_interpRoll,
                         m_currentAim, m_currentEye, m_currentFov, m_currentRoll,
-                        radioRate, Ixrelin.Field.CameraSequence.BlendType.Curve);
+                        radioRate, Ixrelin.Field.CameraSequence.BlendType.Curve, Vector3.zero, Vector3.zero, 0f, 0f, Vector3.zero, Vector3.zero, 0f, 0f);
 
                 m_menuCamera.fieldOfView = blendFov;
                 m_menuCamera.SetCamera(blendAim, blendEye, blendRoll);
@@ -2564,7 +2564,7 @@ public class GuiScratchMenu : GuiProduct {
                     Ixrelin.Field.CameraSequence.BlendCamera(ref m_interpAim, ref m_interpEye, ref m_interpFov, ref m_interpRoll,
                             m_interpAim, m_interpEye, m_interpFov, m_interpRoll,
                             m_currentAim, m_currentEye, m_currentFov, m_currentRoll,
-                            radioRate, blendType);
+                            radioRate, blendType, Vector3.zero, Vector3.zero, 0f, 0f, Vector3.zero, Vector3.zero, 0f, 0f);
                 } else {
                     m_interpEye = m_currentEye;
                     m_interpAim = m_currentAim;

@@ -1165,7 +1165,7 @@ public class GuiSelectCardWindow : GuiProduct {
             m_bInit = false;
 
             for (int lidx = 0; lidx < MAX_TAB; ++lidx) {
-                BaseSkin.SetTabLabelColor(m_LabelIds[lidx], lidx, idx);
+                BaseSkin.SetTabLabelColor(m_LabelIds[lidx], lidx, idx, 0);
             }
         }
 

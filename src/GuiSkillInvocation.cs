@@ -170,7 +170,7 @@ public class GuiSkillInvocation : GuiProduct
 						)
 					);
 					_skillInvocationPlayerInfo = new GuiOuterPlayerInfo.GuiPlayerInfomation();
-					_skillInvocationPlayerInfo.Create( GuiOuterPlayerInfo.GuiPlayerInfomation.ResourceType.Skill, _skillInvocationObject );
+					_skillInvocationPlayerInfo.Create( GuiOuterPlayerInfo.GuiPlayerInfomation.ResourceType.Skill, _skillInvocationObject, null, 0 );
 				}
 				
 				// Matches the popup's 3010 depth so taps on it reach the fall-through handler.

@@ -92,7 +92,7 @@ public class GuiSkillSheetMenu : GuiProduct
     		// the coroutine finishes.
     		while( m_InitFunc.MoveNext() ) { return; }
 
-            m_SkillSheetWindow.ShowHideWindow(false);
+            m_SkillSheetWindow.ShowHideWindow(false, null);
 
 			m_Status = Status.WaitClose;
 

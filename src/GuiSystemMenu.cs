@@ -1398,7 +1398,7 @@ public class GuiSystemMenu : GuiProduct
         }
         private GuiManager.ResourcePack _GetResourcePack()
         {
-            return m_bIsSystemMenu ? GuiManager.ResourcePack.SystemMenuPack : GuiManager.ResourcePack.UIPack;
+            return m_bIsSystemMenu ? GuiManager.ResourcePack.SystemMenuPack : GuiManager.ResourcePack.ResidentPack;
         }
         private GuiMessageBox.Skin _GetMessageBoxSkin()
         {

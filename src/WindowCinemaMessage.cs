@@ -19,7 +19,7 @@ public class GuiCinemaMessage : GuiProduct
 
 	private UISprite m_Sprite = null;
 
-	Ixrelin.Gui.GuiText _messageText = null;
+	Ixrelin.Gui.GuiText _messageText;
 
 	bool m_bInit;
 
@@ -54,8 +54,8 @@ public class GuiCinemaMessage : GuiProduct
 		// Hide
 		HideMessage();
 
-		// _messageText is still null unless ShowMessage ran before Start, so this call relies on
-		// that order.
+		// _messageText is still the empty default unless ShowMessage ran before Start, so this
+		// call relies on that order.
 		_SetupMessage();
 
 		// 親のStartを呼ぶ
@@ -137,7 +137,7 @@ public class GuiCinemaTerraBattleMessage : GuiProduct
 	};
 	Status _state = Status.Start;
 
-	Ixrelin.Gui.GuiText _messageText = null;
+	Ixrelin.Gui.GuiText _messageText;
 
 	protected override void OnStartProduct()
 	{

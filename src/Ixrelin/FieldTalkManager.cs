@@ -2757,7 +2757,7 @@ namespace Ixrelin
 
                                 // Gui滞在対策
                                 m_tutorialUtil.HideObjs();
-                                m_tutorialUtil.SetClickObjList(null, null);
+                                m_tutorialUtil.SetClickObjList((List<GameObject>)null, null);
                                 m_tutorialUtil.SetEnableScreenCollision(false);
 
                                 // The head TalkInfo and its action leave together, so the next
@@ -3047,7 +3047,7 @@ namespace Ixrelin
                             }
 
                             m_tutorialUtil = TutorialUtil.Create(GuiManager.Instance.GetPanel(Gui.Constants.PanelKind.MessageBox), "__TutorialUtil");
-                            m_tutorialUtil.SetClickObjList(null, null);
+                            m_tutorialUtil.SetClickObjList((List<GameObject>)null, null);
                             m_tutorialUtil.SetEnableScreenCollision(false);
 
                             resourceStep = ResourceStep.ResourceLoadWait;

@@ -1,6 +1,7 @@
 // The host example: does Unity's part and no more. It lays out the data folder (the shipped template gamedata/
 // copied in), points the engine at it, builds the boot scene (one GameObject carrying MainLoop, MainLoopMiddle
-// and MainLoopEnd, found by name in the Game assembly) and runs frames through UnityEngine.PlayerLoop.
+// and MainLoopEnd, found by name in the Game assembly) and runs frames through UnityEngine.PlayerLoop. It also
+// starts the stand-in game server (stubs/GameServer) on 127.0.0.1.
 //   dotnet run --project stubs/Player -- [--frames N] [--data DIR]
 using System;
 using System.Diagnostics;
@@ -30,6 +31,9 @@ static class Program
 		if (template != null) { CopyTemplate(template, data); }
 		PlayerLoop.SetDataFolder(data);
 		PlayerLoop.ScriptOrder.AddRange(BootScripts);
+		// The stand-in game server on this machine, at the ports the shipped config names.
+		using IDisposable server = template == null ? null
+			: GameServer.GameServerHost.Start(Path.Combine(template, "server"), 18443, 18080, Path.Combine(data, "gameserver-state.json"));
 
 		BuildBootScene(Assembly.Load("Game"));
 

@@ -88,7 +88,8 @@ namespace UnityEngine
 		}
 		public Transform FindChild(string name) { return Find(name); }
 
-		public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
+		public void Translate(Vector3 translation) { position += rotation * translation; }
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(float x, float y, float z) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(x, y, z); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{

@@ -469,10 +469,10 @@ namespace Ixrelin.Gui
 			return _IsFinish(s_DailyMissionHandle);
 		}
 
-		public static void CreateDailyMissionClear(uint keyCount)
+		public static void CreateDailyMissionClear(int keyCount)
 		{
 			GuiDailyMission.Param param = new GuiDailyMission.Param();
-			param.keyCount = keyCount;
+			param.keyCount = (uint)Mathf.Max(0, keyCount);
 			s_DailyMissionClearHandle = _CreateDummy<GuiDailyMissionClear>(Constants.SortId.MessageBox, new GuiDailyMission.CreateInstanceArg(param));
 		}
 

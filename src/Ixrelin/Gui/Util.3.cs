@@ -553,17 +553,18 @@ namespace Ixrelin.Gui
 
 		/// <summary>
 		/// The parts of a mail item's line: its title, its name, its count ("x3") and the atlas of
-		/// its icon. iCount replaces the mail's own count.
+		/// its icon. iCount replaces the mail's own count. False, with empty parts, for no item.
 		/// </summary>
-		public static void GetMailItemInfo(DbManager.MailItem item, out string strCategory, out string strName, out string strCount, out string strAtlas, int iCount = -1)
+		public static bool GetMailItemInfo(DbManager.MailItem item, out string strCategory, out string strName, out string strCount, out string strAtlas, int iCount = -1)
 		{
 			strCategory = strName = strCount = strAtlas = string.Empty;
-			if (item == null) return;
+			if (item == null) return false;
 			DbManager.ItemLabel label = Db.Api.GetItemLabel(item.sItem);
 			strCategory = GetGuiText(item.sTitle).GetDisplayText();
 			strName = GetGuiText(string.IsNullOrEmpty(item.sItemOverrideName) ? ((label != null) ? label.sLable : string.Empty) : item.sItemOverrideName).GetDisplayText();
 			strCount = "x" + ((iCount < 0) ? item.itemCount : iCount).ToString();
 			strAtlas = (label != null) ? label.atlasName : string.Empty;
+			return true;
 		}
 
 		private static string _GetShopListItem(Db.Api.ShopListType type, int idx)

@@ -89,20 +89,23 @@ namespace Ixrelin.Gui
 		}
 
 		/// <summary>
-		/// Depth-first search below go, inactive objects included.
+		/// Depth-first search below go; inactive objects are searched unless bIncludeInactive is false.
 		/// </summary>
-		public static Transform FindAllChildren(GameObject go, string name)
+		public static Transform FindAllChildren(GameObject go, string name, bool bIncludeInactive = true)
 		{
 			if (go == null) return null;
-			return _FindDeep(go.transform, name);
+			return _FindDeep(go.transform, name, bIncludeInactive);
 		}
 
-		private static Transform _FindDeep(Transform t, string name)
+		private static Transform _FindDeep(Transform t, string name, bool bIncludeInactive)
 		{
 			Transform child = t.Find(name);
+			if (child != null && !bIncludeInactive && !child.gameObject.activeInHierarchy) child = null;
 			for (int i = 0; child == null && i < t.childCount; ++i)
 			{
-				child = _FindDeep(t.GetChild(i), name);
+				Transform sub = t.GetChild(i);
+				if (!bIncludeInactive && !sub.gameObject.activeInHierarchy) continue;
+				child = _FindDeep(sub, name, bIncludeInactive);
 			}
 			return child;
 		}
@@ -473,10 +476,13 @@ namespace Ixrelin.Gui
 			if (scrollView != null) scrollView.ResetPosition();
 		}
 
-		public static float GetTextHeight(UILabel label)
+		/// <summary>
+		/// The height of the printed text in whole pixels, rounded up.
+		/// </summary>
+		public static int GetTextHeight(UILabel label)
 		{
-			if (label == null) return 0f;
-			return label.printedSize.y;
+			if (label == null) return 0;
+			return Mathf.CeilToInt(label.printedSize.y);
 		}
 
 		/// <summary>
@@ -960,24 +966,36 @@ namespace Ixrelin.Gui
 		{
 			vPos = Vector3.zero;
 			if (target == null) return false;
+			return GetWorldGuiPos(out vPos, target.position + vOffset3D, vOffsetGui);
+		}
+
+		/// <summary>
+		/// The same for a world point.
+		/// </summary>
+		public static bool GetWorldGuiPos(out Vector3 vPos, Vector3 vWorldPos, Vector2 vOffsetGui = default(Vector2))
+		{
+			vPos = Vector3.zero;
 			GameObject viewCameraObj = Ixrelin.Renderer.CameraManager.GetInstance().GetViewCameraGameObject();
 			Camera viewCamera = (viewCameraObj != null) ? viewCameraObj.GetComponent<Camera>() : null;
 			Camera guiCamera = GuiManager.Instance.GetCamera();
 			if (viewCamera == null || guiCamera == null) return false;
-			Vector3 viewport = viewCamera.WorldToViewportPoint(target.position + vOffset3D);
+			Vector3 viewport = viewCamera.WorldToViewportPoint(vWorldPos);
 			if (viewport.z < 0f) return false;
 			Vector2 screenSize = GetScreenSize();
 			vPos = guiCamera.ViewportToWorldPoint(new Vector3(viewport.x + vOffsetGui.x / screenSize.x, viewport.y + vOffsetGui.y / screenSize.y, 0f));
 			return true;
 		}
 
-		public static void SetTransformGuiPos(GameObject go, Transform target, Vector3 vOffset3D, Vector2 vOffsetGui)
+		/// <summary>
+		/// Moves go over target (see GetWorldGuiPos); false, with go left where it was, when
+		/// the point cannot be placed.
+		/// </summary>
+		public static bool SetTransformGuiPos(GameObject go, Transform target, Vector3 vOffset3D, Vector2 vOffsetGui)
 		{
 			Vector3 vPos;
-			if (go != null && GetWorldGuiPos(out vPos, target, vOffset3D, vOffsetGui))
-			{
-				go.transform.position = vPos;
-			}
+			if (go == null || !GetWorldGuiPos(out vPos, target, vOffset3D, vOffsetGui)) return false;
+			go.transform.position = vPos;
+			return true;
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace Ixrelin.Party
 			public string							term_label;
 			public string							term_id;
 			public int								summon_count;
-			public BattleUtility.ElementAttributeType[,]	summon_attributes;
+			public ElementAttributeType[,]	summon_attributes;
 			public string[,]						summon_enemytype_spritenames;
 			public string[]							summon_label;
 			public string[]							summon_image;
@@ -871,7 +871,7 @@ namespace Ixrelin.Party
 				}
 			}
 			ret.summon_count = sumnonIDList.Count;
-			ret.summon_attributes = new BattleUtility.ElementAttributeType[sumnonIDList.Count, (int)PartyQuest.SummonAttributeIndex.Max];
+			ret.summon_attributes = new ElementAttributeType[sumnonIDList.Count, (int)PartyQuest.SummonAttributeIndex.Max];
 			ret.summon_enemytype_spritenames = new string[sumnonIDList.Count, (int)PartyQuest.SummonEnemyTypeSpriteIndex.Max];
 			ret.summon_label = new string[sumnonIDList.Count];
 			ret.summon_image = new string[sumnonIDList.Count];
