@@ -625,7 +625,7 @@ public class GuiBaseList : MonoBehaviour, GuiTouchEventComponent.IPressEvent
         return searched;
     }
 
-    public GameObject _SetUpButton(GameObject search, GameObject listener, string strFunction, string strButtonText, string strButtonName = "Button")
+    public GameObject _SetUpButton(GameObject search, GameObject listener, string strFunction, string strButtonText = "", string strButtonName = "Button")
     {
         GameObject go = Util.SetUpButton(search, listener, strFunction, strButtonText, strButtonName);
         if (go && m_bEnableButtonSE)

@@ -2624,7 +2624,7 @@ public class GuiCardComposit : GuiBaseMenu, GuiTouchEventComponent.IPressEvent
 					if (GuiManager.Instance.IsServiceWorldWide())
 					{
 						m_iNeedRevivalCompositTicketCount = gil;
-						Util.CheckMessageBox(ref m_MsgHandle, "$card_comp_010", msg, buttonFlags : GuiMessageBox.Buttons.FromText);
+						Util.CheckMessageBox(ref m_MsgHandle, "$card_comp_010", msg, GuiMessageBox.Buttons.FromText);
 						m_Status = Status.AskBuyTicket;
 						return;
 					}

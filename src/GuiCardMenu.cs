@@ -581,7 +581,7 @@ public class GuiCardMenu : GuiProduct {
         string messageId = GuiCardThumbnailList.IsBoostRevival != false ? "$revival_009" : "$revival_002";
         string messageFormat = new Ixrelin.Gui.GuiText(messageId).GetText();
         string cardName = new Ixrelin.Gui.GuiText(this.m_RevivalItemInfo.Sheet.GetNameTextId()).GetDisplayText() + Ixrelin.Gui.Util.GetRareStr(this.m_RevivalDialog.m_ItemInfo.Sheet.GetRare(), this.m_RevivalDialog.m_ItemInfo.Sheet.GetRareStyle() != 0).ToString();
-        Ixrelin.Gui.Util.SetText(label:  this.m_RevivalDialog.m_Label_Message, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  string.Format(messageFormat, cardName, new Ixrelin.Gui.GuiFormatArg("$item_0033", this.m_RevivalDialog.m_CardCount), new Ixrelin.Gui.GuiFormatArg("$item_0033", ticketCount))), isColorStyleCache:  true);
+        Ixrelin.Gui.Util.SetText(label:  this.m_RevivalDialog.m_Label_Message, Ixrelin.Gui.Util.GetGuiText(text:  string.Format(messageFormat, cardName, new Ixrelin.Gui.GuiFormatArg("$item_0033", this.m_RevivalDialog.m_CardCount), new Ixrelin.Gui.GuiFormatArg("$item_0033", ticketCount))), true);
         this.m_RevivalDialog.ShowHide(true);
         Ixrelin.Gui.Api.PlaySE(Ixrelin.Gui.Constants.SoundEffectKind.system_se_window_in, false);
         this.m_Status = GuiCardMenu.Status.AskRevivalCard2;
@@ -623,8 +623,8 @@ public class GuiCardMenu : GuiProduct {
     }
     private void _OnSwitchCardDetail(bool bIsShow)
     {
-        Ixrelin.Gui.Util.SetActive(obj:  this.m_TitleObj, bActive:  !bIsShow);
-        Ixrelin.Gui.Util.SetActive(obj:  this.m_CardSellLabelObj, bActive:  !bIsShow);
+        Ixrelin.Gui.Util.SetActive(this.m_TitleObj, !bIsShow);
+        Ixrelin.Gui.Util.SetActive(this.m_CardSellLabelObj, !bIsShow);
         this.selectCard.SwitchCardDetail(bIsShow);
         this.m_CardDetailInfo.AutoFadeIn = true;
         // The follow-up below runs only when the detail view closes after the favorite flag was
@@ -662,9 +662,9 @@ public class GuiCardMenu : GuiProduct {
         int saleCount = 0;
         Ixrelin.Db.DbManager.CardInfo[] selectCards = this.selectCard.m_ThumbnailList.m_SelectCardList.ToArray();
         int saleGil = Ixrelin.Gui.Util.GetSaleInfo(selectCards, out saleCount);
-        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Card, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  (saleCount > 0) ? (string.Format(new Ixrelin.Gui.GuiText("$revival_007").GetDisplayText(), saleCount)) : (string.Empty)), isColorStyleCache:  true);
-        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Cost, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  (saleGil > 0) ? ((Ixrelin.Gui.Util.GetGuiText(text:  "$card_info_003").GetText() + ":") + Ixrelin.Gui.Util.GetGilStr(gil:  saleGil, isUnit:  true)) : (string.Empty)), isColorStyleCache:  true);
-        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Select, guiText:  Ixrelin.Gui.Util.GetGuiText(text:  Ixrelin.Gui.Util.GetGuiText(text:  "$card_info_004").GetText() + ":" + selectCards.Length.ToString() + "/" + MAX_SELL_CARD.ToString()), isColorStyleCache:  true);
+        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Card, Ixrelin.Gui.Util.GetGuiText(text:  (saleCount > 0) ? (string.Format(new Ixrelin.Gui.GuiText("$revival_007").GetDisplayText(), saleCount)) : (string.Empty)), true);
+        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Cost, Ixrelin.Gui.Util.GetGuiText(text:  (saleGil > 0) ? ((Ixrelin.Gui.Util.GetGuiText(text:  "$card_info_003").GetText() + ":") + Ixrelin.Gui.Util.GetGilStr(gil:  saleGil, isUnit:  true)) : (string.Empty)), true);
+        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Select, Ixrelin.Gui.Util.GetGuiText(text:  Ixrelin.Gui.Util.GetGuiText(text:  "$card_info_004").GetText() + ":" + selectCards.Length.ToString() + "/" + MAX_SELL_CARD.ToString()), true);
         this.selectCard.UpdateHaveCardLabel();
         this.selectCard.UpdateWarehouseButtonStatus(true);
         this.selectCard.m_ThumbnailList._OnFinishEditSort();
@@ -672,7 +672,7 @@ public class GuiCardMenu : GuiProduct {
     }
     private void _UpdateRevivalLabel()
     {
-        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Card, guiText:  Ixrelin.Gui.Util.GetRevivalCountStr(), isColorStyleCache:  true);
+        Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Card, Ixrelin.Gui.Util.GetRevivalCountStr(), true);
         Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Cost);
         Ixrelin.Gui.Util.SetText(label:  this.selectCard.m_CardSellLabelDisplayItem.m_Label_Select);
         return;
@@ -717,7 +717,7 @@ public class GuiCardMenu : GuiProduct {
     {
         this.selectCard._CreateWarehouse(this.m_ButtonMessageList, this.gameObject, ref  this.m_TaskId);
         this.m_ShopBgObj = Ixrelin.Gui.GuiManager.Instance.CreateMainMenuBg(this, GuiMainMenu.TabKind.Shop);
-        Ixrelin.Gui.Util.SetActive(obj:  this.m_ShopBgObj, bActive:  false);
+        Ixrelin.Gui.Util.SetActive(this.m_ShopBgObj, false);
     }
     /// <summary>
     /// This runs only in warehouse mode. The selection limit is set to MaxMoveCardCount, which
@@ -834,7 +834,7 @@ public class GuiCardMenu : GuiProduct {
         
         if(this.m_CardDetailInfo.ShowCardDetail(item))
         {
-            Ixrelin.Gui.Util.PlayDecideSE(isOk:  true);
+            Ixrelin.Gui.Util.PlayDecideSE(true);
             this.m_Status = GuiCardMenu.Status.WaitCardPreviewBegin;
         }
     }
@@ -864,7 +864,7 @@ public class GuiCardMenu : GuiProduct {
             this.m_Status = GuiCardMenu.Status.CheckMoveCard;
         }
         
-        Ixrelin.Gui.Util.PlayDecideSE(isOk:  true);
+        Ixrelin.Gui.Util.PlayDecideSE(true);
     }
     private void __OnClearButtonClick()
     {
@@ -910,8 +910,8 @@ public class GuiCardMenu : GuiProduct {
         
         // The main background shows on the card side and the shop background on the warehouse
         // side.
-        Ixrelin.Gui.Util.SetActive(obj:  this.m_BgObj, bActive:  !this.selectCard.m_ThumbnailList.IsWareHouse);
-        Ixrelin.Gui.Util.SetActive(obj:  this.m_ShopBgObj, bActive:  this.selectCard.m_ThumbnailList.IsWareHouse);
+        Ixrelin.Gui.Util.SetActive(this.m_BgObj, !this.selectCard.m_ThumbnailList.IsWareHouse);
+        Ixrelin.Gui.Util.SetActive(this.m_ShopBgObj, this.selectCard.m_ThumbnailList.IsWareHouse);
         Ixrelin.Gui.Api.PlaySE(Ixrelin.Gui.Constants.SoundEffectKind.system_se_cursor_01, false);
     }
     public class CreateInstanceArg : Ixrelin.Gui.Api.CreateInstanceArg

@@ -214,10 +214,10 @@ public class GuiClearRegion : GuiProduct
 			Ixrelin.Sound.Api.CreateSound(Ixrelin.Sound.SoundManager.SoundCategory.Gui, Ixrelin.Sound.Api.GetSoundResourceName("Resident"), "system_se_region_clear");
 
 			// 背景
-			_back = CreateControl(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_LayoutFieldBlackbg, "clearRegionBack");
+			_back = CreateControl(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_LayoutFieldBlackbg, "clearRegionBack", new CreateControlInstanceArg(base.gameObject));
 			GuiProduct backProduct = Ixrelin.Gui.Util.GetProduct<GuiProduct>(_back);
 
-			_clearRegion = CreateControl(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_LayoutFieldClaerTitleLabel.ToString(), "clearRegion");
+			_clearRegion = CreateControl(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, Ixrelin.Gui.GuiManager.ResidentResource.g_LayoutFieldClaerTitleLabel.ToString(), "clearRegion", new CreateControlInstanceArg(base.gameObject));
 			GuiProduct product = Ixrelin.Gui.Util.GetProduct<GuiProduct>(_clearRegion);
 
 			Ixrelin.DataSheet.SheetData2.DataRecord row = Ixrelin.DataSheet.SheetData2.Find( Ixrelin.Db.Api.GetRegionName() );
@@ -285,7 +285,7 @@ public class GuiClearRegion : GuiProduct
 				tableId = Ixrelin.Gui.GuiManager.ResidentResource.g_LayoutFieldClearTitle3;
 			}
 
-			_classChangeAndCardLevel = CreateControl(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, tableId.ToString(), "classChangeAndCardLevel");
+			_classChangeAndCardLevel = CreateControl(Ixrelin.Gui.GuiManager.ResourcePack.ResidentPack, tableId.ToString(), "classChangeAndCardLevel", new CreateControlInstanceArg(base.gameObject));
 			GuiProduct classChangeAndLevelMaxP = Ixrelin.Gui.Util.GetProduct<GuiProduct>(_classChangeAndCardLevel);
 			
 			

@@ -126,7 +126,7 @@ public class GuiFairyStoneShop : GuiProduct
 				componentInChildren.characterLimit = 4;
 				componentInChildren.validation = UIInput.Validation.Integer;
 				componentInChildren.keyboardType = UIInput.KeyboardType.NumberPad;
-				Ixrelin.Gui.Util.SetText(componentInChildren.label, null, false);
+				Ixrelin.Gui.Util.SetText(componentInChildren.label, default(Ixrelin.Gui.GuiText), false);
 				this.m_InputBirthDayYear = componentInChildren;
 				layoutControl = this.m_Cmp.GetLayoutControl(2);
 				Ixrelin.Gui.Util.SetText(Ixrelin.Gui.Util.GetComponent<UILabel>(layoutControl, "Label_title", false), Ixrelin.Gui.Util.GetGuiText("$shop_info_005"), true);
@@ -134,7 +134,7 @@ public class GuiFairyStoneShop : GuiProduct
 				componentInChildren.characterLimit = 2;
 				componentInChildren.validation = UIInput.Validation.Integer;
 				componentInChildren.keyboardType = UIInput.KeyboardType.NumberPad;
-				Ixrelin.Gui.Util.SetText(componentInChildren.label, null, false);
+				Ixrelin.Gui.Util.SetText(componentInChildren.label, default(Ixrelin.Gui.GuiText), false);
 				this.m_InputBirthDayMonth = componentInChildren;
 				layoutControl = this.m_Cmp.GetLayoutControl(3);
 				Ixrelin.Gui.Util.SetText(layoutControl.GetComponentInChildren<UILabel>(), Ixrelin.Gui.Util.GetGuiText("$shop_msg_002"), true);
@@ -747,8 +747,8 @@ public class GuiFairyStoneShop : GuiProduct
 		Ixrelin.Gui.GuiText magicStoneStr = Ixrelin.Gui.Util.GetMagicStoneStr();
 		if (GuiFairyStoneShop.InputBirthDay.IsSkipUserInfo())
 		{
-			Ixrelin.Gui.Util.SetText(this.m_LabelStone, null, false);
-			Ixrelin.Gui.Util.SetText(this.m_LabelAge, null, false);
+			Ixrelin.Gui.Util.SetText(this.m_LabelStone, default(Ixrelin.Gui.GuiText), false);
+			Ixrelin.Gui.Util.SetText(this.m_LabelAge, default(Ixrelin.Gui.GuiText), false);
 			Ixrelin.Gui.Util.SetText(this.m_LabelMoney, magicStoneStr, true);
 		}
 		else

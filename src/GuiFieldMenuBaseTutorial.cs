@@ -203,7 +203,7 @@ public class GuiFieldMenuBaseTutorial : GuiProduct
             case Status.Finish:
                 // Clears the click targets and screen block before destroying the util, then ends
                 // the tutorial kind so the menu takes input again.
-                m_TutorialUtil.SetClickObjList(null, null);
+                m_TutorialUtil.SetClickObjList((GameObject)null, null);
                 m_TutorialUtil.SetEnableScreenCollision(false);
                 m_TutorialUtil.Destroy();
                 GuiManager.Instance.tutorialKind = TutorialKind.None;

@@ -148,7 +148,7 @@ public class GuiFieldMenuTelepoTutorial : GuiProduct
             case Status.WaitSelect:
                 break;
             case Status.Finish:
-                m_TutorialUtil.SetClickObjList(null, null);
+                m_TutorialUtil.SetClickObjList((GameObject)null, null);
                 m_TutorialUtil.SetEnableScreenCollision(false);
                 m_TutorialUtil.Destroy();
                 GuiManager.Instance.tutorialKind = TutorialKind.None;
@@ -219,7 +219,7 @@ public class GuiFieldMenuTelepoTutorial : GuiProduct
         Util.ConsoleLog(MainLoop.IsTTY() ? "__OnClickMsg_02" : string.Empty);
         m_TutorialUtil.HideObjs();
         // Clears the button target and keeps the screen blocked while the map scrolls.
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(true);
         GuiFieldMenu.GadgetInfo info = Ixrelin.Gui.Api.GetFieldMenu().FindGadgetInfo(_GetTargetGadget());
         Vector3 pos = info.m_Obj.transform.localPosition;

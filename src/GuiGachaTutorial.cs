@@ -102,7 +102,7 @@ public class GuiGachaTutorial : GuiProduct
 			case Status.Finish:
 			// Clickable objects and screen collision are cleared before TutorialUtil is destroyed,
 			// so no callback can fire into a destroyed helper.
-			m_TutorialUtil.SetClickObjList( null, null );
+			m_TutorialUtil.SetClickObjList( (GameObject)null, null );
 			m_TutorialUtil.SetEnableScreenCollision( false );
 			m_TutorialUtil.Destroy();
 			GuiManager.Instance.tutorialKind = Constants.TutorialKind.None;
@@ -214,9 +214,9 @@ public class GuiGachaTutorial : GuiProduct
 			// After the draw either the menu returns (no cards to browse) or the card detail
 			// opens; until one of these is true the state keeps polling.
 			if ( scratchMenu.IsShowForTutorial() ) {
-				// On the SEGA service the player is sent straight home; otherwise the shop tab
-				// steps come first.
-				if ( Ixrelin.App.Api.GetService() == Ixrelin.App.Api.Service.SEGA ) {
+				// On ServiceType1 (the JP area) the player is sent straight home; otherwise the
+				// shop tab steps come first.
+				if ( Ixrelin.App.Api.GetService() == Ixrelin.App.Api.ServiceType.ServiceType1 ) {
 					m_TutorialUtil.CreateTabClick( GuiMainMenu.TabKind.Home, "$tuto_20_007", __OnClickHome );
 				} else {
 					m_TutorialUtil.CreateTabClick( GuiMainMenu.TabKind.Shop, "$tuto_20_011", __OnClicShopTab2 );
@@ -268,7 +268,7 @@ public class GuiGachaTutorial : GuiProduct
 			// Once the detail is closed and the menu shows again, the same tab choice as after the
 			// draw is offered.
 			if ( scratchMenu3.IsShowForTutorial() ) {
-				if ( Ixrelin.App.Api.GetService() == Ixrelin.App.Api.Service.SEGA ) {
+				if ( Ixrelin.App.Api.GetService() == Ixrelin.App.Api.ServiceType.ServiceType1 ) {
 					m_TutorialUtil.CreateTabClick( GuiMainMenu.TabKind.Home, "$tuto_20_007", __OnClickHome );
 				} else {
 					m_TutorialUtil.CreateTabClick( GuiMainMenu.TabKind.Shop, "$tuto_20_011", __OnClicShopTab2 );

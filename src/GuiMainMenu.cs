@@ -2254,14 +2254,14 @@ public class GuiMainMenu : GuiProduct
                     // Deck indices plus 24 are the party decks, used only when party battle is
                     // enabled.
                     newCount += Db.Api.GetJobNewCount(Db.Api.GetCurrentCardDeck());
-				    newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetCurrentJobCard().getJobCard().GetJobType() );
+				    newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetCurrentJobCard().getJobCard().GetGroup() );
                     newCount += Db.Api.GetNewAbilityCardCount();
 
 			// カードバトル
 			if( Db.Api.IsEnablePartyBattle() )
 			{
 				newCount += Db.Api.GetJobNewCount(Db.Api.GetCurrentCardDeck2()+24 );
-				newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetJobCard(Db.Api.GetCurrentCardDeck2()+24).getJobCard().GetJobType() );
+				newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetJobCard(Db.Api.GetCurrentCardDeck2()+24).getJobCard().GetGroup() );
 			}
 
                     info.m_Badge.SetNewMark(newCount);
@@ -2856,7 +2856,7 @@ public class GuiMainMenu : GuiProduct
 
                     int newCount = 0;
                     newCount += Db.Api.GetJobNewCount(Db.Api.GetCurrentCardDeck());
-				    newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetCurrentJobCard().getJobCard().GetJobType() );
+				    newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetCurrentJobCard().getJobCard().GetGroup() );
 
                     item.Badge.SetNewMark(newCount);
 			        // カードバトル
@@ -2867,7 +2867,7 @@ public class GuiMainMenu : GuiProduct
 				        // Party deck badge, from deck index plus 24. The party deck entry is
 				        // enabled only once the world map is.
 				        newCount += Db.Api.GetJobNewCount(Db.Api.GetCurrentCardDeck2() + 24);
-				        newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetJobCard(Db.Api.GetCurrentCardDeck2() + 24).getJobCard().GetJobType() );
+				        newCount += Db.Api.GetWeaponNewCount( (Db.Api.JOB_TYPE)Util.GetJobCard(Db.Api.GetCurrentCardDeck2() + 24).getJobCard().GetGroup() );
 				        item.Badge.SetNewMark(newCount);
 
 						item.SetEnableMenu( Db.Api.IsEnableWorldMap() );

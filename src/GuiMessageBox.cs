@@ -50,6 +50,25 @@ public class GuiMessageBox : GuiProduct
 		PurchaseCancel,
 	}
 
+	/// <summary>
+	/// The answer as CheckMessageBox and GetResult give it: the index of the chosen button, or -1
+	/// while none has been chosen.
+	/// </summary>
+	public enum Result
+	{
+		NoResponse = -1,
+		OK = 0,
+		Cancel = 1,
+	}
+
+	/// <summary>
+	/// GetResult's value before any button has been chosen.
+	/// </summary>
+	public static class ResultId
+	{
+		public const int Unchoiced = -1;
+	}
+
 
 	public class Param
 	{

@@ -134,7 +134,7 @@ public class GuiNewJobWeaponTutorial : GuiProduct {
 				m_TutorialUtil.HideObjs();
 				deck.deckList.EnableDragDeck = true;
 				deck.deckList.EnableDragCard = true;
-				m_TutorialUtil.SetClickObjList( null, null );
+				m_TutorialUtil.SetClickObjList( (GameObject)null, null );
 				m_TutorialUtil.SetEnableScreenCollision( false );
 				m_TutorialUtil.Destroy();
 				GuiManager.Instance.tutorialKind = Constants.TutorialKind.None;

@@ -374,7 +374,7 @@ public class GuiProduct : MonoBehaviour
                 return false;
         }
     }
-    protected bool PlayAction(Action act)
+    public bool PlayAction(Action act)
     {
         // The finish callback name is built from the action name, so an action only advances the
         // status if a method named OnPlayActionFinished_<Action> exists on this object.

@@ -320,7 +320,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 		strRes = GuiManager.RaidBattleResource.g_LayoutRaidBattleQuestTop.ToString();
 		gameObject = CreateControl(GuiManager.ResourcePack.RaidBattlePack, strRes, strRes, new CreateControlInstanceArg(this.gameObject, 0));
 		guiProdut = gameObject.GetComponent<GuiProduct>();
-		guiProdut.SetupShowHideLayoutControl(show_time:0.25f, hide_time:0.25f);
+		guiProdut.SetupShowHideLayoutControl(true, 0.25f, 0.25f);
 		guiProdut.HideLayoutAutoDeActive = true;
 		m_TopProduct = guiProdut;
 
@@ -393,7 +393,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 		strRes = GuiManager.RaidBattleResource.g_LayoutRaidBattleQuestLvList.ToString();
 		gameObject = CreateControl(GuiManager.ResourcePack.RaidBattlePack, strRes, strRes, new CreateControlInstanceArg(this.gameObject, 0));
 		guiProdut = gameObject.GetComponent<GuiProduct>();
-		guiProdut.SetupShowHideLayoutControl(show_time:0.25f, hide_time:0.25f);
+		guiProdut.SetupShowHideLayoutControl(true, 0.25f, 0.25f);
 		guiProdut.HideLayoutAutoDeActive = true;
 		m_QuestLevelProduct = guiProdut;
 
@@ -418,7 +418,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 		// list, so the two instances do not collide by name.
 		gameObject = CreateControl(GuiManager.ResourcePack.RaidBattlePack, strRes, strRes + "_2", new CreateControlInstanceArg(this.gameObject, 0));
 		guiProdut = gameObject.GetComponent<GuiProduct>();
-		guiProdut.SetupShowHideLayoutControl(show_time:0.25f, hide_time:0.25f);
+		guiProdut.SetupShowHideLayoutControl(true, 0.25f, 0.25f);
 		guiProdut.HideLayoutAutoDeActive = true;
 		m_QuestProduct = guiProdut;
 

@@ -83,7 +83,7 @@ public class GuiRentalCardTutorial : GuiProduct {
 		case Status.Finish:
 			// Clears click targets and screen collision before Destroy so no tutorial input hook
 			// outlives the helper.
-			m_TutorialUtil.SetClickObjList( null, null );
+			m_TutorialUtil.SetClickObjList( (GameObject)null, null );
 			m_TutorialUtil.SetEnableScreenCollision( false );
 			m_TutorialUtil.Destroy();
 			GuiManager.Instance.tutorialKind = Constants.TutorialKind.None;

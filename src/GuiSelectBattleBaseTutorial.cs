@@ -247,7 +247,7 @@ public class GuiSelectBattleBaseTutorial : GuiProduct
 		// util is destroyed.
 		case Status.Finish:
 			{
-				m_TutorialUtil.SetClickObjList( null, null );
+				m_TutorialUtil.SetClickObjList( (GameObject)null, null );
 				m_TutorialUtil.SetEnableScreenCollision( false );
 				m_TutorialUtil.Destroy();
 				
@@ -349,7 +349,7 @@ public class GuiSelectBattleBaseTutorial : GuiProduct
 		// In the later tutorials this is the last guided tap, so input capture is released and the
 		// player proceeds freely.
 		if( m_Status == Status.CheckCancelClick ){
-			m_TutorialUtil.SetClickObjList( null, null );
+			m_TutorialUtil.SetClickObjList( (GameObject)null, null );
 			m_TutorialUtil.SetEnableScreenCollision( false );
 		}
 	}

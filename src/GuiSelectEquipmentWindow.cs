@@ -356,7 +356,7 @@ public class GuiSelectEquipmentWindow : GuiBaseWindow
             case GuiEquipmentList.Kind.Job: Ixrelin.Db.Api.ClearJobNewIcon(GuiCardDeckList.GetCurrentDeck(), key); break;
             // Weapon "new" flags are keyed by the job's weapon type of the current deck, not by
             // the deck itself.
-            case GuiEquipmentList.Kind.Weapon: Ixrelin.Db.Api.ClearWeaponNewIcon((Ixrelin.Db.Api.JOB_TYPE)Util.GetJobCard(GuiCardDeckList.GetCurrentDeck()).getJobCard().GetWeaponType(), key); break;
+            case GuiEquipmentList.Kind.Weapon: Ixrelin.Db.Api.ClearWeaponNewIcon((Ixrelin.Db.Api.JOB_TYPE)Util.GetJobCard(GuiCardDeckList.GetCurrentDeck()).getJobCard().GetGroup(), key); break;
             case GuiEquipmentList.Kind.Fairy: Ixrelin.Db.Api.ClearFairyNewIcon(key); break;
         }
         // リストは解除しない

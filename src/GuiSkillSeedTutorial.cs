@@ -124,7 +124,7 @@ public class GuiSkillSeedTutorial : GuiProduct
 				}
 				
 				// クリック対象オブジェクトの解除
-				m_TutorialUtil.SetClickObjList( null, null );
+				m_TutorialUtil.SetClickObjList( (GameObject)null, null );
 				
 				m_TutorialUtil.SetEnableScreenCollision( false );
 				m_TutorialUtil.Destroy();

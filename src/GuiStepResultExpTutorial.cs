@@ -15,7 +15,9 @@ public class GuiStepResultExpTutorial : GuiProduct
         WaitSelect,
         EndRequestWait,
         Finish,
-        End
+        End,
+        // The step result holds its reward card until this box has been tapped.
+        PreviewTitleWait = WaitSelect,
     }
 
     public Status m_Status;
@@ -114,7 +116,7 @@ public class GuiStepResultExpTutorial : GuiProduct
                     // Clear objects, click targets and collision before Destroy so no callback
                     // fires into a destroyed util.
                     m_TutorialUtil.HideObjs();
-                    m_TutorialUtil.SetClickObjList(null, null);
+                    m_TutorialUtil.SetClickObjList((GameObject)null, null);
                     m_TutorialUtil.SetEnableScreenCollision(false);
                     m_TutorialUtil.Destroy();
 
@@ -150,7 +152,7 @@ public class GuiStepResultExpTutorial : GuiProduct
     {
         Ixrelin.Gui.Util.ConsoleLog(MainLoop.IsTTY() ? "__OnClickMsg_03()" : string.Empty);
         m_TutorialUtil.HideObjs();
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(false);
     }
 
@@ -158,7 +160,7 @@ public class GuiStepResultExpTutorial : GuiProduct
     {
         Ixrelin.Gui.Util.ConsoleLog(MainLoop.IsTTY() ? "__OnClickMsg_04()" : string.Empty);
         m_TutorialUtil.HideObjs();
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(false);
         m_Status = Status.EndRequestWait;
     }

@@ -16,7 +16,9 @@ public class GuiStepResultSeedTutorial : GuiProduct
         StepResultFollowWait,
         WaitSelect,
         Finish,
-        End
+        End,
+        // The step result holds its reward card until the seed box has been tapped.
+        PreviewTitleWait = StepResultSeedTapWait,
     }
 
     public Status m_Status;
@@ -116,7 +118,7 @@ public class GuiStepResultSeedTutorial : GuiProduct
                     // Teardown order matters: inputs are cleared before Destroy so no callback can
                     // run on the destroyed util.
                     m_TutorialUtil.HideObjs();
-                    m_TutorialUtil.SetClickObjList(null, null);
+                    m_TutorialUtil.SetClickObjList((GameObject)null, null);
                     m_TutorialUtil.SetEnableScreenCollision(false);
                     m_TutorialUtil.Destroy();
 
@@ -136,7 +138,7 @@ public class GuiStepResultSeedTutorial : GuiProduct
         m_TutorialUtil.HideObjs();
         // Clearing the screen callback keeps a second tap from running this handler again.
         m_TutorialUtil.SetClickScreenCallBack(null);
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(false);
     }
 
@@ -146,7 +148,7 @@ public class GuiStepResultSeedTutorial : GuiProduct
         Ixrelin.Gui.Util.ConsoleLog(MainLoop.IsTTY() ? "__OnClickMsg_02()" : string.Empty);
         m_TutorialUtil.HideObjs();
         m_TutorialUtil.SetClickScreenCallBack(null);
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(false);
         m_Status = Status.StepResultFollowWait;
     }
@@ -158,7 +160,7 @@ public class GuiStepResultSeedTutorial : GuiProduct
         // below.
         m_TutorialUtil.HideObjs();
         m_TutorialUtil.SetClickScreenCallBack(null);
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(false);
 
         m_HighLightFrame = m_TutorialUtil.RepositionHighLightMessageBox("$tuto_07_003", _GetFloat("FollowNoButtonPosX"), _GetFloat("FollowNoButtonPosY"), _GetFloat("FollowNoButtonSizeX"), _GetFloat("FollowNoButtonSizeY"), _GetFloat("FollowNoButtonMessageFitX"), _GetFloat("FollowNoButtonMessageFitY"), _GetFloat("FollowNoButtonMessageOffsetX"), _GetFloat("FollowNoButtonMessageOffsetY"));
@@ -175,7 +177,7 @@ public class GuiStepResultSeedTutorial : GuiProduct
         Ixrelin.Gui.Util.ConsoleLog(MainLoop.IsTTY() ? "__OnClickMsg_04()" : string.Empty);
         m_TutorialUtil.HideObjs();
         m_TutorialUtil.SetClickScreenCallBack(null);
-        m_TutorialUtil.SetClickObjList(null, null);
+        m_TutorialUtil.SetClickObjList((GameObject)null, null);
         m_TutorialUtil.SetEnableScreenCollision(false);
 
         // Looked up again rather than using _stepResult; the call declines the follow on the step

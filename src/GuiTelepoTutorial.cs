@@ -88,7 +88,7 @@ public class GuiTelepoTutorial : GuiProduct
 			{
 				// Handlers are removed and collision turned off before destruction so no tap
 				// reaches a freed callback.
-				this.m_TutorialUtil.SetClickObjList(null, null);
+				this.m_TutorialUtil.SetClickObjList((GameObject)null, null);
 				this.m_TutorialUtil.SetEnableScreenCollision(false);
 				this.m_TutorialUtil.Destroy();
 				GuiManager.Instance.tutorialKind = TutorialKind.None;

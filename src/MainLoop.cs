@@ -23,6 +23,7 @@ using System.Threading;
 using Ionic.Zlib;
 using CameraManager = Ixrelin.Renderer.CameraManager;
 
+[RequireComponent(typeof(Ixrelin.Renderer.RenderContext))]
 public class MainLoop : MonoBehaviour
 {
 	/// <summary>

@@ -47,7 +47,7 @@ namespace Ixrelin
 			/// <summary>
 			/// SmpleIdが複数のパックをロードする
 			/// </summary>
-			public static uint LoadResourcePack(string packName, string path, bool resident, bool stream = false, bool blockload = false)
+			public static uint LoadResourcePack(string packName, string path, bool resident = false, bool stream = false, bool blockload = false)
 			{
 				// The path gains SND_SUFFIX_STR here, so callers pass it without the suffix.
 				string packPath = path + SoundManager.SND_SUFFIX_STR;
@@ -411,7 +411,7 @@ namespace Ixrelin
 			/// <param name="offsetTimeMSec">再生開始時間</param>
 			/// <param name="maskEffect">マスクフィルタを掛けない</param>
 			/// <param name="externalID">外部から管理用のID</param>
-			public static int CreateSound(SoundManager.SoundCategory category, string resName, string soundName, float volume, int transTimeMSec, int offsetTimeMSec = 0, bool maskEffect = false, int externalID = -1, float pitch = 1.0f)
+			public static int CreateSound(SoundManager.SoundCategory category, string resName, string soundName, float volume = 1.0f, int transTimeMSec = 0, int offsetTimeMSec = 0, bool maskEffect = false, int externalID = -1, float pitch = 1.0f)
 			{
 				// Forwards with no position and no bind target, and sound index 0.
 				return CreateSound(category, resName, soundName, volume, transTimeMSec, offsetTimeMSec, Vector3.zero, null, maskEffect, externalID, 0, pitch);

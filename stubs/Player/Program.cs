@@ -49,6 +49,9 @@ static class Program
 		}
 		PlayerLoop.Quit();
 		Console.WriteLine("Player: ran " + ran + " frames, data folder " + data);
+		// The game's worker threads end with the process, as when Unity's player stops.
+		server?.Dispose();
+		Environment.Exit(0);
 		return 0;
 	}
 

@@ -15,6 +15,13 @@ namespace UnityEngine
 		public static readonly List<string> ScriptOrder = new List<string>();
 
 		public static void SetDataFolder(string folder) { Application.SetDataFolder(folder); }
+
+		// As in Unity, an exception escaping a script's own thread is logged and the player goes on.
+		static PlayerLoop()
+		{
+			try { System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Debug.LogException(e); return true; }); }
+			catch (InvalidOperationException) { }
+		}
 		public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
 		// True once a script has called Application.Quit.
 		public static bool QuitRequested { get { return Application.s_QuitRequested; } }

@@ -1426,6 +1426,12 @@ namespace Ixrelin.App
 			return AsyncCommandManager.PrimaryInstance.addCommand(callback, tag);
 		}
 
+		//	複数の引数は配列 (T[]) にまとめて一つのタグで渡す
+		public static uint AddMainAsyncCommand<T>(AsyncCommandManager.AsyncCommandCallBack callback, T tag1, T tag2)
+		{
+			return AddMainAsyncCommand(callback, new T[] { tag1, tag2 });
+		}
+
 		public static int GetMainAsyncCommandCount()
 		{
 			return AsyncCommandManager.PrimaryInstance.getCommandCount();

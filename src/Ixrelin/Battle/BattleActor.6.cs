@@ -11,7 +11,6 @@ using AudioType = Ixrelin.Sound.StateSound.StateSoundType;
 using Ixrelin.Sound;
 using Ixrelin.Renderer;
 using Ixrelin.Network;
-using AbilityActionType = Ixrelin.Field.EventCommonAttributeDefinition.AbilityActionType;
 using Ixrelin.Gui;
 
 namespace Ixrelin.Battle

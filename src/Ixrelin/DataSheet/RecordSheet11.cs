@@ -1825,20 +1825,20 @@ namespace Ixrelin.DataSheet {
 			public int GetPopUpDisable() { return IntColumn(31); }
 			public int GetWeaknessEffectDisable() { return IntColumn(32); }
 			public int GetRandomRange() { return IntColumn(33); }
-			public int GetElementManaMin0() { return IntColumn(34); }
-			public int GetElementManaMin1() { return IntColumn(35); }
-			public int GetElementManaMin2() { return IntColumn(36); }
-			public int GetElementManaMin3() { return IntColumn(37); }
-			public int GetElementManaMin4() { return IntColumn(38); }
-			public int GetElementManaMin5() { return IntColumn(39); }
-			public int GetElementManaMin6() { return IntColumn(40); }
-			public int GetElementManaMax0() { return IntColumn(41); }
-			public int GetElementManaMax1() { return IntColumn(42); }
-			public int GetElementManaMax2() { return IntColumn(43); }
-			public int GetElementManaMax3() { return IntColumn(44); }
-			public int GetElementManaMax4() { return IntColumn(45); }
-			public int GetElementManaMax5() { return IntColumn(46); }
-			public int GetElementManaMax6() { return IntColumn(47); }
+			public sbyte GetElementManaMin0() { return (sbyte)IntColumn(34); }
+			public sbyte GetElementManaMin1() { return (sbyte)IntColumn(35); }
+			public sbyte GetElementManaMin2() { return (sbyte)IntColumn(36); }
+			public sbyte GetElementManaMin3() { return (sbyte)IntColumn(37); }
+			public sbyte GetElementManaMin4() { return (sbyte)IntColumn(38); }
+			public sbyte GetElementManaMin5() { return (sbyte)IntColumn(39); }
+			public sbyte GetElementManaMin6() { return (sbyte)IntColumn(40); }
+			public sbyte GetElementManaMax0() { return (sbyte)IntColumn(41); }
+			public sbyte GetElementManaMax1() { return (sbyte)IntColumn(42); }
+			public sbyte GetElementManaMax2() { return (sbyte)IntColumn(43); }
+			public sbyte GetElementManaMax3() { return (sbyte)IntColumn(44); }
+			public sbyte GetElementManaMax4() { return (sbyte)IntColumn(45); }
+			public sbyte GetElementManaMax5() { return (sbyte)IntColumn(46); }
+			public sbyte GetElementManaMax6() { return (sbyte)IntColumn(47); }
 			public int GetManaMin() { return IntColumn(48); }
 			public int GetManaMax() { return IntColumn(49); }
 			public int GetDirectHitType() { return IntColumn(50); }

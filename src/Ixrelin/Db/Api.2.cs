@@ -441,7 +441,7 @@ namespace Ixrelin.Db
 			return GetEnableClassChangeClass(story, !story);
 		}
 		/// <summary>
-		/// With story set, the check looks one chapter ahead. Android unlocks class 4 from chapter
+		/// With story set, the check looks one chapter ahead. ServiceType1 unlocks class 4 from chapter
 		/// 1, other services unlock class 3 from chapter 2, and chapter 4 or later gives class 5
 		/// everywhere.
 		/// </summary>
@@ -458,7 +458,7 @@ namespace Ixrelin.Db
 				enable_class = 2;
 			}
 
-			if ( Ixrelin.App.Api.GetService() == Ixrelin.App.Api.Enableservice.Android )
+			if ( Ixrelin.App.Api.GetService() == Ixrelin.App.Api.ServiceType.ServiceType1 )
 			{
 				if ( clear_chapter >= 1 )//ブランド化のため
 				{

@@ -199,6 +199,10 @@ namespace Ixrelin.Field
 			/// </summary>
 			FAIRY_REGION_RIGHT,
 			/// <summary>
+			/// 弱点BP 1 (BattleActor は BP の区切り i に WEAK_BP01 + i を使う)
+			/// </summary>
+			WEAK_BP01,
+			/// <summary>
 			/// MAX
 			/// </summary>
 			MAX

@@ -49,6 +49,7 @@ namespace Ixrelin.Gui
 			NoSeparator,
 			
 			Max,
+			Separator = Default,
 		}
 		
 		#region AreaField

@@ -263,6 +263,8 @@ namespace Ixrelin.Gui
 			Press,
 			Disable,
 			Max,
+			SlicedSprite = Normal,
+			Messeage = Disable,
 		}
 
 		/// <summary>
@@ -494,6 +496,8 @@ namespace Ixrelin.Gui
 			Blue,
 			Red,
 			Max,
+			Cyan = Blue,
+			Orange = Red,
 		}
 
 		public static readonly Color s_PressColor1			= Util.GetColor(215, 125, 240, 255);
