@@ -36,25 +36,8 @@ public abstract class UITweener : MonoBehaviour
 	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	/// <summary>
-	/// Holds the value of an action enum (the game's Constants.Action). It takes any enum value and
-	/// compares by number, so the library does not depend on the game's Constants class.
-	/// </summary>
-	public struct GuiAction
-	{
-		int mValue;
-
-		public static implicit operator GuiAction(System.Enum action) { GuiAction a; a.mValue = System.Convert.ToInt32(action); return a; }
-		public static explicit operator int(GuiAction action) { return action.mValue; }
-		public static bool operator ==(GuiAction x, GuiAction y) { return x.mValue == y.mValue; }
-		public static bool operator !=(GuiAction x, GuiAction y) { return x.mValue != y.mValue; }
-		public override bool Equals(object obj) { return obj is GuiAction && ((GuiAction)obj).mValue == mValue; }
-		public override int GetHashCode() { return mValue; }
-		public override string ToString() { return mValue.ToString(); }
-	}
-
 	/// <summary>Project addition: the screen action (Constants.Action) this tween belongs to; None (0) by default.</summary>
-	public GuiAction m_GuiAction;
+	public Ixrelin.Gui.Constants.Action m_GuiAction;
 	/// <summary>Project addition: UIPlayTween.DisableTweens leaves this tween running.</summary>
 	public bool GuiSkipDisableTween = false;
 

@@ -19,6 +19,7 @@ namespace Game.Tests.Network
 		readonly GameServerHost server = GameServerHost.Start(Path.Combine(AppContext.BaseDirectory, "no-files"), 0, 0, null, 0);
 		readonly string dir = Directory.CreateTempSubdirectory().FullName;
 		readonly string accountPath;
+		readonly string savedKey = Ixrelin.App.Api.AesKey;
 
 		public NetworkManagerLoginTests()
 		{
@@ -35,6 +36,7 @@ namespace Game.Tests.Network
 		public void Dispose()
 		{
 			server.Dispose();
+			Ixrelin.App.Api.AesKey = savedKey;
 			Ixrelin.SystemConfig.configCollection.Remove("game_server");
 			Directory.Delete(dir, true);
 		}

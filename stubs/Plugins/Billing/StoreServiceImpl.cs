@@ -1,3 +1,4 @@
+// Stand-in for the platform billing service: every answer is the unpaid one (see README).
 using System;
 
 namespace Ixrelin.Network

@@ -1,3 +1,4 @@
+// Stand-in for the social-network SDK: nobody is signed in on this machine (see README).
 namespace Ixrelin.Network
 {
 	/// <summary>

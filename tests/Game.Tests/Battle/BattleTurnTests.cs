@@ -1,0 +1,87 @@
+using System.Reflection;
+using Ixrelin.Battle;
+using Ixrelin.DataSheet;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Battle
+{
+	public class BattleTurnTests
+	{
+		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		// A sheet record as the asset loader leaves it: serialized strings empty (never null), the
+		// named serialized fields set.
+		static T Record<T>(params (string field, object value)[] values) where T : new()
+		{
+			T record = new T();
+			foreach (FieldInfo f in typeof(T).GetFields(Private))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+				if (f.FieldType == typeof(string) && f.GetValue(record) == null) f.SetValue(record, "");
+				if (f.GetValue(record) is string[] strings) for (int i = 0; i < strings.Length; i++) strings[i] ??= "";
+			}
+			foreach ((string field, object value) in values) typeof(T).GetField(field, Private).SetValue(record, value);
+			return record;
+		}
+
+		static S Sheet<S, R>(R record) where S : DatasheetBase
+		{
+			S sheet = ScriptableObject.CreateInstance<S>();
+			typeof(S).GetField("dataLines").SetValue(sheet, new[] { record });
+			sheet.Register();
+			return sheet;
+		}
+
+		// A level-1 fire card ability (power 300, break power 100, level step 1.5) hits a water
+		// enemy (HP from level 5000, BP from cost 200, defence 20) three times: each hit is
+		// 300 x 1.5 x 2 (weakness) x 0.8 (defence) = 720, and its break damage 100 x 1.5 x 2 = 300
+		// takes 300 x 0.5 (weakness rate) = 150 BP; BP clamps at 0 and the enemy breaks; on a broken
+		// enemy the hit doubles again and defence no longer counts: 300 x 1.5 x 2 x 2 = 1800.
+		[Fact]
+		public void CardAbilityHitsWearDownEnemyHpAndBpUntilItBreaks()
+		{
+			int[] source = new int[95];
+			source[0] = (int)BattleDamageSourceType.BAD_KIND_DAMAGE;
+			source[1] = 300;	// power
+			source[3] = 100;	// break power
+			source[6] = 1;		// fire
+			source[81] = 1;		// break damage wears down BP
+			DatasheetBase[] sheets = {
+				Sheet<ConfigSheet2, ConfigSheet2.Record>(Record<ConfigSheet2.Record>(("_id", "bt_enemy"), ("_level", 5000), ("_cost", 200), ("_tier", (byte)20), ("_param2", (sbyte)1))),
+				Sheet<RecordSheet11, RecordSheet11.Record>(Record<RecordSheet11.Record>(("m2fdc5dfffb1b3d841ac3f8230f882c53", "bt_fire"), ("_intColumns", source))),
+				Sheet<RecordSheet18, RecordSheet18.Record>(Record<RecordSheet18.Record>(("mea95f268a19fafbae355590c72e0af82", "bt_card"), ("m1ed26ba8a7567c4d412cddcb33a7c1b9", "bt_step"))),
+				Sheet<ValueSheet, ValueSheet.ValueRecord>(Record<ValueSheet.ValueRecord>(("me88671433df880c421447702860b99c6", "bt_step"), ("m3f99b7defff5c53589b7140e79997ee6", 1.5f))),
+			};
+			try
+			{
+				GameObject playerObject = new GameObject("bt_player"), enemyObject = new GameObject("bt_enemy");
+				playerObject.AddComponent<Character>();
+				enemyObject.AddComponent<Character>();
+				BattleActor player = new BattleActor("bt_player", playerObject, true, false, 3, string.Empty);
+				BattleActor enemy = new BattleActor("bt_enemy", enemyObject, false, false, 3, "bt_enemy");
+				enemy.Init("bt_enemy", 0, 0, -1);
+				Assert.Equal((5000, 200), (enemy.HpMax, enemy.BpMax));
+
+				// What UseAbility sets for the card before its motion, camera and sound (scene only).
+				typeof(BattleActor).GetField("m_abilityId", Private).SetValue(player, "bt_card");
+				typeof(BattleActor).GetProperty("m_abilityDamageCoef", Private).SetValue(player, BattleUtility.GetDamageCoef(RecordSheet18.Find("bt_card"), 1));
+
+				(int hp, int bp, bool broken)[] expected = { (4280, 50, false), (3560, 0, true), (1760, 0, false) };
+				foreach ((int hp, int bp, bool broken) in expected)
+				{
+					RecordSheet11.Record damageSource = RecordSheet11.Find("bt_fire");
+					BattleDamage.DamageInfo info = null;
+					BattleDamage.CalcDamage(ref info, player, enemy, damageSource, false, false, false);
+					enemy.OnDamage(out bool dead, out bool isBreak, out bool _, info, damageSource);
+					Assert.Equal((hp, bp, false, broken), (enemy.Hp, enemy.Bp, dead, isBreak));
+				}
+				Assert.True(enemy.IsBreak());
+			}
+			finally
+			{
+				foreach (DatasheetBase sheet in sheets) sheet.Unregister();
+			}
+		}
+	}
+}
