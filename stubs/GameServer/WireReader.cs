@@ -42,8 +42,6 @@ namespace GameServer
 			return (long)(n >> 1) ^ -((long)n & 1);
 		}
 
-		public bool Bool() { return UI64() != 0; }
-
 		public byte[] Raw(int size)
 		{
 			if (size < 0 || m_Offset + size > m_Data.Length)

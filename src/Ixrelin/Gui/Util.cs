@@ -675,15 +675,6 @@ namespace Ixrelin.Gui
 		}
 
 		/// <summary>
-		/// The product plays the action with its own finish handler, so its status follows.
-		/// </summary>
-		public static void PlayAction(this GuiProduct product, Constants.Action act)
-		{
-			if (product == null) return;
-			product.PlayAction(act, "OnPlayActionFinished_" + act.ToString());
-		}
-
-		/// <summary>
 		/// Plays the tween group of the action; strCallWhenFinished is sent to callbackTarget (go
 		/// when null) once it ends.
 		/// </summary>

@@ -42,7 +42,6 @@ public class UIWidget : MonoBehaviour
 	protected bool mChanged = true;
 	protected bool mGeometryChanged = true;
 
-	UIPanel mPanel;
 
 	public Color color
 	{
@@ -200,16 +199,6 @@ public class UIWidget : MonoBehaviour
 		get { return transform; }
 	}
 
-	/// <summary>The panel this widget belongs to: the nearest one at or above it.</summary>
-	internal UIPanel panel
-	{
-		get
-		{
-			if (mPanel == null) mPanel = NGUITools.FindInParents<UIPanel>(transform);
-			return mPanel;
-		}
-	}
-
 	public virtual Material material
 	{
 		get { return mMat; }
@@ -222,10 +211,9 @@ public class UIWidget : MonoBehaviour
 		mGeometryChanged = true;
 	}
 
-	/// <summary>The parent changed: the panel is looked up again.</summary>
+	/// <summary>The parent changed: the widget is marked as changed.</summary>
 	internal void ParentHasChanged()
 	{
-		mPanel = null;
 		MarkAsChanged();
 	}
 
