@@ -61,8 +61,7 @@ public class GuiMissBoss : GuiProduct
 					Ixrelin.Sound.SoundManager.SoundCategory.Gui,
 					Ixrelin.Sound.Api.GetSoundResourceName("Resident"),
 					"system_se_kyouteki_hazure",
-					1.0f,
-					0
+					1.0f
 					);
 				liteProduct.ShowHideLayoutControl(true);
 				m_Status = Status.WaitShow;

@@ -269,7 +269,7 @@ public partial class GuiQuestReception : GuiBaseMenu
 				res[i] = false;
 				break;
 			default:
-				// An open slot accepts anyone when its type is NONE, a player whose deck job
+				// An open slot accepts anyone when its type is AUTO, a player whose deck job
 				// matches the slot type, or a reserved slot only when the party was reached by
 				// party ID.
 				res[i] = (nSlotType == Party.Api.PARTY_SLOT_TYPE.PARTY_SLOT_TYPE_AUTO ||

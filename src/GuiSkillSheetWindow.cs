@@ -1182,7 +1182,7 @@ public class GuiSkillSheetWindow : GuiBaseWindow
                                     // server receives both.
                                     if (Ixrelin.Db.Api.IsNeedSyncCardDeck(false))
                                     {
-                                        m_TaskId = Ixrelin.App.Api.AddMainAsyncCommand(Ixrelin.Network.NetworkManager.execCommandCoordinate, new string[]{"CardDeck", "JobSheetAuto"});
+                                        m_TaskId = Ixrelin.App.Api.AddMainAsyncCommand(Ixrelin.Network.NetworkManager.execCommandCoordinate, "CardDeck", "JobSheetAuto");
                                     }
                                     else
                                     {
@@ -1348,7 +1348,7 @@ public class GuiSkillSheetWindow : GuiBaseWindow
 
                     if (Ixrelin.Db.Api.IsNeedSyncCardDeck(false))
                     {
-                        m_TaskId = Ixrelin.App.Api.AddMainAsyncCommand(Ixrelin.Network.NetworkManager.execCommandCoordinate, new string[]{"CardDeck", "JobSheet"});
+                        m_TaskId = Ixrelin.App.Api.AddMainAsyncCommand(Ixrelin.Network.NetworkManager.execCommandCoordinate, "CardDeck", "JobSheet");
                     }
                     else
                     {

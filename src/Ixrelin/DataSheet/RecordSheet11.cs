@@ -1787,9 +1787,9 @@ namespace Ixrelin.DataSheet {
 			[SerializeField] private int[] _intColumns = new int[95];
 			[SerializeField] private float[] _floatColumns = new float[27];
 			[SerializeField] private string[] _stringColumns = new string[10];
-			private int IntColumn(int index) { return (index < _intColumns.Length) ? _intColumns[index] : 0; }
-			private float FloatColumn(int index) { return (index < _floatColumns.Length) ? _floatColumns[index] : 0f; }
-			private string StringColumn(int index) { return (index < _stringColumns.Length && _stringColumns[index] != null) ? _stringColumns[index] : string.Empty; }
+			private int IntColumn(int index) { return _intColumns[index]; }
+			private float FloatColumn(int index) { return _floatColumns[index]; }
+			private string StringColumn(int index) { return _stringColumns[index] ?? string.Empty; }
 			public string GetId() { return Id(); }
 			public int GetKind() { return IntColumn(0); }
 			public int GetPower() { return IntColumn(1); }

@@ -46,8 +46,8 @@ namespace Ixrelin.Renderer
 		{	
 			// バインド型
 			MaterialContext.Bind();
-			// Binding runs only at runtime; in edit mode the surfaces stay without the contexts
-			// that ResetProperty cleared.
+			// Binding runs only at runtime; in edit mode the surfaces keep whatever context was
+			// set last.
 			EdgeContext.Bind();
 		}
 
