@@ -32,6 +32,9 @@ namespace GameServer
 		private readonly Dictionary<Guid, Guid> m_Sessions = new Dictionary<Guid, Guid>();
 		private readonly Dictionary<Guid, Queue<DateTime>> m_Requests = new Dictionary<Guid, Queue<DateTime>>();
 
+		/// <summary>What this server keeps; its host keeps the handshake key there too.</summary>
+		internal StoredState State { get { return m_State; } }
+
 		public GameService(string statePath, string hostName, int requestsPerMinute)
 		{
 			m_StatePath = statePath;
