@@ -585,6 +585,8 @@ namespace Ixrelin.Db
             ShopListType_FAIRY_TICKET,
             ShopListType_CRYSTAL,
             ShopListType_ALL,
+            // The skill sheet's paid skip of a panel and of its final panel: the shop list of panel
+            // tickets and crystal (DbManager.MailItem.isShopFilterType), with no ticket cost.
             SheetSkip,
             SheetFinishSkip,
         }

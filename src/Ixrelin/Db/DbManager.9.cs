@@ -82,6 +82,9 @@ namespace Ixrelin.Db
 				if (type == Api.ShopListType.ShopListType_REVIVAL_TICKET && order != Api.ShopListType.ShopListType_REVIVAL_TICKET)	{ return (false); }
 				if (type == Api.ShopListType.ShopListType_FAIRY_TICKET && order != Api.ShopListType.ShopListType_FAIRY_TICKET)		{ return (false); }
 				if (type == Api.ShopListType.ShopListType_CRYSTAL && order != Api.ShopListType.ShopListType_CRYSTAL)				{ return (false); }
+				// The skill sheet's paid skips list what its ticket mode opens panels with: the panel
+				// tickets and the crystal (SkillPanelTicketKind).
+				if ((type == Api.ShopListType.SheetSkip || type == Api.ShopListType.SheetFinishSkip) && order != Api.ShopListType.ShopListType_PANEL_TICKET && order != Api.ShopListType.ShopListType_CRYSTAL)	{ return (false); }
 
 				if (type == Api.ShopListType.ShopListType_GILL && this.itemPriceType == 0)											{ return (false); }
 

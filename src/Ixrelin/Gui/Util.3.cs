@@ -598,7 +598,9 @@ namespace Ixrelin.Gui
 		}
 
 		/// <summary>
-		/// One ticket is used per buy; lists that are not tickets have no ticket cost (-1).
+		/// The stone price of one ticket: the first listed offer of the ticket GetTicketCount counts
+		/// sold for stones (price type 0), at the sale price, divided by the tickets it holds. Lists
+		/// that are not tickets, or a ticket not sold for stones, have no ticket cost (-1).
 		/// </summary>
 		public static int GetTicketCost(Db.Api.ShopListType type)
 		{
@@ -610,7 +612,11 @@ namespace Ixrelin.Gui
 				case Db.Api.ShopListType.ShopListType_GACHA_TICKET:
 				case Db.Api.ShopListType.ShopListType_REVIVAL_TICKET:
 				case Db.Api.ShopListType.ShopListType_FAIRY_TICKET:
-					return 1;
+					foreach (DbManager.MailItem item in Db.Api.GetShopListItem(type))
+					{
+						if (item.itemPriceType == 0 && item.sItem == _GetShopListItem(type, 0)) return Db.Api.GetShopSalePrice(Db.Api.GetShopSaleId(), item.itemPrice) / item.itemCount;
+					}
+					break;
 			}
 			return -1;
 		}

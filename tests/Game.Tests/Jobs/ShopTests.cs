@@ -55,5 +55,44 @@ namespace Game.Tests.Jobs
 				}
 			}
 		}
+
+		static ShopSheet.ShopRecord Sale(string key, string item, int count, int price, int priceType, int index)
+		{
+			return Sheets.Record<ShopSheet.ShopRecord>(("_key", key), ("_label", "on"), ("_firstText", item), ("_fifthValue", count),
+				("_sixthValue", price), ("_seventhValue", priceType), ("_fourthValue", index));
+		}
+
+		// Short of tickets, the shop asks for the stones the missing ones cost at the price of the
+		// ticket's stone offer (100 for 2: 50 each), not its gil offer: need 3, held 1 asks 100. The
+		// skill sheet's paid skip opens the list of panel tickets and crystal.
+		[Fact]
+		public void MissingTicketsAskStonesAtTheShopPriceAndSheetSkipListsPanelTickets()
+		{
+			DbManager db = DbManager.Instance;
+			uint held = db._ticket[1], free = db._serviceMagicStone;
+			uint[] paid = db._magicStone;
+			using (Sheets.Load<ShopSheet, ShopSheet.ShopRecord>(Sale("s0201", "iStaminaTicket", 1, 900, 1, 1),
+				Sale("s0202", "iStaminaTicket", 2, 100, 0, 2), Sale("s0203", "iPanelTicket2", 1, 30, 0, 3), Sale("s0204", "iCrystal", 1, 10, 0, 4)))
+			{
+				try
+				{
+					db._ticket[1] = 1;
+					db._magicStone = new uint[] { 99, 0, 0, 0 };
+					db._serviceMagicStone = 0;
+					var param = new GuiPopUpItemShop.Param(null, DbApi.ShopListType.ShopListType_STAMINA_TICKET, 3);
+					Assert.Equal(GuiPopUpItemShop.Result.BuyStone, GuiPopUpItemShop.CheckBuyFlow(param));
+					Assert.Equal(100, param.m_iNeedStone);
+
+					Assert.Equal(GuiPopUpItemShop.Result.BuyList, GuiPopUpItemShop.CheckBuyFlow(new GuiPopUpItemShop.Param(null, DbApi.ShopListType.SheetSkip)));
+					Assert.Equal(new[] { "s0203", "s0204" }, DbApi.GetShopListItem(DbApi.ShopListType.SheetSkip).Select(o => o.sTitle));
+				}
+				finally
+				{
+					db._ticket[1] = held;
+					db._magicStone = paid;
+					db._serviceMagicStone = free;
+				}
+			}
+		}
 	}
 }
