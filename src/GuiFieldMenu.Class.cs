@@ -264,13 +264,13 @@ public partial class GuiFieldMenu : GuiProduct {
     }
 
     /// <summary>
-    /// 地域MAPアイコンの種類 (ギミックの Capacity 値)。偶数が大アイコン、6/7 はアリーナ。
+    /// 地域MAPアイコンの種類 (ギミックの Capacity 値)。0/2/4 が大アイコン、6/7 はアリーナ。0/2/4/6 がテレポ先。
     /// </summary>
     public enum RegionMapIconType {
         Visit = 0,
         Move = 2,
         SearchMove = 4,
-        Treasure = 8,
+        Treasure = 6,
     }
 
     /// <summary>

@@ -403,7 +403,7 @@ public class GuiSearchID : GuiProduct
 		{
 			return;
 		}
-		// Bit 1 of flags chooses the action. When it is clear, a follow is attempted; when it is
+		// Bit 0 of flags chooses the action. When it is clear, a follow is attempted; when it is
 		// set, the player is unfollowed.
 		if ((byte)((byte)this._foundOuterPlayer.flags & 1) == 0)
 		{

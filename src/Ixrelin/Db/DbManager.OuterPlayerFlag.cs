@@ -10,7 +10,7 @@ namespace Ixrelin.Db
 		{
 			None = 0,
 			FRIEND = 1 << 0,
-			FLOW = 1 << 1,
+			FLOW = 1 << 0,	// the follow bit, that of FRIEND: the screens read bit 0
 			SUPPORTER = 1 << 2,
 		}
 	}

@@ -211,10 +211,10 @@ namespace Ixrelin.Gui
 			End_OtherMenu = Begin_OtherMenu + 17,
 			Max_OtherMenu = End_OtherMenu - Begin_OtherMenu - 1,
 			/// <summary>
-			/// Titles of the login bonus lists; outside every tab range.
+			/// Titles of the login bonus lists: those of their menus.
 			/// </summary>
-			ListLoginBonusTop = 600,
-			ListLoginBonusSpecialRewardTop,
+			ListLoginBonusTop = LoginBonus,
+			ListLoginBonusSpecialRewardTop = LoginBonusSpecial,
 		};
 
 		private GuiMainMenu.TabKind m_ActiveTab = GuiMainMenu.TabKind.Home;

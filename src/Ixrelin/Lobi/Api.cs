@@ -213,8 +213,7 @@ namespace Ixrelin.Lobi
                 return;
             }
 
-            // Without a region filter, area_ is forced to ALL, so the area key is still added,
-            // using the current area.
+            // Without a region filter, area_ is forced to ALL, which is OFF: no area key either.
             if (region_ == LobiWebViewTypeRegion.LobiWebViewTypeRegion_OFF)
             {
                 area_ = LobiWebViewTypeArea.LobiWebViewTypeArea_ALL;

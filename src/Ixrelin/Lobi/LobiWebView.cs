@@ -18,7 +18,7 @@ namespace Ixrelin.Lobi
         /// Each _MAX entry counts the values above it; new ones go before it.
         /// </summary>
         LobiWebViewTypeJob_MAX,
-        LobiWebViewTypeJob_OFF,              ///< 絞り込まない
+        LobiWebViewTypeJob_OFF = LobiWebViewTypeJob_ALL,              ///< 絞り込まない
     };
 
     public enum LobiWebViewTypeArea
@@ -28,7 +28,7 @@ namespace Ixrelin.Lobi
 
 
         LobiWebViewTypeArea_MAX,
-        LobiWebViewTypeArea_OFF,              ///< 絞り込まない
+        LobiWebViewTypeArea_OFF = LobiWebViewTypeArea_ALL,              ///< 絞り込まない
     };
 
     public enum LobiWebViewTypeRegion
@@ -37,7 +37,7 @@ namespace Ixrelin.Lobi
         LobiWebViewTypeRegion_NOW,
 
         LobiWebViewTypeRegion_MAX,
-        LobiWebViewTypeRegion_OFF,              ///< 絞り込まない
+        LobiWebViewTypeRegion_OFF = LobiWebViewTypeRegion_ALL,              ///< 絞り込まない
     };
 
     public enum LobiWebViewTypeScore
@@ -50,6 +50,6 @@ namespace Ixrelin.Lobi
         LobiWebViewTypeScore_TYPE5,
 
         LobiWebViewTypeScore_MAX,
-        LobiWebViewTypeScore_OFF,              ///< 絞り込まない
+        LobiWebViewTypeScore_OFF = LobiWebViewTypeScore_ALL,              ///< 絞り込まない
     };
 }
