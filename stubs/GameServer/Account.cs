@@ -11,6 +11,7 @@ namespace GameServer
 		/// <summary>The 6-byte id players see and type, as 12 hex digits.</summary>
 		public string PlayerId { get; set; }
 		public byte[] Save { get; set; }
+		/// <summary>The warehouse and party item data in the forms of SaveData; null until first stored.</summary>
 		public byte[] WareHouse { get; set; }
 		public byte[] PartyItem { get; set; }
 		public List<string> Following { get; set; } = new List<string>();

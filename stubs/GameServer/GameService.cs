@@ -1,9 +1,11 @@
 // The calls of the game client (src/Ixrelin/Network/IxrelinClient.cs, IxrelinPartyClient.cs,
 // IxrelinClientLite.cs), answered from the accounts this server registered and the data it keeps
 // for them. It runs no game rules: calls that would change the player's progress answer with the
-// save data as it is kept; only what the server itself stores (profile text, bound accounts,
-// follows, codes, device tokens) changes. Store receipts are refused, as this machine has no store
-// key to check a signature with, and there is no party server.
+// save data as it is kept; only what the server itself stores (profile text and the name-entered
+// flag, bound accounts, follows, codes, device tokens, cards moved to and from the warehouse, party
+// settings and stamps) changes. No scores are ranked. Store receipts are refused, as this machine
+// has no store key to check a signature with. It is also the party server: parties (Party.cs) are
+// kept in memory, with their members, readiness and stamps, and no battle is run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +18,7 @@ namespace GameServer
 		// Values of the client's Ixrelin.Network.ErrorCode.
 		private const uint MiscError = 1, DataConflict = 3, NotFound = 4, BadSignature = 5, Restricted = 6;
 		private const uint CommandStringChangeName = 0, CommandStringBindAccount = 3;
+		private const uint ToWareHouse = 0, WareHouseFavorites = 2;
 		private const int PlayersListed = 20;
 
 		private sealed class ServerError : Exception
@@ -31,6 +34,7 @@ namespace GameServer
 		private readonly int m_RequestsPerMinute;
 		private readonly Dictionary<Guid, Guid> m_Sessions = new Dictionary<Guid, Guid>();
 		private readonly Dictionary<Guid, Queue<DateTime>> m_Requests = new Dictionary<Guid, Queue<DateTime>>();
+		private readonly Dictionary<int, Party> m_Parties = new Dictionary<int, Party>();
 
 		/// <summary>What this server keeps; its host keeps the handshake key there too.</summary>
 		internal StoredState State { get { return m_State; } }
@@ -128,9 +132,9 @@ namespace GameServer
 						uint type = r.UI32();
 						r.SI64();
 						string text = r.Str();
-						if (type == CommandStringChangeName)
+						if (type == CommandStringChangeName && SaveData.SetText(account.Save, SaveData.NameOffset, SaveData.NameLength, text))
 						{
-							SaveData.SetText(account.Save, SaveData.NameOffset, SaveData.NameLength, text);
+							SaveData.SetFlag(account.Save, SaveData.UserNameEntered);
 						}
 						else if (type == CommandStringBindAccount && text.Length == SaveData.BindAccountLength * 2)
 						{
@@ -149,15 +153,19 @@ namespace GameServer
 				case "ComposeCard":
 				case "EvolveCard":
 				case "AutoSaleCard":
-				case "WareHouse":
 				case "OpenRegion":
 				case "InquireInfomaion":
 					w.Bytes(account.Save);
 					return;
+				case "WareHouse":
+					WareHouse(account, r.UI32(), r.UI32Array());
+					w.Bytes(account.Save);
+					return;
 				case "ExecWareHouse":
-					w.Bytes(account.WareHouse);
+					w.Bytes(account.WareHouse ?? new byte[SaveData.WareHouseSize]);
 					return;
 				case "ExecPartyItem":
+					PartyItem(account, r);
 					w.Bytes(account.PartyItem);
 					return;
 
@@ -193,8 +201,9 @@ namespace GameServer
 					WritePlayers(w, m_State.Accounts.Where(a => a != account).OrderByDescending(a => a.LastLogin), 0, PlayersListed);
 					return;
 				case "GetRanking":
-					// No scores are ranked here: every list of the ranking is empty.
-					w.UI32(0).UI32(0).UI32(0).UI32(0).UI32(0).UI32(0).UI32(0);
+					// No scores are ranked here: the caller's own record is unranked (rank 0, no
+					// battles, no score) and every other list is empty.
+					w.UI32(0).UI32(1).SI64(0).SI64(0).SI64(0).UI32(0).UI32(0).UI32(0).UI32(0).UI32(0);
 					return;
 				case "GetCounterValues":
 					{
@@ -230,19 +239,235 @@ namespace GameServer
 					}
 
 				case "FindHost":
-					// The party search list (src/Ixrelin/Party/FindPartyIdList.cs): a count and six
-					// ids in 160 bytes. No party is open here.
-					w.Bytes(new byte[160]);
+					// The open parties, newest first. The level, element and role filters name
+					// quest sheet data this server does not hold, so they are not applied.
+					w.Bytes(Party.List(m_Parties.Values.Where(p => p.IsOpen).OrderByDescending(p => p.CreateTime).Take(Party.Listed).ToList()));
 					return;
 				case "GetRemoteAddress":
 					w.Str(m_HostName);
 					return;
 				case "GetServerAddress":
 					// IPAddress.Any is the client's "no such party".
-					w.Str("0.0.0.0");
+					w.Str(m_Parties.ContainsKey((int)r.SI64()) ? m_HostName : "0.0.0.0");
 					return;
+
+				case "CreateParty":
+					{
+						var party = new Party { Id = NewPartyId(), QuestId = r.Str(), Level = (uint)r.SI64(), CreateTime = Party.Now };
+						for (int i = 0; i < Party.Members; ++i)
+						{
+							party.Roles[i] = (uint)r.SI64();
+						}
+						party.Comment = r.Str();
+						party.Host = Math.Max(0, Array.IndexOf(party.Roles, Party.SlotMy));
+						party.Join(party.Host, account, false);
+						party.ReadyDecide[party.Host] = 1;
+						m_Parties[party.Id] = party;
+						w.Bytes(party.Header());
+						return;
+					}
+				case "FindParty":
+					{
+						Party party;
+						m_Parties.TryGetValue((int)r.SI64(), out party);
+						w.Bytes(Party.List(party == null ? new Party[0] : new[] { party }));
+						return;
+					}
+				case "JoinParty":
+					{
+						// The slot, with bit 28 set when the joiner pays stamina.
+						Party party = PartyOf(r.SI64());
+						int slot = (int)r.SI64(), index = slot & ~(1 << 28);
+						if (party.SlotOf(account) < 0 && party.CanJoin(index))
+						{
+							party.Join(index, account, slot != index);
+						}
+						w.Bytes(party.Header());
+						return;
+					}
+				case "FixParty":
+					{
+						// A deck of -1 takes the member's ready back (OK_CANCEL), any other confirms it.
+						Party party = PartyOf(r.SI64());
+						r.UI64();
+						int slot = party.SlotOf(account);
+						long deck = r.SI64();
+						if (slot >= 0)
+						{
+							party.ReadyDecide[slot] = deck < 0 ? 2u : 1u;
+							party.ReadyPartyTime[slot] = Party.Now;
+						}
+						w.Bytes(party.Header());
+						return;
+					}
+				case "UpdateParty":
+					{
+						// The host's ready starts the party.
+						Party party = PartyOf(r.SI64());
+						r.UI64();
+						int slot = party.SlotOf(account);
+						long ready = r.SI64();
+						uint stamp = r.UI32();
+						if (slot >= 0)
+						{
+							party.Update(slot, stamp);
+							if (ready == 1 && slot == party.Host)
+							{
+								party.ReadyTime = Party.Now;
+								party.Step = 1;
+							}
+						}
+						w.Bytes(party.Header());
+						return;
+					}
+				case "LeaveParty":
+					{
+						Party party = PartyOf(r.SI64());
+						int slot = party.SlotOf(account);
+						if (slot >= 0)
+						{
+							party.Leave(slot);
+							if (party.Member.All(m => m == null))
+							{
+								m_Parties.Remove(party.Id);
+							}
+						}
+						w.Bytes(party.Header());
+						return;
+					}
+				case "UpdatePartyBattle":
+				case "UpdateSnapPartyBattle":
+				case "SnapPartyBattle":
+					{
+						// Word 0 of the battle words is the party, 1 the snapshot's magic, 17 the
+						// member's exit (NetworkManager.execPartyCommand).
+						uint[] battle = r.UI32Array();
+						byte[] snap = method == "SnapPartyBattle" ? r.Bytes() : null;
+						r.UI64();
+						uint stamp = r.UI32();
+						Party party = PartyOf(battle[0]);
+						int slot = party.SlotOf(account);
+						if (slot >= 0)
+						{
+							party.Update(slot, stamp);
+							party.Exit[slot] = (byte)battle[17];
+							if (snap != null && snap.Length > 0)
+							{
+								party.Snap = snap;
+								party.SnapMagic = battle[1];
+								party.SnapTime = Party.Now;
+							}
+						}
+						w.Bytes(method == "UpdatePartyBattle" ? party.Common() : party.CommonAndSnap());
+						return;
+					}
 			}
-			throw new ServerError(NotFound, "No party server on this machine: " + method);
+			throw new ServerError(NotFound, "No such call: " + method);
+		}
+
+		/// <summary>
+		/// The party, or one without members (the client's "no such party": the host is lost).
+		/// </summary>
+		private Party PartyOf(long id)
+		{
+			Party party;
+			return m_Parties.TryGetValue((int)id, out party) ? party : new Party();
+		}
+
+		private int NewPartyId()
+		{
+			int id;
+			do
+			{
+				id = RandomNumberGenerator.GetInt32(10000000, 100000000);
+			} while (m_Parties.ContainsKey(id));
+			return id;
+		}
+
+		/// <summary>
+		/// The warehouse calls (NetworkManager "ToWareHouse", "FromWareHouse", "WareHouse"): type
+		/// 0 moves cards of the card box to the warehouse, 1 back, each given as its local index
+		/// + 1 (0: none; a warehouse card's local index is 0x4000 | its record); type 2 sets the
+		/// favourite flag of every warehouse card from one bit a card, 16 to a word.
+		/// </summary>
+		private static void WareHouse(Account account, uint type, uint[] cards)
+		{
+			if (account.WareHouse == null)
+			{
+				account.WareHouse = new byte[SaveData.WareHouseSize];
+				SaveData.SetFlag(account.Save, SaveData.WareHouseCreated);
+			}
+			byte[] box = account.Save, house = account.WareHouse;
+			for (int i = 0; i < cards.Length; ++i)
+			{
+				if (type == WareHouseFavorites)
+				{
+					for (int bit = 0; bit < 16; ++bit)
+					{
+						int flags = SaveData.WareHouseCardsOffset + (i * 16 + bit) * SaveData.CardSize + SaveData.CardFlags;
+						house[flags] = (byte)((cards[i] >> bit & 1) != 0 ? house[flags] | 2 : house[flags] & ~2);
+					}
+				}
+				else if (cards[i] != 0 && !(type == ToWareHouse
+					? SaveData.MoveCard(box, SaveData.CardsOffset, (int)cards[i] - 1, house, SaveData.WareHouseCardsOffset, SaveData.WareHouseCardCount)
+					: SaveData.MoveCard(house, SaveData.WareHouseCardsOffset, (int)(cards[i] - 1) & 0x3FFF, box, SaveData.CardsOffset, SaveData.CardCount)))
+				{
+					throw new ServerError(DataConflict, "No such card, or no free place for it");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Keeps what the client sends of its party settings (unless the party index is
+		/// 0xffffffff: no role info), find filters and stamps in the party item data. The stamp
+		/// tables come as 3 rows of 8: six 12-bit words, then two words of their packed top
+		/// nibbles, which the form holds back in the words.
+		/// </summary>
+		private static void PartyItem(Account account, WireReader r)
+		{
+			byte[] data = account.PartyItem ?? (account.PartyItem = new byte[SaveData.PartyItemSize]);
+			SaveData.SetFlag(account.Save, SaveData.PartyItemCreated);
+			uint index = r.UI32();
+			uint[] roles = r.UI32Array(), levels = r.UI32Array();
+			string[] comments = r.StrArray();
+			if (index != uint.MaxValue)
+			{
+				data[SaveData.PartyIndexOffset] = (byte)index;
+				for (int i = 0; i < roles.Length; ++i)
+				{
+					data[SaveData.PartyRoleOffset + i] = (byte)roles[i];
+				}
+				for (int i = 0; i < levels.Length; ++i)
+				{
+					data[SaveData.PartyLevelOffset + i] = (byte)levels[i];
+				}
+				for (int i = 0; i < comments.Length; ++i)
+				{
+					SaveData.SetText(data, SaveData.PartyCommentOffset + i * SaveData.PartyCommentLength, SaveData.PartyCommentLength, comments[i]);
+				}
+			}
+			BitConverter.GetBytes((ushort)r.UI32()).CopyTo(data, SaveData.FindFilterOffset);
+			BitConverter.GetBytes((ushort)r.UI32()).CopyTo(data, SaveData.FindFilterOffset + 2);
+			uint[] pages = r.UI32Array();
+			for (int i = 0; i < pages.Length; ++i)
+			{
+				BitConverter.GetBytes((ushort)pages[i]).CopyTo(data, SaveData.StampPageOffset + i * 2);
+			}
+			foreach (int offset in SaveData.StampInfoOffsets)
+			{
+				uint[] info = r.UI32Array();
+				for (int word = 0; word < 18; ++word)
+				{
+					int row = word / 6 * 8, k = word % 6;
+					uint top = info[row + 6 + k / 3] >> 4 * (k % 3) & 0xF;
+					BitConverter.GetBytes((ushort)(info[row + k] & 0xFFF | top << 12)).CopyTo(data, offset + word * 2);
+				}
+			}
+			uint[] table = r.UI32Array();
+			for (int i = 0; i < table.Length; ++i)
+			{
+				BitConverter.GetBytes(table[i]).CopyTo(data, SaveData.StampTableNewOffset + i * 4);
+			}
 		}
 
 		private void Register(WireReader r, WireWriter w)

@@ -1,8 +1,11 @@
 // The server save data the client reads (src/Ixrelin/Db/DbManager.6.cs, layout version 7): the
 // four regions (server, region, temporary, debug) one after the other, the header giving their
 // offsets. A new account's save is all zero apart from the header and its player id; the server
-// writes only the fields it keeps itself (name, comment, bound account), at the offsets the
-// client reads them from.
+// writes only the fields it keeps itself (name, comment, bound account, the world flag bits of
+// what it holds, the card box cards it moves to and from the warehouse), at the offsets the
+// client reads them from. Beside it the server keeps two forms of src/Ixrelin/Db/DbManager.5.cs:
+// the warehouse (ServerToWareHouseServerSaveData) and the party items
+// (ServerToPartyItemServerSaveData).
 using System;
 using System.Text;
 
@@ -16,6 +19,8 @@ namespace GameServer
 		private const int TemporarySize = 64 * 1024;
 		private const int DebugSize = 4 * 1024;
 
+		public const int WorldFlagOffset = 12;
+		public const uint WareHouseCreated = 0x4, PartyItemCreated = 0x10, UserNameEntered = 0x40000;
 		public const int RegionOffsetsOffset = 16;	// region, temporary, debug, end
 		public const int JobLevelOffset = 76;
 		public const int NameOffset = 41448;		// also NetworkManager.OFFSET_PLAYER_NAME
@@ -25,6 +30,21 @@ namespace GameServer
 		public const int PlayerIdOffset = 41568;
 		public const int CommentOffset = 43112;
 		public const int CommentLength = 128;
+
+		// A card record (DbManager.7.cs SetupCardInfo) opens with its own index + 1 (0: free) and
+		// holds its flags (bit 1: favourite) at byte 13. The card box follows the 100 job cards.
+		public const int CardSize = 32, CardFlags = 13;
+		public const int CardsOffset = 8520, CardCount = 1024;
+		public const int WareHouseCardsOffset = 16, WareHouseCardCount = 2048;
+		public const int WareHouseSize = WareHouseCardsOffset + WareHouseCardCount * CardSize;
+
+		// The party item form: item counts and quest masks (kept by the server), then what the
+		// client sends of its party settings and stamps.
+		public const int PartyItemSize = 4044;
+		public const int PartyRoleOffset = 2304, PartyLevelOffset = 2328, PartyIndexOffset = 2334;
+		public const int PartyCommentOffset = 2336, PartyCommentLength = 128;
+		public const int FindFilterOffset = 3104, StampTableNewOffset = 3248, StampPageOffset = 3412;
+		public static readonly int[] StampInfoOffsets = { 3376, 3936, 3972, 4008 };
 
 		public static byte[] New(byte[] playerId)
 		{
@@ -51,6 +71,36 @@ namespace GameServer
 			Array.Clear(save, offset, length);
 			bytes.CopyTo(save, offset);
 			return true;
+		}
+
+		public static void SetFlag(byte[] save, uint flag)
+		{
+			BitConverter.GetBytes(BitConverter.ToUInt32(save, WorldFlagOffset) | flag).CopyTo(save, WorldFlagOffset);
+		}
+
+		/// <summary>
+		/// Moves the card of record `slot` in one card list to the first free record of another,
+		/// numbered for that record. False when the record is free or the other list is full.
+		/// </summary>
+		public static bool MoveCard(byte[] from, int fromOffset, int slot, byte[] to, int toOffset, int toCount)
+		{
+			int source = fromOffset + slot * CardSize;
+			if (BitConverter.ToInt16(from, source) <= 0)
+			{
+				return false;
+			}
+			for (int i = 0; i < toCount; ++i)
+			{
+				int target = toOffset + i * CardSize;
+				if (BitConverter.ToInt16(to, target) <= 0)
+				{
+					Buffer.BlockCopy(from, source, to, target, CardSize);
+					BitConverter.GetBytes((short)(i + 1)).CopyTo(to, target);
+					Array.Clear(from, source, CardSize);
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public static string GetText(byte[] save, int offset, int length)

@@ -1,5 +1,6 @@
 // Reads the game client's wire format (see src/Ixrelin/Network/IxrelinConnection.cs): LEB128
-// varints, zigzag varints, varint-length UTF-8 strings and byte arrays, raw 16-byte GUIDs.
+// varints, zigzag varints, varint-length UTF-8 strings and byte arrays, raw 16-byte GUIDs, and
+// arrays of numbers or strings after their varint count.
 using System;
 using System.IO;
 using System.Text;
@@ -59,6 +60,16 @@ namespace GameServer
 		public string Str() { return Encoding.UTF8.GetString(Bytes()); }
 
 		public Guid Guid() { return new Guid(Raw(16)); }
+
+		public uint[] UI32Array()
+		{
+			var result = new uint[UI32()];
+			for (int i = 0; i < result.Length; ++i)
+			{
+				result[i] = UI32();
+			}
+			return result;
+		}
 
 		public string[] StrArray()
 		{
