@@ -172,7 +172,7 @@ namespace GameServer
 				case "FindPlayer":
 					{
 						Account found = FindByPlayerId(r.Str());
-						w.Bytes(found == null ? null : OuterPlayer(found));
+						w.Bytes(found == null ? null : OuterPlayer(found, account));
 						return;
 					}
 				case "Follow":
@@ -192,13 +192,13 @@ namespace GameServer
 					account.Following.Remove(r.Str());
 					return;
 				case "GetFollowing":
-					WritePlayers(w, account.Following.Select(FindByPlayerId).Where(a => a != null), r.UI32(), r.UI32());
+					WritePlayers(w, account, account.Following.Select(FindByPlayerId).Where(a => a != null), r.UI32(), r.UI32());
 					return;
 				case "GetFollowers":
-					WritePlayers(w, m_State.Accounts.Where(a => a.Following.Contains(account.PlayerId)), r.UI32(), r.UI32());
+					WritePlayers(w, account, m_State.Accounts.Where(a => a.Following.Contains(account.PlayerId)), r.UI32(), r.UI32());
 					return;
 				case "GetPlayers":
-					WritePlayers(w, m_State.Accounts.Where(a => a != account).OrderByDescending(a => a.LastLogin), 0, PlayersListed);
+					WritePlayers(w, account, m_State.Accounts.Where(a => a != account).OrderByDescending(a => a.LastLogin), 0, PlayersListed);
 					return;
 				case "GetRanking":
 					// No scores are ranked here: the caller's own record is unranked (rank 0, no
@@ -607,26 +607,27 @@ namespace GameServer
 			return RandomNumberGenerator.GetString("ABCDEFGHJKLMNPQRSTUVWXYZ23456789", length);
 		}
 
-		private static void WritePlayers(WireWriter w, IEnumerable<Account> accounts, uint offset, uint count)
+		private static void WritePlayers(WireWriter w, Account viewer, IEnumerable<Account> accounts, uint offset, uint count)
 		{
 			var list = accounts.Skip((int)Math.Min(offset, int.MaxValue)).Take((int)Math.Min(count, int.MaxValue)).ToList();
 			w.UI32((uint)list.Count);
 			foreach (Account account in list)
 			{
-				w.Bytes(OuterPlayer(account));
+				w.Bytes(OuterPlayer(account, viewer));
 			}
 		}
 
 		/// <summary>
-		/// A player as other players see it (src/Ixrelin/Db/DbManager.4.cs, DecodeOuterPlayer,
-		/// version 0): id, name, comment, last login, job level, current deck, no decks.
+		/// A player as the viewer sees it (src/Ixrelin/Db/DbManager.4.cs, DecodeOuterPlayer,
+		/// version 2): id, name, comment, last login, job level, current deck, no decks, no rental
+		/// card or fairy, no region, no ranking, and the flags: bit 0 when the viewer follows it.
 		/// </summary>
-		private static byte[] OuterPlayer(Account account)
+		private static byte[] OuterPlayer(Account account, Account viewer)
 		{
 			var id = new byte[8];
 			Convert.FromHexString(account.PlayerId).CopyTo(id, 0);
 			return new WireWriter()
-				.UI32(0)
+				.UI32(2)
 				.Raw(id)
 				.Str(SaveData.GetText(account.Save, SaveData.NameOffset, SaveData.NameLength))
 				.Str(SaveData.GetText(account.Save, SaveData.CommentOffset, SaveData.CommentLength))
@@ -634,6 +635,10 @@ namespace GameServer
 				.UI32(BitConverter.ToUInt16(account.Save, SaveData.JobLevelOffset))
 				.UI32(0)
 				.UI32(0)
+				.UI32(0).UI32(0).UI32(0).UI32(0).Str(string.Empty)
+				.UI32(0).UI32(0)
+				.UI32(0).UI32(0)
+				.UI32(viewer.Following.Contains(account.PlayerId) ? 1u : 0u)
 				.ToArray();
 		}
 	}

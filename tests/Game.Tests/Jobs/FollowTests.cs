@@ -46,6 +46,9 @@ namespace Game.Tests.Jobs
 			Assert.NotEqual(0, (int)(info.OuterPlayer.flags & DbManager.OuterPlayerFlag.FRIEND));
 			Assert.Single(me.GetFollowing(0, 10));
 			Assert.Single(other.GetFollowers(0, 10));
+			// A new search shows the player as followed: the next tap unfollows.
+			DbApi.SetFoundOuterPlayer(me.FindPlayer(id));
+			Assert.Equal(1, (byte)DbManager.Instance._foundOuterPlayer.flags & 1);
 
 			me.Unfollow(id);
 			info.SetFollow(false);
