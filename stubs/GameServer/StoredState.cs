@@ -12,6 +12,8 @@ namespace GameServer
 		public Dictionary<string, Guid> SecretCodes { get; set; } = new Dictionary<string, Guid>();
 		public Dictionary<string, string> PresentCodes { get; set; } = new Dictionary<string, string>();
 		public Dictionary<string, long> Counters { get; set; } = new Dictionary<string, long>();
+		/// <summary>The handshake's RSA key pair (PKCS#1, base64), made when the server first starts.</summary>
+		public string RsaKey { get; set; }
 
 		public static StoredState Load(string path)
 		{

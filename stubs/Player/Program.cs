@@ -1,11 +1,13 @@
 // The host example: does Unity's part and no more. It lays out the data folder (the shipped template gamedata/
 // copied in), points the engine at it, builds the boot scene (one GameObject carrying MainLoop, MainLoopMiddle
 // and MainLoopEnd, found by name in the Game assembly) and runs frames through UnityEngine.PlayerLoop. It also
-// starts the stand-in game server (stubs/GameServer) on 127.0.0.1.
+// starts the stand-in game server (stubs/GameServer) on 127.0.0.1 and puts its RSA modulus into the game's
+// settings.
 //   dotnet run --project stubs/Player -- [--frames N] [--data DIR]
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -32,8 +34,9 @@ static class Program
 		PlayerLoop.SetDataFolder(data);
 		PlayerLoop.ScriptOrder.AddRange(BootScripts);
 		// The stand-in game server on this machine, at the ports the shipped config names.
-		using IDisposable server = template == null ? null
+		using GameServer.GameServerHost server = template == null ? null
 			: GameServer.GameServerHost.Start(Path.Combine(template, "server"), 18443, 18080, Path.Combine(data, "gameserver-state.json"));
+		if (server != null) { SetServerKey(Path.Combine(data, Ixrelin.App.Api.GetDataName(), "config.txt"), server.RsaModulus); }
 
 		BuildBootScene(Assembly.Load("Game"));
 
@@ -88,6 +91,14 @@ static class Program
 			}
 		}
 		return null;
+	}
+
+	// The server's RSA modulus goes into the game's settings (read by MainLoop.Start), in place of an older one.
+	static void SetServerKey(string config, string modulus)
+	{
+		const string Key = "game_server_rsa_modulus=";
+		string[] lines = Array.FindAll(File.ReadAllLines(config), l => !l.StartsWith(Key));
+		File.WriteAllLines(config, lines.Append(Key + modulus));
 	}
 
 	// A template file is copied when the data folder lacks it or holds an older copy; what the game wrote

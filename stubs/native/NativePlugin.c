@@ -1,16 +1,28 @@
 /* Stand-in for the game's native plug-in (DllImport "NativePlugin", src/Ixrelin/Common/NativePlugin.cs).
- * getCryKey2: the key it hands out is hidden data of the product; this stand-in has none and returns
- *   NULL, so the caller keeps its own defaults.
+ * getCryKey2: "IV,Key" for App.Api.AesIV/AesKey, 16 hex digits each, computed from its argument (64-bit
+ *   FNV-1a over a label and the value's bytes, one label for the IV, another for the key): this stand-in's
+ *   own key, the same for the same argument.
  * getBattleScoreHash: a real hash (32-bit FNV-1a) over the score and its salt.
  * Physics: an instance that holds no bone groups, so it simulates nothing.
  * getTargetDevice: this machine is none of the listed targets (Unknown). */
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
+
+static uint64_t keyHash(char label, uint32_t value)
+{
+	uint64_t hash = 14695981039346656037ull;
+	hash = (hash ^ (uint8_t)label) * 1099511628211ull;
+	for (int i = 0; i < 4; ++i)
+		hash = (hash ^ ((value >> (8 * i)) & 0xffu)) * 1099511628211ull;
+	return hash;
+}
 
 const char *getCryKey2(uint32_t value)
 {
-	(void)value;
-	return NULL;
+	static char key[34];
+	snprintf(key, sizeof key, "%016llx,%016llx", (unsigned long long)keyHash('I', value), (unsigned long long)keyHash('K', value));
+	return key;
 }
 
 uint32_t getBattleScoreHash(int32_t score, uint32_t salt)

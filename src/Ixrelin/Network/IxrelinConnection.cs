@@ -93,7 +93,7 @@ namespace Ixrelin.Network
 
 		/// <summary>
 		/// TLS 1.2 handshake with TLS_RSA_WITH_AES_128_CBC_SHA: the pre-master secret goes to the
-		/// server under the key built into TlsOutputStream, both sides derive the record keys
+		/// server under its RSA key (TlsOutputStream, from the settings), both sides derive the record keys
 		/// with the SHA-256 PRF, and the Finished messages are checked both ways.
 		/// </summary>
 		private static void Handshake(TlsInputStream input, TlsOutputStream output)

@@ -91,8 +91,9 @@ namespace Ixrelin.Network
 		private static RSACryptoServiceProvider CreateRsaKey()
 		{
 			RSAParameters rsaKeyInfo = new RSAParameters();
-			// placeholder: the server's 1024-bit RSA public key modulus (128 bytes)
-			rsaKeyInfo.Modulus = new byte[128];
+			// placeholder: the server's 1024-bit RSA public key modulus (128 bytes), unless the setting gives it (base64)
+			string modulus = SystemConfig.getConfigString("game_server_rsa_modulus", null);
+			rsaKeyInfo.Modulus = modulus == null ? new byte[128] : Convert.FromBase64String(modulus);
 			rsaKeyInfo.Exponent = new byte[] { 0x01, 0x00, 0x01 };
 
 			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024);

@@ -1,14 +1,12 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
 using GameServer;
 using Ixrelin.Network;
 using Xunit;
 
 namespace Game.Tests.Network
 {
-	// The game-server client against the stand-in server, over plain records (the encrypted
-	// handshake cannot complete: see EncryptedLoginStopsAtTheBuiltInKey).
+	// The game-server client against the stand-in server, over plain records and over the handshake.
 	[Collection("Network")]
 	public class LoginTests : IDisposable
 	{
@@ -68,11 +66,20 @@ namespace Game.Tests.Network
 		}
 
 		[Fact]
-		public void EncryptedLoginStopsAtTheBuiltInKey()
+		public void HandshakeWithAnotherServersKeyIsRefusedAtTheFinished()
 		{
-			// The server answers the hello; the client then cannot encrypt its pre-master secret to
-			// the built-in RSA key, whose modulus is a zero placeholder.
-			Assert.ThrowsAny<CryptographicException>(() => Client(true).Login(Guid.NewGuid(), Guid.NewGuid(), "d", "g", "gl", "os"));
+			// The pre-master secret goes to the other server's key, so this server derives other keys,
+			// finds the client's Finished wrong and closes the connection before its own Finished.
+			using (var other = GameServerHost.Start(Path.Combine(AppContext.BaseDirectory, "no-files")))
+			{
+				Ixrelin.SystemConfig.configCollection["game_server_rsa_modulus"] = other.RsaModulus;
+				try
+				{
+					var refused = Assert.ThrowsAny<Exception>(() => Client(true).Login(Guid.NewGuid(), Guid.NewGuid(), "d", "g", "gl", "os"));
+					Assert.Equal("Invalid TLS Finished", refused.Message);
+				}
+				finally { Ixrelin.SystemConfig.configCollection.Remove("game_server_rsa_modulus"); }
+			}
 		}
 	}
 }

@@ -3,15 +3,15 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using GameServer;
 using Ixrelin.Network;
 using Xunit;
 
 namespace Game.Tests.Network
 {
-	// NetworkManager's login and account file, against the stand-in server. The account file key
-	// comes from the native plug-in, which has none to give (hidden data), so these tests set a key
-	// of their own.
+	// NetworkManager's login and account file, against the stand-in server, with the key the native
+	// plug-in hands out (as MainLoop.Start takes it) and the server's RSA modulus in the settings.
 	[Collection("Network")]
 	public class NetworkManagerLoginTests : IDisposable
 	{
@@ -25,7 +25,8 @@ namespace Game.Tests.Network
 		{
 			typeof(MainLoop).GetField("dataPath", Private).SetValue(null, dir + "/" + Ixrelin.App.Api.GetDataName() + "/");
 			Ixrelin.SystemConfig.configCollection["game_server"] = "127.0.0.1:" + server.GamePort;
-			Ixrelin.App.Api.AesKey = "0123456789abcdef";
+			Ixrelin.SystemConfig.configCollection["game_server_rsa_modulus"] = server.RsaModulus;
+			Ixrelin.App.Api.AesKey = Marshal.PtrToStringAnsi(Ixrelin.Common.NativePlugin.getCryKey2(0)).Split(',')[1];
 			NetworkManager.refrashAccountKey();
 			accountPath = (string)Invoke("GetAccountPath");
 			typeof(NetworkManager).GetField("accountPath", Private).SetValue(NetworkManager.Instance, accountPath);
@@ -37,7 +38,9 @@ namespace Game.Tests.Network
 		{
 			server.Dispose();
 			Ixrelin.App.Api.AesKey = savedKey;
+			typeof(NetworkManager).GetField("accountPath", Private).SetValue(NetworkManager.Instance, string.Empty);
 			Ixrelin.SystemConfig.configCollection.Remove("game_server");
+			Ixrelin.SystemConfig.configCollection.Remove("game_server_rsa_modulus");
 			Directory.Delete(dir, true);
 		}
 
@@ -60,24 +63,31 @@ namespace Game.Tests.Network
 			Assert.Equal("127.0.0.1", account.hostname);
 		}
 
-		[Fact]
-		public void LoginKeepsTheNewAccountAndEndsInTheErrorPathAtTheBuiltInKey()
+		static void Run(IEnumerator job)
 		{
-			// The connection is encrypted (IsEncryptNetwork), and the handshake cannot encrypt to
-			// the built-in RSA key, a zero placeholder: the login fails with NetworkManager's code 12.
-			IEnumerator login = NetworkManager.execLogin(null);
 			var clock = Stopwatch.StartNew();
-			while (login.MoveNext() && clock.ElapsedMilliseconds < 10000)
+			while (job.MoveNext() && clock.ElapsedMilliseconds < 10000)
 			{
 				System.Threading.Thread.Sleep(1);
 			}
+			Assert.False(Ixrelin.Network.Api.IsSessionError());
+		}
 
-			Assert.True(Ixrelin.Network.Api.IsSessionError());
-			Assert.Equal(12, Ixrelin.Network.Api.GetSessionErrorCode());
-			Assert.Equal(Guid.Empty, NetworkManager.Instance.sessionId);
+		[Fact]
+		public void NewAccountRegistersAndTheAccountFileLogsInOverTheEncryptedConnection()
+		{
+			// From an empty folder the login writes new ids to the account file; the server does not
+			// know them yet, so the account is registered and the next login reads the file back.
+			Run(NetworkManager.execLogin(null));
+			Assert.True(Ixrelin.Network.Api.IsSessionNoneAccount());
 			var account = (AccountData)Invoke("ReadAccountData", accountPath);
-			Assert.NotEqual(Guid.Empty, account.userid);
-			Assert.Equal("127.0.0.1", account.hostname);
+
+			Run(NetworkManager.execRegister(null));
+			Assert.False(Ixrelin.Network.Api.IsSessionNoneAccount());
+			Run(NetworkManager.execLogin(null));
+			Assert.False(Ixrelin.Network.Api.IsSessionNoneAccount());
+			Assert.NotEqual(Guid.Empty, NetworkManager.Instance.sessionId);
+			Assert.Equal(account.userid, NetworkManager.Instance.userId);
 		}
 	}
 }

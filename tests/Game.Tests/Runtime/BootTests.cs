@@ -12,12 +12,13 @@ namespace Game.Tests.Runtime
 	public class BootTests
 	{
 		// The boot scene as the Player builds it, over a data folder laid out from gamedata/ with the stand-in
-		// server on the ports gamedata/config.txt names, frames at the Player's pace. INIT_GAME goes through
-		// (the GUI packs are blank placeholders) while the login chain runs; with no AES key (hidden data) the
-		// login ends in NetworkManager's error code 12, and INIT_SERVER's checks take the connection-failure
-		// branch: the reconnect prompt, which then waits for an answer.
+		// server on the ports gamedata/config.txt names and its RSA modulus in the settings, frames at the Player's
+		// pace. INIT_GAME goes through (the GUI packs are blank placeholders) while the login chain runs over the
+		// encrypted connection: the login writes the account file, the server knows no such account, and the data
+		// sheets and texts load. INIT_SERVER's checks then open the user-policy prompt, which waits for an answer
+		// from the system menu, whose prefab is not shipped.
 		[Fact]
-		public void BootEndsAtTheReconnectPromptOfTheServerChecks()
+		public void BootEndsAtTheUserPolicyPromptOfANewAccount()
 		{
 			string source = null;
 			for (DirectoryInfo d = new DirectoryInfo(System.AppContext.BaseDirectory); d != null && source == null; d = d.Parent)
@@ -31,10 +32,11 @@ namespace Game.Tests.Runtime
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
 				File.Copy(f, to);
 			}
-			const int RECONNECT = 1;	// ZoneInitServerState_RECONNECT
+			const int SETUP_WAIT = 24;	// ZoneInitServerState_SETUP_WAIT
 			ZoneStateMachine zone = ZoneStateMachine.Instance;
-			using (GameServerHost.Start(Path.Combine(data, "server"), 18443, 18080))
+			using (GameServerHost server = GameServerHost.Start(Path.Combine(data, "server"), 18443, 18080))
 			{
+				File.AppendAllText(Path.Combine(data, "mobius_data", "config.txt"), "game_server_rsa_modulus=" + server.RsaModulus + "\n");
 				PlayerLoop.SetDataFolder(data);
 				PlayerLoop.ScriptOrder.Clear();
 				PlayerLoop.ScriptOrder.AddRange(new[] { "MainLoop", "MainLoopMiddle", "MainLoopEnd" });
@@ -45,7 +47,7 @@ namespace Game.Tests.Runtime
 				scene.AddComponent<MainLoopEnd>();
 				scene.SetActive(true);
 
-				for (int frame = 0; frame < 900 && !(zone.GetZoneState() == ZoneStateMachine.ZoneState.ZoneState_INIT_SERVER_IDLE && zone.GetZoneStateStep() == RECONNECT); frame++)
+				for (int frame = 0; frame < 900 && !(zone.GetZoneState() == ZoneStateMachine.ZoneState.ZoneState_INIT_SERVER_IDLE && zone.GetZoneStateStep() == SETUP_WAIT); frame++)
 				{
 					PlayerLoop.RunFrame(1f / 30f);
 					Thread.Sleep(33);
@@ -56,9 +58,11 @@ namespace Game.Tests.Runtime
 				GameCommandManager.Instance = new GameCommandManager();
 			}
 			Assert.Equal(ZoneStateMachine.ZoneState.ZoneState_INIT_SERVER_IDLE, zone.GetZoneState());
-			Assert.Equal(RECONNECT, zone.GetZoneStateStep());
-			Assert.True(Ixrelin.Network.Api.IsSessionError());
-			Assert.Equal(12, Ixrelin.Network.Api.GetSessionErrorCode());
+			Assert.Equal(SETUP_WAIT, zone.GetZoneStateStep());
+			Assert.False(Ixrelin.Network.Api.IsSessionError());
+			Assert.True(Ixrelin.Network.Api.IsSessionNoneAccount());
+			Assert.True(File.Exists(Path.Combine(data, "account-127.0.0.1-18443.dat")));
+			Assert.True(Ixrelin.DataSheet.Api.IsExistResidentDatasheet());
 			Directory.Delete(data, true);
 		}
 	}

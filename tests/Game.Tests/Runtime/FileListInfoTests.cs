@@ -15,7 +15,7 @@ namespace Game.Tests.Runtime
 			Directory.CreateDirectory(dir + "Hash/ab");
 			typeof(MainLoop).GetField("dataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
 			string savedKey = Api.AesKey;
-			Api.AesKey = "0123456789abcdef";	// a test's own key: the game's is hidden data
+			Api.AesKey = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(Ixrelin.Common.NativePlugin.getCryKey2(0)).Split(',')[1];
 			try
 			{
 				var info = new FileListInfo();
