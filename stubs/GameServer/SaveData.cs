@@ -16,7 +16,7 @@ namespace GameServer
 		private const short Version = 7;
 		private const int ServerSize = 128 * 1024;
 		private const int RegionSize = 64 * 1024;
-		private const int TemporarySize = 64 * 1024;
+		private const int TemporarySize = 128 * 1024;
 		private const int DebugSize = 4 * 1024;
 
 		public const int WorldFlagOffset = 12;

@@ -45,6 +45,11 @@ namespace Game.Tests.Network
 			var save = new IxrelinClient("127.0.0.1", server.GamePort, false) { SessionId = session }
 				.StartAction((uint)ActionType.ActionType_INIT, 0, 0, 0, string.Empty, -1, -1, -1, 0, 0, 0);
 			Assert.Equal(7, BitConverter.ToInt16(save, 0));
+			// The client reads the whole save (its temporary region included) into a DbManager of its own.
+			var db = Ixrelin.Db.DbManager.Instance;
+			Ixrelin.Db.DbManager.Instance = new Ixrelin.Db.DbManager();
+			try { Ixrelin.Db.DbManager.Instance.ServerToClientServerSaveData(save); }
+			finally { Ixrelin.Db.DbManager.Instance = db; }
 		}
 
 		[Fact]
