@@ -498,7 +498,7 @@ namespace GameServer
 		private void Login(WireReader r, WireWriter w)
 		{
 			Guid userId = r.Guid(), password = r.Guid();
-			string device = string.Join(" / ", r.Str(), r.Str(), r.Str(), r.Str());
+			string device = string.Join(" / ", r.Str(), r.Str(), r.Str(), r.Str()), deviceId = r.Str();
 			Account account = m_State.Accounts.FirstOrDefault(a => a.UserId == userId);
 			if (account == null)
 			{
@@ -508,6 +508,8 @@ namespace GameServer
 			CheckPassword(account, password);
 			CountRequest(account);
 			account.Device = device;
+			// The device that logged in last owns the data: every save answered from now on carries its id.
+			SaveData.SetText(account.Save, SaveData.DeviceIdOffset, SaveData.DeviceIdLength, deviceId);
 			account.LastLogin = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			w.Guid(NewSession(account));
 		}

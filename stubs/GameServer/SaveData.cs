@@ -23,6 +23,7 @@ namespace GameServer
 		public const uint WareHouseCreated = 0x4, PartyItemCreated = 0x10, UserNameEntered = 0x40000;
 		public const int RegionOffsetsOffset = 16;	// region, temporary, debug, end
 		public const int JobLevelOffset = 76;
+		public const int DeviceIdOffset = 41416, DeviceIdLength = 32;	// the device id the client compares with its own
 		public const int NameOffset = 41448;		// also NetworkManager.OFFSET_PLAYER_NAME
 		public const int NameLength = 40;
 		public const int BindAccountOffset = 41496;

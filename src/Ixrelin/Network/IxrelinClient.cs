@@ -143,6 +143,7 @@ namespace Ixrelin.Network
 			req.WriteStr(graphicsName);
 			req.WriteStr(openglVersion);
 			req.WriteStr(operatingSystem);
+			req.WriteStr(NetworkManager.deviceId);
 			var session = ReadGuid(Call(req));
 			SessionId = session;
 			lock (s_Lock)

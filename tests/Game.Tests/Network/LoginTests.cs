@@ -53,6 +53,39 @@ namespace Game.Tests.Network
 		}
 
 		[Fact]
+		public void TheDeviceThatLoggedInLastOwnsTheSave()
+		{
+			Guid user = Guid.NewGuid(), password = Guid.NewGuid();
+			Client().Register(user, password);
+			string first = Ixrelin.App.Api.GetMd5FromString("first"), device = NetworkManager.deviceId;
+			var db = Ixrelin.Db.DbManager.Instance;
+			Func<Guid, bool> otherDevice = session =>
+			{
+				NetworkManager.deviceId = first;
+				Ixrelin.Db.DbManager.Instance = new Ixrelin.Db.DbManager();
+				Ixrelin.Db.DbManager.Instance.ServerToClientServerSaveData(
+					new IxrelinClient("127.0.0.1", server.GamePort, false) { SessionId = session }
+						.StartAction((uint)ActionType.ActionType_INIT, 0, 0, 0, string.Empty, -1, -1, -1, 0, 0, 0));
+				return Ixrelin.Db.Api.IsOtherDeviceData();
+			};
+			try
+			{
+				NetworkManager.deviceId = first;
+				Guid session = Login(user, password);
+				Assert.False(otherDevice(session));
+
+				NetworkManager.deviceId = Ixrelin.App.Api.GetMd5FromString("second");
+				Login(user, password);
+				Assert.True(otherDevice(session));
+			}
+			finally
+			{
+				Ixrelin.Db.DbManager.Instance = db;
+				NetworkManager.deviceId = device;
+			}
+		}
+
+		[Fact]
 		public void ServerErrorsArriveWithTheirCode()
 		{
 			Guid user = Guid.NewGuid(), password = Guid.NewGuid();
