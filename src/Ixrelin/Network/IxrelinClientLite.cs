@@ -33,6 +33,7 @@ namespace Ixrelin.Network
 			req.WriteStr(graphicsName);
 			req.WriteStr(openglVersion);
 			req.WriteStr(operatingSystem);
+			req.WriteStr(NetworkManager.deviceId);
 			m_SessionId = new Guid(IxrelinConnection.Call(m_HostName, m_Port, m_Encrypted, 0, req).ReadBytes(16));
 			return m_SessionId;
 		}
