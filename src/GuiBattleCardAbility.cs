@@ -331,6 +331,7 @@ public class GuiBattleCardAbility : MonoBehaviour {
 		// Jumps the flip tween to its end so every newly shown card starts face down.
 		this.allTweeners.Sample( (int)GuiBattleTweeners.CardAbilityTween.ToPassive, 1f );
 		this.allTweeners.PlayForward( (int)GuiBattleTweeners.CardAbilityTween.Show, true, true );
+		this.currentStatus = Status.Show;
 	}
 
 	/// <summary>
@@ -493,8 +494,7 @@ public class GuiBattleCardAbility : MonoBehaviour {
 		case Status.None:
 			break;
 		case Status.Show:
-			// Show is never assigned in this class, so this step only runs if currentStatus is set
-			// to Show elsewhere.
+			// Show is set by Show(); once its tween ends the card moves on to the loop tween.
 			if( !this.allTweeners.IsPlaying( (int)GuiBattleTweeners.CardAbilityTween.Show ) ) {
 				this.allTweeners.PlayForward( (int)GuiBattleTweeners.CardAbilityTween.Loop, true, true );
 				this.currentStatus = Status.Loop;
