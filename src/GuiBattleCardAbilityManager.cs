@@ -56,6 +56,9 @@ public class GuiBattleCardAbilityManager : MonoBehaviour {
 		for( int i = 0; ( i < this.cardAbilities.Length ) && ( i < buttonInfo.Length ); ++i ) {
 
 			GuiBattleCardAbility card = this.cardAbilities[i];
+			if( card == null ) {
+				continue;
+			}
 			GuiBattleMenu.AbilityButtonInfo info = buttonInfo[i];
 			// An empty icon name marks an empty slot, which is hidden instead of shown.
 			if( !string.IsNullOrEmpty( info.cardIconName ) ) {
