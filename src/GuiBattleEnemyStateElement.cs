@@ -71,8 +71,15 @@ public class GuiBattleEnemyStateElement : MonoBehaviour
 
     public void Hide()
     {
-        // There is no inactive-object shortcut here; IsHidden turns true only after Update sees
-        // the END group stop.
+        // An inactive element goes straight to Sleep; otherwise IsHidden turns true only after
+        // Update sees the END group stop.
+        if (!this.isActiveAndEnabled)
+        {
+            this.gameObject.SetActive(false);
+            status = Status.Sleep;
+            return;
+        }
+
         allTweeners.PlayForward((int)Ixrelin.Gui.Constants.GroupId.END, true, true);
 
         status = Status.Hide;

@@ -207,6 +207,7 @@ namespace UnityEngine
 				}
 			}
 		}
+		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
