@@ -62,6 +62,11 @@ public class GuiBattleManaElementManager : MonoBehaviour
         icon.UIPassiveImmediate();
       }
     }
+
+    for ( int i = 0; i < currentElementCount.Length; i++ )
+    {
+      currentElementCount[i] = i < counts.Length ? counts[i] : 0;
+    }
   }
 
 
