@@ -1086,6 +1086,7 @@ public class GuiBattleMenu : MonoBehaviour
 		if( Ixrelin.App.Api.IsPartyMode() && !actor.IsNeedNotKill() )
 		{
 			//レイドバトルのボスゲージ生成
+			enemyGaugeList[index] = null;
 			for( int i = 0; i < bossGaugeInstanceList.Length ; ++i )
 			{
 				if(bossGaugeInstanceList[i] == null)
@@ -1127,6 +1128,11 @@ public class GuiBattleMenu : MonoBehaviour
 			}
 		}
 				
+		if(enemyGaugeList[index] == null)
+		{
+			return;
+		}
+
 		// The slot index, not the pool index, sets the depth, so a gauge's draw order follows the
 		// slot it is assigned to.
 		GuiBattleEnemyGauge gauge = enemyGaugeList[index].GetComponent<GuiBattleEnemyGauge>();
