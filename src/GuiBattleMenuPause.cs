@@ -464,6 +464,10 @@ public class GuiBattleMenuPause : MonoBehaviour
 		}
 		else
 		{
+			if (this.status == Status.None)
+			{
+				this.Init();
+			}
 			allTweeners.Sample(GuiBattleTweenKind.PauseBackward, 1.0f);
 		}
 	}
