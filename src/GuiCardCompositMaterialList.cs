@@ -322,7 +322,7 @@ public class GuiCardCompositMaterialList : GuiBaseList
 
             m_Item.CardDisplayItem.IsSelect = flag;
 
-            m_Item.CardDisplayItem.RootSprite.alpha = Ixrelin.Db.Api.IsCollectionCardFlag(info.Card.getCard().getId()) ? 1f : 0.5f;
+            m_Item.CardDisplayItem.RootSprite.alpha = (info == null || info.Card == null || Ixrelin.Db.Api.IsCollectionCardFlag(info.Card.getCard().getId())) ? 1f : 0.5f;
         }
     }
     #endregion
