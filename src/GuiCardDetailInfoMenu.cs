@@ -615,7 +615,7 @@ public class GuiCardDetailInfoMenu : GuiProduct, GuiTouchEventComponent.IDragEve
 
             // In the card dictionary the auto-sale flag may have been changed by drag, so the
             // thumbnail is refreshed and, when sorting by auto-sale, the list rebuilt.
-            if ((Ixrelin.Gui.GuiManager.Instance.menuMode == Ixrelin.Gui.GuiManager.MenuMode.CardDictionary) && (m_bShowFromItem) && (m_Item.list is GuiCardThumbnailList)) {
+            if ((Ixrelin.Gui.GuiManager.Instance.menuMode == Ixrelin.Gui.GuiManager.MenuMode.CardDictionary) && (card != null) && (m_bShowFromItem) && (m_Item.list is GuiCardThumbnailList)) {
                 var gui = m_Item.list as GuiCardThumbnailList;
 
                 var isAutoSale = Ixrelin.Db.Api.IsAutoSaleCardFlag(m_ItemInfo.Card.getCard().GetRecordKey());
