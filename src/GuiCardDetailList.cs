@@ -512,17 +512,22 @@ public class GuiCardDetailList : GuiBaseList
 			m_EquipmentList.EquipmentList = itemInfo.JobCard.GetJobList();
 
 			Ixrelin.DataSheet.HashedSheet.HashedRecord // job
-				data = Ixrelin.Db.Api.GetEquipmentDatasheetElem(Ixrelin.Db.Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_JOB, m_EquipmentList.EquipmentList[0]);
+				data = null;
 
 			if( 0 < m_EquipmentList.EquipmentList.Count )
+			{
+				data = Ixrelin.Db.Api.GetEquipmentDatasheetElem(Ixrelin.Db.Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_JOB, m_EquipmentList.EquipmentList[0]);
 				m_EquipmentList.SelectEquip = data;
+			}
 			m_EquipmentList.ReBuild( true );
 
-			SetSuperJob( data );
+			if( data != null )
+				SetSuperJob( data );
 
 			GuiAbilityList.ItemInfo	abilityItemInfo = new GuiAbilityList.ItemInfo( itemInfo.JobCard, true );
 			// The super job key is given so the ability display matches the chosen super job.
-			abilityItemInfo.m_SuperJob = data.GetKey();
+			if( data != null )
+				abilityItemInfo.m_SuperJob = data.GetKey();
 			m_AbilityItem.Set( abilityItemInfo );
 			Util.SetText(	m_AbilityItem.m_LabelTitle );
 
