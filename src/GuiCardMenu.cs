@@ -455,13 +455,13 @@ public class GuiCardMenu : GuiProduct {
             if (this.selectCard.m_ThumbnailList.IsWareHouse)
             {
                 Ixrelin.Db.Api.SetFromWareHouseCardList(localIndexList[0], localIndexList[1], localIndexList[2], localIndexList[3], localIndexList[4], localIndexList[5], localIndexList[6], localIndexList[7], localIndexList[8], localIndexList[9]);
-                // When the warehouse has unsynced changes, they are pushed first. Note that this
-                // queues "ToWareHouse", not "FromWareHouse", after the WareHouse sync.
+                // When the warehouse has unsynced changes, they are pushed first, and
+                // "FromWareHouse" is queued after the WareHouse sync.
                 if (Ixrelin.Db.Api.IsNeedSyncWareHouse())
                 {
                     this.m_TaskId = Ixrelin.App.Api.AddMainAsyncCommand(coordinate, new Ixrelin.Network.NetworkManager.OriginalCommandArg[] {
                         new Ixrelin.Network.NetworkManager.OriginalCommandArg(execCommand, "WareHouse"),
-                        new Ixrelin.Network.NetworkManager.OriginalCommandArg(execCommand, "ToWareHouse"),
+                        new Ixrelin.Network.NetworkManager.OriginalCommandArg(execCommand, "FromWareHouse"),
                         new Ixrelin.Network.NetworkManager.OriginalCommandArg(execWareHouse, null)
                     });
                 }
