@@ -863,8 +863,8 @@ public class GuiCycleList : GuiBaseList
 			var itemInformation = m_ItemInfoList[idx];
 			var item = this.GetItem(itemInformation);
 
-			// Throws if the info at idx has no bound slot because it is out of view.
-			return item.gameObject;
+			// Null if the info at idx has no bound slot because it is out of view.
+			return (item != null) ? item.gameObject : null;
 		}
 		return null;
 	}
