@@ -148,6 +148,7 @@ public class GuiElementPanelList : GuiBaseList
 						, data.panelType
 					)
 				);
+				return;
 			}
 
 			//キャラ能力
