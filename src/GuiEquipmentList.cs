@@ -237,7 +237,7 @@ public class GuiEquipmentList : GuiPageList
 				HashedSheet.HashedRecord cardData = iteminfo.m_Data;
 
 				// 装備中武器
-				bool isEquip = (cardData != null) ? (cardData.GetKey() == deckEquip.GetKey()) : (false);
+				bool isEquip = (cardData != null && deckEquip != null) ? (cardData.GetKey() == deckEquip.GetKey()) : (false);
 				// This compares against CurrentEquip, which is the deck equipment captured when
 				// kind was last set. It marks the previous choice, and stays false when
 				// CurrentEquip is null.
