@@ -45,7 +45,10 @@ public class GuiEventRanking : GuiProduct
         this._rankingType = RankingType.Top;
         // Setting the toggle can fire __OnClickTopRunking, but status is Network at this point, so
         // _IsUserDisable makes that handler return early.
-        this._tabs[0].value = true;
+        if (this._tabs != null)
+        {
+            this._tabs[0].value = true;
+        }
     }
     
     enum RankingType
@@ -348,9 +351,11 @@ public class GuiEventRanking : GuiProduct
                 Util.SetText(battleScoreName,Util.GetGuiText("$rank_bscr"));
                 GameObject turn = Util.FindAllChildrenGameObject(score,"Turn");
                 UILabel battleCount = Util.GetComponent<UILabel>(score,"Label_Turn");
-                // Reads myRecords[0] with no null or empty check, unlike the null-checked block
-                // below.
-                Util.SetText(battleCount,Util.GetGuiText(rankingList.myRecords[0].count.ToString()));
+                // Reads myRecords[0] only when the list holds at least one record.
+                if(rankingList.myRecords != null && rankingList.myRecords.Count > 0)
+                {
+                    Util.SetText(battleCount,Util.GetGuiText(rankingList.myRecords[0].count.ToString()));
+                }
             }
             
             int mineScore = 0;
@@ -359,7 +364,7 @@ public class GuiEventRanking : GuiProduct
             int lastWeeklyRank = 0;
             
             List<DbManager.RankingRecord> records = rankingList.myRecords;
-            if(records != null)
+            if(records != null && records.Count > 0)
             {
                 DbManager.RankingRecord mine = records[0];
                 if (mine != null)
