@@ -129,6 +129,12 @@ public class GuiFacebookFriends : GuiFollowBase
 				// Refreshed after login ends so the button reads logout before binding starts.
 				updateLoginStatus();
 				
+				if ( !NetworkManager.IsFacebookLoggedIn )
+				{
+					m_status = Status.None;
+					break;
+				}
+				
 				// Binds the account to the id NetworkManager holds after the login step.
 				execAsyncCommand(Status.GetFacebookFriends, NetworkManager.execBindFacebookUser, NetworkManager.FacebookUserId);
 			}
@@ -152,8 +158,8 @@ public class GuiFacebookFriends : GuiFollowBase
 			break;
 		case Status.FindPlayers:
 			{
-				// Nothing here moves FindPlayers on to FriendListBuild; the chain halts in this
-				// step.
+				// Moves FindPlayers on to FriendListBuild once the friend update has ended.
+				m_status = Status.FriendListBuild;
 				break;
 			}
 		case Status.FriendListBuild:
