@@ -325,11 +325,15 @@ public class GuiFairyShopList : GuiPageList
 
 		// 装備リスト.
 		fairyList.Clear();
+		m_DataIdList.Clear();
+		m_ShopDataIdList.Clear();
 		for (int dataNo = 0; dataNo < dataList.Count; ++dataNo) {
 			// fairyList stays index-parallel to dataList. An entry is whatever the sheet lookup
 			// returns for the record's string1 id.
 			HashedSheet.HashedRecord data = Api.GetEquipmentDatasheetElem(type, dataList[ dataNo ].GetValueString1());
 			fairyList.Add(data);
+			m_DataIdList.Add(data != null ? data.GetKey() : null);
+			m_ShopDataIdList.Add(dataList[ dataNo ].GetRecordKey());
 		}
 
 		// ページ作成.
@@ -342,7 +346,7 @@ public class GuiFairyShopList : GuiPageList
 		// カレント.
 		if (fairyList.Count > 0 && m_CurrentFairy == null) {
 			m_CurrentFairy = fairyList[0].GetKey();
-			m_CurrentFairyShopData = dataList[ 0 ].GetValueString1();
+			m_CurrentFairyShopData = dataList[ 0 ].GetRecordKey();
 		}
 	}
 
@@ -353,7 +357,7 @@ public class GuiFairyShopList : GuiPageList
 		if( fairy != null ) {
 			m_CurrentFairy = fairy.GetKey();
 			for( int i = 0; i < m_ShopDataIdList.Count; ++i ) {
-				if( m_ShopDataIdList[ i ] == fairy.GetKey() ) {
+				if( i < m_DataIdList.Count && m_DataIdList[ i ] == fairy.GetKey() ) {
 					m_CurrentFairyShopData = m_ShopDataIdList[ i ];
 					break;
 				}
