@@ -152,8 +152,10 @@ public class GuiFairyStoneShop : GuiProduct
 		public bool __OnSetBirthDayClick()
 		{
 			// An empty field counts as 0, which IsValidBirthDay then judges like any other value.
-			uint num = (string.IsNullOrEmpty(this.m_InputBirthDayYear.label.text) ? 0u : uint.Parse(this.m_InputBirthDayYear.label.text));
-			uint num2 = (string.IsNullOrEmpty(this.m_InputBirthDayMonth.label.text) ? 0u : uint.Parse(this.m_InputBirthDayMonth.label.text));
+			uint num = 0u;
+			uint.TryParse(this.m_InputBirthDayYear.label.text, out num);
+			uint num2 = 0u;
+			uint.TryParse(this.m_InputBirthDayMonth.label.text, out num2);
 			Ixrelin.Gui.Util.ConsoleLog((!MainLoop.IsTTY()) ? string.Empty : string.Format("__OnSetBirthDayClick() year: {0} month: {1}", num, num2));
 			this.m_BirthDayYear = num;
 			this.m_BirthDayMonth = num2;
@@ -427,13 +429,17 @@ public class GuiFairyStoneShop : GuiProduct
 			}
 			break;
 		}
-		// Any closed answer to the error box returns to BirthDayShow. The input panel is still in
-		// place there, so it is not created again.
+		// Any closed answer to the error box returns to BirthDayShow. If the input panel is still
+		// in place it is kept; if it was already destroyed, the object is dropped so a new one is built.
 		case GuiFairyStoneShop.Status.BirthDayError:
 		{
 			int num2 = this.m_InputBirthDayObj.BirthDayError(ref this.m_MsgHandle);
 			if (num2 != -1)
 			{
+				if (this.m_InputBirthDayObj.Cmp == null)
+				{
+					this.m_InputBirthDayObj = null;
+				}
 				this.m_Status = GuiFairyStoneShop.Status.BirthDayShow;
 			}
 			break;
