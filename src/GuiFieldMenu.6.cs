@@ -140,7 +140,7 @@ public partial class GuiFieldMenu : GuiProduct {
 				// view has reached its target. Both are then snapped to their exact targets.
 				// Without the floor test, a clamped map would never meet the 0.001 tolerance and
 				// the blend would never stop.
-				if( Mathf.Abs( m_MapOffsetCurrent - m_MapOffsetTarget ) < 0.001f || Mathf.Abs( m_MapOffsetCurrent - height ) < 0.001f )
+				if( Mathf.Abs( m_MapOffsetCurrent - m_MapOffsetTarget ) < 0.001f || Mathf.Abs( m_MapOffsetCurrent - ( height + m_ViewOffsetCurrent ) ) < 0.001f )
 				{
 					if( Mathf.Abs( m_ViewOffsetCurrent - m_ViewOffsetTarget ) < 0.001f )
 					{
