@@ -124,9 +124,10 @@ public partial class GuiFieldMenu : GuiProduct
 							Vector3 pos0 = srt.position;
 							pos0.Scale(scale);
 							
-							// pos0 and pos1 are not used later. This lookup takes .position
-							// without a null check, so the last marker of the route must exist.
-							Vector3 pos1 = Ixrelin.Field.Api.FindPositionMarker(park[park.Length-1]).position;
+							// pos0 and pos1 are not used later. A missing last marker leaves
+							// pos1 at zero.
+							Ixrelin.Field.PositionMarkerManager.SRT srtLast = Ixrelin.Field.Api.FindPositionMarker(park[park.Length-1]);
+							Vector3 pos1 = (null != srtLast) ? srtLast.position : Vector3.zero;
 							pos1.Scale(scale);
 							
 							List<Vector3> posList = new List<Vector3>();
