@@ -70,9 +70,10 @@ public partial class GuiFieldMenu : GuiProduct
 		/// </summary>
 		public void UnloadAll()
 		{
-			// Releases the cards but leaves _loaded and _step untouched, so a later request may
-			// treat IDs as still loaded.
+			// Releases the cards and forgets the loaded IDs, so a later request loads them again.
+			// _step is left untouched.
 			_cardManager.UnLoadAll();
+			_loaded.Clear();
 		}
 
 		/// <summary>
@@ -296,6 +297,8 @@ public partial class GuiFieldMenu : GuiProduct
 		for (int Index=0; Index<m_GadgetInfoList.Count; ++Index) {
 			GadgetInfo gadgetInfo = m_GadgetInfoList[Index];
 			DbManager.StatePoolSaveData stateSaveData = Ixrelin.Field.Api.GetStatePoolSaveData (gadgetInfo.m_strName);
+			if (stateSaveData == null)
+				continue;
 			if (bIsTapTelepo
 			    && (!gadgetInfo.telepo
 			        || ((stateSaveData.localFlag & 0x00010000) == 0)
