@@ -367,7 +367,7 @@ public partial class GuiFieldMenu : GuiProduct
                 // list.
                 var blink = Ixrelin.Gui.Util.GetComponent<GuiTweenCycleColor>(_iconObj, "Sprite_BossIcon", false);
 
-                if (blink != null && lClC.Count > 0)
+                if (blink != null && lClC != null && lClC.Count > 0)
                 {
                     blink.cycleColor = new UnityEngine.Color[lClC.Count];
                     for (int lp = 0; lp < lClC.Count; lp++)
@@ -391,7 +391,10 @@ public partial class GuiFieldMenu : GuiProduct
                 else
                 {
                     var sprite = Ixrelin.Gui.Util.GetComponent<UISprite>(_iconObj, tagName, false);
-                    sprite.color = lClC[0][0];
+                    if (lClC != null)
+                    {
+                        sprite.color = lClC[0][0];
+                    }
 
                     // Here sound carries a sprite name, not a sound. Saboten types swap the
                     // sprite, and the other types keep the one the prefab provides.
@@ -451,7 +454,7 @@ public partial class GuiFieldMenu : GuiProduct
                     }
                     Ixrelin.Gui.Api.GetFieldMenu().PlaySe(
                         "Resident",
-                        burstSound,
+                        !string.IsNullOrEmpty(regionBurstSound) ? regionBurstSound : burstSound,
                         PlaySeOption.OneFrameMarge
                     );
                 }
