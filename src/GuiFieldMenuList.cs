@@ -10,8 +10,8 @@ public class GuiFieldMenuList : GuiBaseList {
 		base.Create(itemPrefab);
 		GuiFieldMenuList.Item item = new GuiFieldMenuList.Item();
 		AddItem(item);
-		// Centers on item 3 at once, without animating.
-		m_CenterOnChild.CenterOn(GetItem(3).gameObject.transform, false);
+		// Centers on the added item at once, without animating.
+		m_CenterOnChild.CenterOn(item.gameObject.transform, false);
 	}
 
 	//! Use this for initialization
