@@ -569,11 +569,12 @@ public class GuiGlobalCounterBillboard : GuiProduct
 					Ixrelin.Gui.Util.SetText(headerLabel, Ixrelin.Gui.Util.GetGuiText(sheet.GetCategory()), true);
 
 
-				// Row i takes the label, tag and level from sheet index i, while lockCount skipped
-				// empty tags. An empty tag before a non-empty one would therefore shift the rows
-				// against the sheet entries.
+				// Row i takes the label, tag and level from the i-th sheet entry with a non-empty
+				// tag, matching how lockCount skipped empty tags.
+				int sheetIndex = -1;
 				for (int i = 0; i < lockCount; ++i)
 				{
+					do { ++sheetIndex; } while(string.IsNullOrEmpty(sheet.GetTagAt(sheetIndex)));
 					// Every goal is shown as a route-lock condition of the GlobalCounter type,
 					// with its label, counter tag and required level. Each icon comes from the
 					// raid battle atlas.
@@ -581,9 +582,9 @@ public class GuiGlobalCounterBillboard : GuiProduct
 						new Ixrelin.Field.Api.RouteLockInfo.Condition()
 						{
 							conditionType = Ixrelin.Field.Api.RouteLockInfo.Condition.ConditionType.GlobalCounter,
-							stringArg0 = sheet.GetLabelAt(i),
-							stringArg1 = sheet.GetTagAt(i),
-							integerArg = sheet.GetLevelAt(i),
+							stringArg0 = sheet.GetLabelAt(sheetIndex),
+							stringArg1 = sheet.GetTagAt(sheetIndex),
+							integerArg = sheet.GetLevelAt(sheetIndex),
 						},
 						Ixrelin.Gui.GuiManager.Instance.GetAtlas(Ixrelin.Gui.GuiManager.AtlasResource.RaidBattleAtlas),
 						titleLabelArray[i],
