@@ -135,6 +135,7 @@ public class GuiInformationInfo
 		}
 		m_Labels.Clear();
 		m_ListItem.Clear();
+		m_EventList.Clear();
 		m_Build = false;
 		
 		if( m_AtlasData != null ) m_AtlasData.UnLoadResource();
