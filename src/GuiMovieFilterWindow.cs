@@ -122,6 +122,9 @@ public class GuiMovieFilterWindow : GuiProduct
 		base.OnUpdateProduct();
 		switch (m_Status)
 		{
+		case Status.Edit:
+		case Status.FinishEdit:
+			break;
 		default:
 		// Building runs once; unknown states fall back to it.
 		case Status.Init:
