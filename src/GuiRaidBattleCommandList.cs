@@ -171,7 +171,7 @@ public class GuiRaidBattleCommandList : MonoBehaviour
 		}
 
 		// 新規入力されたコマンドを更新
-		for (int i = prevCommandCount; i < commandStock.GetLength(0); ++i)
+		for (int i = prevCommandCount; i < commandCount; ++i)
 		{
 			if (commandInstanceList[i] != null)
 			{
