@@ -200,6 +200,7 @@ public class GuiRaidBattleMenu : MonoBehaviour
 		}
 
 		int friendIdx = 1;
+		int emptyIdx = actors.Length - 1;
 		for (int i = 0; i < actors.Length; ++i)
 		{
 			if (actors[i] != null)
@@ -234,8 +235,9 @@ public class GuiRaidBattleMenu : MonoBehaviour
 			}
 			else
 			{
-				this.reviveAreaReference[i].Instance.SetActive(false);
-				this.playerGaugeReference[i].Instance.SetActive(false);
+				this.reviveAreaReference[emptyIdx].Instance.SetActive(false);
+				this.playerGaugeReference[emptyIdx].Instance.SetActive(false);
+				--emptyIdx;
 			}
 		}
 		if (this.playerTurnReference != null)
