@@ -1137,7 +1137,7 @@ public class GuiSelectBattle : GuiProduct
 				// length as colosseumGadgets and in the same order.
 				int[] battleInfoSlots = new int[] { -1, 0, 1, 2, 3, 4, 5, 6, 0, 7, 8, 9, 7, 10, 10 };
 				for(int i = 0; i < colosseumGadgets.Length; i++) {
-					if(colosseumGadgets[i] == _tapGadgetName) {
+					if(colosseumGadgets[i] == _tapGadgetName && battleInfoSlots[i] >= 0) {
 						battleIndex = regionSave.colosseumBattleInfoIndex[battleInfoSlots[i]];
 						_tapColosseum = true;
 						break;
