@@ -716,7 +716,7 @@ public class GuiSelectCardWindow : GuiProduct {
         // フィルタタブ
         if (m_CardFilterTab != null) {
             Util.SetActive(m_CardFilterTab.Obj, isShowCardFilterTab);
-            if (isShowCardFilterTab) {
+            if (isShowCardFilterTab && SortCardWindow != null) {
                 m_CardFilterTab.SetInit(SortCardWindow.PresetIndex);
                 _UpdatePresetTab();
             }
@@ -831,7 +831,7 @@ public class GuiSelectCardWindow : GuiProduct {
     }
 
     void _UpdatePresetTab() {
-        if (m_CardFilterTab != null && m_CardFilterTab.Obj.activeInHierarchy) {
+        if (m_CardFilterTab != null && m_CardFilterTab.Obj.activeInHierarchy && SortCardWindow != null) {
             m_CardFilterTab.SetInit(SortCardWindow.PresetIndex);
         }
     }
@@ -933,7 +933,7 @@ public class GuiSelectCardWindow : GuiProduct {
             return;
         }
 
-        if (!m_bEnableSortButton) {
+        if (!m_bEnableSortButton || SortCardWindow == null) {
             return;
         }
 
@@ -1197,7 +1197,9 @@ public class GuiSelectCardWindow : GuiProduct {
                 // Skill-card lists do not store their filter preset.
                 Ixrelin.Db.Api.SetFilterType((uint)idx, m_Parent.m_ThumbnailList.IsWareHouse);
             }
-            m_Parent.SortCardWindow.PresetIndex = idx;
+            if (m_Parent.SortCardWindow != null) {
+                m_Parent.SortCardWindow.PresetIndex = idx;
+            }
             m_Parent._BackUpScrollBar();
             m_Parent.SetUp(m_Parent.m_ThumbnailList.kind);
 
