@@ -625,8 +625,8 @@ public class GuiSkillSheetList : GuiCycleList
             Ixrelin.Db.DbManager.ElementSheet sheet = m_ElementSheetList[i];
             if( IsVisibleSheet( sheet ) )
             {
-                // count ends up as the highest visible sheet index, not a count of visible sheets.
-                count = i;
+                // count ends up as one past the highest visible sheet index, not a count of visible sheets.
+                count = i + 1;
             }
         }
 
