@@ -415,8 +415,9 @@ public class GuiSkillSheetWindow : GuiBaseWindow
                 int check_idx = idxList[idx];
                 DataSheet.NameSheet.NameRecord level_sheet = panel.getPanelSkillLevel(check_idx);
                 if( level_sheet == null ) continue;
-                // prevIdxList has two slots. A panel with all three levels set would overflow it
-                // on the third.
+                // prevIdxList has two slots, so a third level found after both are filled is not
+                // kept.
+                if (prev_cnt >= prevIdxList.Length) break;
                 prevIdxList[prev_cnt] = check_idx;
                 ++prev_cnt;
             }
