@@ -1776,6 +1776,7 @@ public class GuiSortCardWindow : GuiProduct
 
             //ソートを解除する
             m_SortKindList.Clear();
+            m_SkillCardSortKindList.Clear();
 
             // ボタンのアクティブ更新
             _UpdateButtonStatus();
