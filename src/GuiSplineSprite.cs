@@ -26,9 +26,14 @@ public class GuiSplineSprite : UISprite
 
     public static Vector2 GetLerpLength(Vector2 from, Vector2 to, float length)
     {
-        // The point lies length units from 'from' toward 'to'. When from and to are equal this
-        // divides by zero.
-        return Vector2.Lerp(from, to, length / (to - from).magnitude);
+        // The point lies length units from 'from' toward 'to'. When from and to are equal there is
+        // no direction, so 'from' is returned.
+        float dist = (to - from).magnitude;
+        if (dist == 0f)
+        {
+            return from;
+        }
+        return Vector2.Lerp(from, to, length / dist);
     }
 
     /// <summary>  
