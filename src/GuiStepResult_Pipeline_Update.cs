@@ -150,10 +150,11 @@ public partial class GuiStepResult
 			if( ratio3 > 1f ){
 				ratio3 = 1f;
 			}
-			int addStone = (int)lerp((uint)this._startStones[i], (uint)this._endStones[i], ratio3 );
+			int diffStone = (int)this._endStones[i] - (int)this._startStones[i];
+			int addStone = this._startStones[i] + Math.Sign(diffStone) * (int)lerp(0, (uint)Math.Abs(diffStone), ratio3);
 			Util.SetText( this._currentStoneLabels[i] , Util.GetGuiText(addStone.ToString()),true );
 			// 差分
-			int reword = Mathf.CeilToInt(lerp(0, (uint)(this._endStones[i] - this._startStones[i]), ratio3));
+			int reword = Math.Sign(diffStone) * Mathf.CeilToInt(lerp(0, (uint)Math.Abs(diffStone), ratio3));
 			Util.SetText( this._rewardStoneLabels[i] , Util.GetGuiText(reword.ToString()),true );
 			// 経験値.
 			if( null != this._stoneExpList[i] ){
