@@ -347,8 +347,12 @@ public class GuiWorldMap : GuiProduct {
 							// num counts only the theme keys whose resident string is non-empty.
 							// enableBGM is packed from index 0, so index always lands on a filled
 							// entry.
-							uint index = Ixrelin.Common.Random.GetInstance().GetUnsignedInteger() % num;
-							bgm = Field.Api.GetResidentString( enableBGM[index], "music_prelude" );
+							if( num > 0 ){
+								uint index = Ixrelin.Common.Random.GetInstance().GetUnsignedInteger() % num;
+								bgm = Field.Api.GetResidentString( enableBGM[index], "music_prelude" );
+							} else {
+								bgm = "music_prelude";
+							}
 						}
 					}
 					Sound.Api.PlayBgm(Sound.BgmManager.BgmLayer.Bgm_WorldMap, bgm, 500, 1.0f);
@@ -1057,10 +1061,18 @@ public class GuiWorldMap : GuiProduct {
 				RegionButton regionButton;
 				if( m_RegionButtonCollection.TryGetValue(m_SelectButtonId, out regionButton) )
 				{
-					// This state spins until the detail atlas has loaded. The atlas request is
-					// made by the click handler or by WaitRegionDetail_AtlasLoad.
-					if( m_RegionDetailAtlas.IsLoaded() == false ) { break; }
-					m_RegionDetailAtlas.CreateInstance();
+					// For a region with a picture, this state spins until the detail atlas has
+					// loaded, requesting the load itself if no request is pending. A region
+					// without a picture goes on without an atlas.
+					SheetData2.DataRecord detailTag = SheetData2.Find(regionButton.currentId);
+					if( m_RegionDetailAtlas.IsLoaded() == false ) {
+						if( detailTag != null && detailTag.GetWeight() > 0 ) {
+							if( m_RegionDetailAtlas.IsUnLoaded() ) { m_RegionDetailAtlas.LoadResource(detailTag.GetWeight()); }
+							break;
+						}
+					} else {
+						m_RegionDetailAtlas.CreateInstance();
+					}
 
 					m_RegionInfoDisplay.ShowHideLayoutControl(true, false);
 
