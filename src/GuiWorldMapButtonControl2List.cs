@@ -283,8 +283,11 @@ public class GuiWorldMapButtonControl2List : GuiBaseList
 
         SetActiveIndex(tgIndex);
 
-        // This needs at least two enabled regions, because GetItem(1) is the second item.
-        this.m_CenterOnChild.CenterOn(GetItem(1).gameObject.transform, false);
+        // This runs only with at least two enabled regions, because GetItem(1) is the second item.
+        if (m_ItemList.Count > 1)
+        {
+            this.m_CenterOnChild.CenterOn(GetItem(1).gameObject.transform, false);
+        }
         this.m_CenterOnChild.enabled = true;
 
         // This is kept because _OnStart selects the index again after CenterOnChild has
