@@ -433,8 +433,8 @@ namespace Ixrelin.App
 			// Up to two attached sub-characters, each needing both a resource and a bind element.
 			// Each is loaded as name_resource_index, and delegateRemoveActor rebuilds the same key
 			// to remove it.
-			string[] wcChr = new string[] { entity.GetText07(), entity.GetText09() };
-			string[] wcElm = new string[] { entity.GetText08(), entity.GetText10() };
+			string[] wcChr = (entity != null) ? new string[] { entity.GetText07(), entity.GetText09() } : new string[0];
+			string[] wcElm = (entity != null) ? new string[] { entity.GetText08(), entity.GetText10() } : new string[0];
 
 			for (int j = 0; j < wcChr.Length; j++) {
 				if (wcChr [j].Length > 0 && wcElm [j].Length > 0) {
@@ -472,8 +472,8 @@ namespace Ixrelin.App
 			if (actors.TryGetValue(name, out actor))
 			{
 				Ixrelin.DataSheet.UnitSheet2.UnitRecord entity = Ixrelin.DataSheet.UnitSheet2.Find(actor.getSpec());
-				string[] wcChr = new string[] { entity.GetText07(), entity.GetText09() };
-				string[] wcElm = new string[] { entity.GetText08(), entity.GetText10() };
+				string[] wcChr = (entity != null) ? new string[] { entity.GetText07(), entity.GetText09() } : new string[0];
+				string[] wcElm = (entity != null) ? new string[] { entity.GetText08(), entity.GetText10() } : new string[0];
 
 				for (int j = 0; j < wcChr.Length; j++) {
 					if (wcChr [j].Length > 0 && wcElm [j].Length > 0) {
