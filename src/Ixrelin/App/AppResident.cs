@@ -406,7 +406,7 @@ namespace Ixrelin.App
         List<GameCommand>[]	gameCommandQue	 = new List<GameCommand>[(int)GameCommandQueType.GameCommandQueType_MAX];
 
         /// <summary>
-        /// Held only by addGameCommandThreadSafe. addGameCommand and execCommnad do not take it.
+        /// Held by addGameCommandThreadSafe and execCommnad. addGameCommand does not take it.
         /// </summary>
         System.Threading.Mutex mutex=new System.Threading.Mutex();
 
@@ -447,6 +447,8 @@ namespace Ixrelin.App
         /// every pass, so a command added to this same queue while it runs also runs in this pass.
         /// </summary>
         public void execCommnad(GameCommandQueType que) {
+            mutex.WaitOne();
+            try {
             for(int i=0;i < gameCommandQue[(int)que].Count;i++) {
                 GameCommand	temp=gameCommandQue[(int)que][i];
                 switch(temp.type) {
@@ -490,6 +492,9 @@ namespace Ixrelin.App
             // If a command throws, this Clear is not reached, so the whole queue, including
             // commands already run, runs again on the next call.
             gameCommandQue[(int)que].Clear();
+            } finally {
+                mutex.ReleaseMutex();
+            }
             }
         /// <summary>
         /// One line per queued command: phase/type/ and then each tag that is not null, each ending
