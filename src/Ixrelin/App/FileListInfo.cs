@@ -246,9 +246,9 @@ namespace Ixrelin.App
                         }
                     }
                     // Every pass either removes the current node or leaves the method, so indexing
-                    // from the start is valid only while `i` stays 0. With more than one queued
-                    // node, `i++` skips the next one.
-                    for ( int i = 0; i < fileListInfo.update.Count; i++ ) {
+                    // from the start is valid only while `i` stays 0. `i` is never advanced, so
+                    // each pass takes the next queued node.
+                    for ( int i = 0; i < fileListInfo.update.Count; ) {
                         FileListNode node = fileListInfo.update[ i ];
                         uint task = Loader.Api.downLoadResource( 1, node.name, node.management, fileListInfo );
                         while (Api.IsExistTaskId( task )) {
