@@ -161,7 +161,7 @@ namespace Ixrelin.App {
 				case InstacneType.InstacneType_Effect:
 					CreateInstanceArg arg1 = tag as CreateInstanceArg;
 					AssetBundleManager.assetBundleInfo info1 = AssetBundleManager.Instance.effectLoader.getResource( arg1.resource );
-					if( info1 != null && !EffectCollection.ContainsKey( name ) ) {
+					if( info1 != null && ( !EffectCollection.ContainsKey( name ) || EffectCollection[ name ] == null ) ) {
 						// A destroyed Unity object compares equal to null, so entries for effects
 						// destroyed elsewhere are removed here before the new one is added. They
 						// go into a separate list because a Dictionary cannot be changed while it
