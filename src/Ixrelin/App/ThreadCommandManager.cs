@@ -122,10 +122,13 @@ namespace Ixrelin.App {
 		}
 
 		public static void execCommand( threadCommand command ) {
-			if( command != null ) {
-				// A null callback throws here on the worker thread, and nothing in ThreadWork
-				// catches the exception.
-				command.callback( command.tag );
+			if( command != null && command.callback != null ) {
+				// Exceptions from a callback are caught here so the worker thread keeps
+				// processing the rest of the queue.
+				try {
+					command.callback( command.tag );
+				} catch( Exception ) {
+				}
 			}
 		}
 	}
