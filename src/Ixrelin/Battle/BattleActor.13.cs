@@ -132,6 +132,10 @@ namespace Ixrelin.Battle
 									}
 									
 									ItemSheet12.ItemRecord	cardData = ItemSheet12.Find( cardInfo.card_name );
+									if( cardData == null )
+									{
+										continue;
+									}
 									// Support and material cards never count toward the sub score,
 									// matching the rule for the main deck.
 									if( (Db.Api.JOB_TYPE)cardData.GetValueSbyte8() == Db.Api.JOB_TYPE.JOB_TYPE_SUPPORT ||
@@ -1081,9 +1085,9 @@ namespace Ixrelin.Battle
 			{
 				ElementAttributeType[]	elements = ManaElements;
 				
-				// Slots beyond the current element list compare as -1, so a longer input always
-				// counts as changed. Init runs only on a real change, which avoids rebuilding the
-				// mana visuals.
+				// Slots beyond the current element list compare as -1, so a longer input padded
+				// with -1 counts as unchanged and a shorter input always counts as changed. Init
+				// runs only on a real change, which avoids rebuilding the mana visuals.
 				int[]	param = new int[ manaElements.Length ];
 				for( int i = 0; i < param.Length; i++ )
 				{
@@ -1096,7 +1100,7 @@ namespace Ixrelin.Battle
 						param[ i ] = -1;
 					}
 				}
-				bool	changed = false;
+				bool	changed = elements.Length > manaElements.Length;
 				for( int i = 0; i < param.Length; i++ )
 				{
 					if( param[ i ] != manaElements[ i ] )
