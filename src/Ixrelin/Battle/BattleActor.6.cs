@@ -228,7 +228,7 @@ namespace Ixrelin.Battle
                             var tableElem = GetBattleAbilityElem();
                             // A follow-up ability named in the table starts once the motion
                             // reaches the given frame or ends, whichever comes first.
-                            if (string.IsNullOrEmpty(tableElem.GetVerifiedTextValue62()) == false &&
+                            if (tableElem != null && string.IsNullOrEmpty(tableElem.GetVerifiedTextValue62()) == false &&
                                 ( tableElem.GetVerifiedShortValue63() <= chara.GetMotionPlayFrame() ||
                                 chara.IsMotionPlayEnd(0) == true))
                             {
@@ -250,7 +250,7 @@ namespace Ixrelin.Battle
                             {
                                 // A self-targeted ability with no follow-up makes the enemy escape
                                 // when its motion ends.
-                                if (chara.IsMotionPlayEnd(0) && (tableElem.GetVerifiedSbyteValue11() == (int)BattleCriteria.CalcType.SELF))
+                                if (chara.IsMotionPlayEnd(0) && tableElem != null && (tableElem.GetVerifiedSbyteValue11() == (int)BattleCriteria.CalcType.SELF))
                                 {
                                     OnActionEnd();// アクションエンド
                                     EscapeEnemy();
