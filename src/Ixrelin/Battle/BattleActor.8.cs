@@ -136,6 +136,11 @@ namespace Ixrelin.Battle
 
 						SetStateIdle(true, -1, 0);
 					}
+					else
+					{
+						// IDLE
+						SetStateIdle(true, -1, 0);
+					}
 				}
 			}
 
