@@ -298,7 +298,7 @@ namespace Ixrelin.Battle
 					}
 					else
 					{
-						if (UseAbility(info, 0, 0, false, false))
+						if (UseAbility(info, abilityLevel, 0, false, false))
 						{
 							m_abilitySubState = AbilitySubStateType.Ability;
 						}
