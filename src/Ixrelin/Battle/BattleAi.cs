@@ -1122,7 +1122,15 @@ namespace Ixrelin.Battle
                                 value = BattleManager.Instance.EnemyLevel;
                                 break;
                             case 1: // 味方
-                                value = Ixrelin.Db.Api.GetParameter(Ixrelin.Db.DbManager.ParameterType.Level);
+                                if (Ixrelin.App.Api.IsPartyMode())
+                                {
+                                    // In party mode, the ally level is always treated as 99.
+                                    value = 99;
+                                }
+                                else
+                                {
+                                    value = Ixrelin.Db.Api.GetParameter(Ixrelin.Db.DbManager.ParameterType.Level);
+                                }
                                 break;
                         }
                         matched = value <= condition.argInts[1];
