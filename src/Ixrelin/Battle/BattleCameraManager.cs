@@ -581,7 +581,7 @@ namespace Ixrelin.Battle
         #region カメラ設定
         public BattleCameraBase SequenceRefarence
         {
-            get { return m_cameraTargetSelect; }
+            get { return m_cameraSequence; }
         }
 
 		public void OnJobChange(BattleActor srcActor, BattleActor destActor)
