@@ -45,11 +45,11 @@ namespace Ixrelin.Battle
 			if (Battle.Api.GetBattleStep() < BattleManager.BattleStep.Result)
 			{
 				// エンカウント時
-				FloatRecordSheet.FloatRecord param3 = FloatRecordSheet.Find(param0.GetSummary());
+				FloatRecordSheet.FloatRecord param3 = param0 != null ? FloatRecordSheet.Find(param0.GetSummary()) : null;
 
-				// param0 is used here through GetSummary before its null check below, so a missing
-				// level record fails at this point.
-				if (param3.GetIntValue() == (int)CameraSequence.SituationType.EncountNormal)
+				// param0 is used here through GetSummary only when present; a missing level
+				// record takes the normal encounter path below.
+				if (param0 == null || param3.GetIntValue() == (int)CameraSequence.SituationType.EncountNormal)
 				{
 					// EncountManySequenceは最初３体エンカウントされたかどうかによりカメラを複数エンカウントカメラに切り替える
 					// またEncountContinueSequenceは直前にバトルしている場合にエンカウントカメラを切り替える
