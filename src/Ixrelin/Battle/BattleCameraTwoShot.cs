@@ -99,9 +99,6 @@ namespace Ixrelin.Battle
 				} else {
 					m_waitSec = Field.Api.GetResidentFloat( "moveAttackCameraWaitSec", 0.5f );
 				}
-				// The hold is forced to 10 seconds, which overrides both resident values read just
-				// above.
-				m_waitSec = 10.0f;
 				m_localEyeHeight = 0.25f;
 				dist			= Field.Api.GetResidentFloat( "moveAttackCameraDistance", 2.0f );
 				m_slideAxis    = Field.Api.GetResidentFloat( "moveAttackCameraSlideOffset", 0.75f );
@@ -170,7 +167,6 @@ namespace Ixrelin.Battle
 				} else {
 					m_waitSec = Field.Api.GetResidentFloat( "moveAttackCameraWaitSec", 0.5f );
 				}
-				m_waitSec = 10.0f;
 				m_localEyeHeight = 0.25f;
 				dist = Field.Api.GetResidentFloat( "moveAttackCameraDistance", 2.0f );
 				m_slideAxis = Field.Api.GetResidentFloat( "moveAttackCameraSlideOffset", 0.75f );
