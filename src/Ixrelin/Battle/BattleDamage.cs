@@ -896,9 +896,11 @@ namespace Ixrelin.Battle {
                         }
                     }
 
-                    // Every alive target makes this a valid hit, even when all status slots are
-                    // empty.
-                    if ( ( arg.owner.ActionFlagBit & BattleActor.ActionFlagBitType.ValidHit ) == 0 ) {
+                    // A slot makes this a valid hit only when it holds a status that was passed on
+                    // to the target.
+                    if ( ( ( damageSourceElem.GetResistGuard() == 0 ) || ( damageInfo == null ) || ( !damageInfo.isResist ) ) &&
+                         ( statusEffectIds[ ii ] != 0 ) && ( statusEffectParams[ ii ] != 0 ) &&
+                         ( ( arg.owner.ActionFlagBit & BattleActor.ActionFlagBitType.ValidHit ) == 0 ) ) {
                         arg.owner.ActionFlagBit |= BattleActor.ActionFlagBitType.ValidHit;
                         isValidHit = true;
                     }
