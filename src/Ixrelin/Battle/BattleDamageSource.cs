@@ -789,6 +789,11 @@ namespace Ixrelin.Battle
                             noTargetList = targetList;
                             m_targetIndexBit = 0;
                         }
+                        if (noTargetList.Count == 0)
+                        {
+                            m_createCount = m_createCountMax;
+                            break;
+                        }
 
                         // The random pick comes from enemies not hit yet this round. When all have
                         // been hit, the set is cleared and every enemy can be picked again. This
