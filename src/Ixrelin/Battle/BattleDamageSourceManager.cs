@@ -601,6 +601,7 @@ namespace Ixrelin.Battle
 							//回転をターゲットに向ける
 							Quaternion rotation = obj.transform.rotation;
 							rotation.SetFromToRotation(obj.transform.forward,(targetTran.position - obj.transform.position).normalized);
+							obj.transform.rotation = rotation * obj.transform.rotation;
 
 
 						}
