@@ -43,11 +43,11 @@ namespace Ixrelin.Battle
 					if( rigidbody ) {
 						// With physics off, the body and collider are removed so orbs are moved
 						// only by their own logic.
-						GameObject.Destroy( rigidbody );
+						GameObject.DestroyImmediate( rigidbody );
 					}
 					SphereCollider coll = objOrigin.GetComponent<SphereCollider>();
 					if( coll ) {
-						GameObject.Destroy( coll );
+						GameObject.DestroyImmediate( coll );
 					}
 				} else {
 					if( BattleManager.Instance.DebugParameter.manaPhysicsType == (int)BattleDebugParameter.ManaPhysicsType.MapOnly ) {
