@@ -160,8 +160,8 @@ namespace Ixrelin.Battle
 						m_playerActorSub = FindActor(GetBattlePlayerSubName());
 					}
 
-					// placementEnemyRow may be null; enemy placement below checks for that, but
-					// the party branch reads icon angles from it without a check.
+					// placementEnemyRow may be null; enemy placement below checks for that, and
+					// the party branch then uses zero icon angles.
 					FloatRecordSheet.FloatRecord placementEnemyRow = FloatRecordSheet.Find(m_placementEnemyId);
 
 					// In party mode the local player is placed by the member loop further down
@@ -216,7 +216,7 @@ namespace Ixrelin.Battle
 
 						// Four angles, one per party slot; member.PartySlot indexes this array, so
 						// slots must stay in the range 0 to 3.
-						float[] iconAngleY = { placementEnemyRow.GetFloatValue33(), placementEnemyRow.GetFloatValue34(), placementEnemyRow.GetFloatValue35(), placementEnemyRow.GetFloatValue36() };
+						float[] iconAngleY = ( placementEnemyRow != null ) ? new float[] { placementEnemyRow.GetFloatValue33(), placementEnemyRow.GetFloatValue34(), placementEnemyRow.GetFloatValue35(), placementEnemyRow.GetFloatValue36() } : new float[4];
 						int[] partyTypeArray = Party.Api.GetPartyType();
 						int partyCount = 0;
 						// Empty slots are skipped, so list order and party order count only filled
