@@ -92,7 +92,7 @@ namespace Ixrelin.Battle {
 					// 交換戦の場合は、使用するデーターが違うので、戦略データから取得しない
 					if (!PvpTest) {
 						foreach (var v in entryBtChSpecIds) {
-							if (v.Length > 0) {
+							if (v.Length > 0 && ConfigSheet2.Find(v) != null) {
 								_entryBattleCharaSpecList.Add(v);
 							}
 						}
@@ -187,8 +187,8 @@ namespace Ixrelin.Battle {
 					}
 
 					for (int i = 0; i < _entryBattleCharaSpecList.Count; i++) {
-						// Entries come from non-empty tags only, but the lookup result is used
-						// without a null check.
+						// Entries come only from non-empty tags that have a config entry, so the
+						// lookup result is used without a null check.
 						var data = ConfigSheet2.Find(_entryBattleCharaSpecList[i]);
 						GameInstanceManager.CreateInstanceArg resource = new GameInstanceManager.CreateInstanceArg();
 						resource.resource = data.GetKey();
