@@ -632,6 +632,7 @@ namespace Ixrelin.Battle
 				}
 				actor.ActionNum = multiData.playerActionNum[slot];
 				actor.NormalAttackNum = multiData.playerNormalAttackNum[slot];
+				actor.PrevUseCardAbilityAttribute = ElementAttributeType.None;
 				for (int j = 0; j < (int)ElementAttributeType.Max; j++)
 				{
 					// If more than one bit were set, the highest one would win, because the loop
