@@ -1065,7 +1065,7 @@ namespace Ixrelin.Battle
 				{
 					float rate = 0.5f;
 					int lvMax = Field.Api.GetResidentInteger("lvAdjustLvMax", 1000);
-					int lvBase = btLVAdjust.GetShortValue3();
+					int lvBase = btLVAdjust.GetShortValue1();
 					// A base of 0 scales linearly up to lvMax. Otherwise the rate reaches 0.5 at
 					// the base level and 1.0 at lvMax. For example, base 50, lvMax 1000 and level
 					// 25 give 0.25. A base equal to lvMax divides by zero above it.
@@ -1108,8 +1108,8 @@ namespace Ixrelin.Battle
 					powerAdjustRate += (btLVAdjust.GetIntValue3() * powerRate) / 100.0f;
 
 					float bpRate = 0.5f;
-					// Unlike HP and power, which both use short value 3, BP takes its base level
-					// from short value 2.
+					// HP and power use short values 1 and 3, and BP takes its base level from
+					// short value 2.
 					lvBase = btLVAdjust.GetShortValue2();
 					if (lvBase == 0)
 					{
