@@ -237,6 +237,7 @@ namespace Ixrelin.Common
         class AchievementWrapper : IAchievementDescription, IAchievement
         {
             private readonly Achievement _achievement;
+            private double? _percentCompleted;
 
             public AchievementWrapper(Achievement achievement)
             {
@@ -330,12 +331,13 @@ namespace Ixrelin.Common
             {
                 get
                 {
-                    // Only 0 or 100 is reported; incremental steps are not reflected, and the
-                    // setter discards values.
-                    return _achievement.IsUnlocked ? 100.0 : 0.0;
+                    // Until a value is set, only 0 or 100 is reported; incremental steps are
+                    // not reflected.
+                    return _percentCompleted ?? (_achievement.IsUnlocked ? 100.0 : 0.0);
                 }
                 set
                 {
+                    _percentCompleted = value;
                 }
             }
         }
