@@ -928,8 +928,9 @@ namespace Ixrelin.DataSheet {
 				coverRangeHash = getHash(m22904269df339b1d70e6f2e65deae9c8.GetHashCode()*_hashSeed);
 				coverPowerHash = getHash(m56abe6d2194e9214b05c2c15e4a6d3a5.GetHashCode()*_hashSeed);
 				// Hashes each action1 slot separately so Action1 can check an index on its own.
-				// The loop follows the serialized array's length, which can differ from the two
-				// slots of action1Hash.
+				// The loop follows the serialized array's length, and action1Hash is sized to match
+				// it first.
+				action1Hash = new ushort[m2c8f11c2c6c9758a89a28fa2469923c3.Length];
 				for(var i = 0; i < m2c8f11c2c6c9758a89a28fa2469923c3.Length; i++){
 					// Calls GetHashCode on each string slot, so each slot is expected to hold a
 					// string.
