@@ -204,14 +204,14 @@ namespace Ixrelin.Db
 			return (uint)levl.GetTotalExperience();
 		}
 		/// <summary>
-		/// The loop condition does not change inside the body, so the loop ends only if the total
-		/// is below the requirement on the first test.
+		/// Each pass checks the requirement of the next level up, so the loop ends once the total
+		/// falls below it.
 		/// </summary>
 		public static int GetLevelUp()
 		{
 			int result = 0;
 			uint total_exp = DbManager.Instance._experience + GetRewardExperience();//まだデータに加算はされていないので
-			while ( total_exp >= GetNextLevelExperience(0) )
+			while ( total_exp >= GetNextLevelExperience(result) )
 			{
 				result++;
 			}
@@ -246,7 +246,7 @@ namespace Ixrelin.Db
 		{
 			int result = 0;
 			uint total_exp = DbManager.Instance._multi_experience + GetRewardExperience();//まだデータに加算はされていないので
-			while ( total_exp >= GetNextMultiLevelExperience(0) )
+			while ( total_exp >= GetNextMultiLevelExperience(result) )
 			{
 				result++;
 			}
@@ -621,13 +621,13 @@ namespace Ixrelin.Db
 				recoverMagicStoneMax = DataSheet.Api.GetResidentInteger("recoverMagicStoneMax", 300);
 			}
 			magicStone = diff_second / recoverMagicStoneInterval;
-			// Time to full is the part of the interval already elapsed plus the intervals still
+			// Time to full is the part of the interval still remaining plus the intervals still
 			// missing. For example, with interval 480, max 300 and 1000 seconds elapsed,
-			// magicStone is 2 and restTime is 40 + 297*480 seconds.
-			restTime = TimeSpan.FromSeconds((diff_second % recoverMagicStoneInterval) + (recoverMagicStoneMax - magicStone - 1) * recoverMagicStoneInterval);
+			// magicStone is 2 and restTime is 440 + 297*480 seconds.
+			restTime = TimeSpan.FromSeconds((recoverMagicStoneInterval - diff_second % recoverMagicStoneInterval) + (recoverMagicStoneMax - magicStone - 1) * recoverMagicStoneInterval);
 			// Past the maximum, the count is clamped and restTime becomes zero. At exactly the
-			// maximum, restTime comes out negative, because the formula subtracts one whole
-			// interval too many.
+			// maximum, restTime comes out as minus the part of the interval already elapsed,
+			// because the formula subtracts one whole interval too many.
 			if ( magicStone > recoverMagicStoneMax )
 			{
 				magicStone = recoverMagicStoneMax;
