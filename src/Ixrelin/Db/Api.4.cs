@@ -366,7 +366,7 @@ namespace Ixrelin.Db
 					}
 		
 					// 強化アイテムが成功していたら
-					total_exp = getCompSuccessForExp(index);
+					total_exp += getCompSuccessForExp(index);
 				}
 			}
 				
