@@ -702,7 +702,7 @@ namespace Ixrelin.Db
                             // For example, 1,300,000 seconds gives 15 days, which is past the
                             // 14-day limit.
                             diff_time /= 24 * 60 * 60; //秒を日に直す
-                            if (sw == "on" && diff_time <= 14)
+                            if (on == "on" && diff_time <= 14)
                             {
                                 //期限がオンの場合は新規登録
                                 mutalTerm.Add(sw, "new");
