@@ -290,6 +290,8 @@ namespace Ixrelin.Db
                     return false;
                 }
 
+                int[] reserve = new int[6];
+
                 // 拡張パネル
                 if (ticket)
                 {
@@ -301,11 +303,12 @@ namespace Ixrelin.Db
                         return false;
                     }
                     // offset holds what earlier checks in the same pass have already reserved.
-                    // Adding this panel's cost here makes the next panel check against what is
-                    // left. In ticket mode offset[0] to [2] hold ticket types 8 to 10.
+                    // This panel's cost is added to it once the panel passes, so the next panel
+                    // checks against what is left. In ticket mode offset[0] to [2] hold ticket
+                    // types 8 to 10.
                     if (offset != null)
                     {
-                        offset[0] += needPanelTicket1;
+                        reserve[0] += needPanelTicket1;
                     }
 
                     if ((long)Instance._ticket[9] - (offset == null ? 0 : offset[1]) < needPanelTicket2)
@@ -314,7 +317,7 @@ namespace Ixrelin.Db
                     }
                     if (offset != null)
                     {
-                        offset[1] += needPanelTicket2;
+                        reserve[1] += needPanelTicket2;
                     }
 
                     if ((long)Instance._ticket[10] - (offset == null ? 0 : offset[2]) < needPanelTicket3)
@@ -323,7 +326,7 @@ namespace Ixrelin.Db
                     }
                     if (offset != null)
                     {
-                        offset[2] += needPanelTicket3;
+                        reserve[2] += needPanelTicket3;
                     }
                 }
 
@@ -348,13 +351,13 @@ namespace Ixrelin.Db
                             // example, "ck0004" checks and reserves _colorStones[3].
                             if (conditionType[i] == "ck" + (colorStone + 1).ToString("D4")) // ck0001～6
                             {
-                                if ((long)Instance._colorStones[colorStone] - (offset == null ? 0 : offset[colorStone]) < (uint)conditionValue[i])
+                                if ((long)Instance._colorStones[colorStone] - (offset == null ? 0 : offset[colorStone] + reserve[colorStone]) < (uint)conditionValue[i])
                                 {
                                     return false;
                                 }
                                 if (offset != null)
                                 {
-                                    offset[colorStone] += conditionValue[i];
+                                    reserve[colorStone] += conditionValue[i];
                                 }
                             }
                         }
@@ -410,6 +413,17 @@ namespace Ixrelin.Db
                         return false;
                     }
 
+                }
+
+                if (offset != null)
+                {
+                    for (int k = 0; k < reserve.Length; k++)
+                    {
+                        if (reserve[k] != 0)
+                        {
+                            offset[k] += reserve[k];
+                        }
+                    }
                 }
 
                 return true;
