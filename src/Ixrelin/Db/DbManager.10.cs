@@ -38,9 +38,9 @@ namespace Ixrelin.Db
                         = ConfigSheet3.Find(sheetNames[i]);
                     if (sheet != null)
                     {
-                        // The list is indexed by sheet position, so it must hold an entry at index
-                        // i for every sheet name that resolves to a record.
-                        ElementSheet es = list[i];
+                        // The entry for this sheet is the one whose index matches the sheet
+                        // position; the list may skip sheet names that do not resolve.
+                        ElementSheet es = list.Find(e => e.index == i);
 
                         // Visibility is recomputed on every refresh. It is cleared here so a sheet
                         // hidden by the block rule does not keep an old true value.
@@ -201,7 +201,7 @@ namespace Ixrelin.Db
                 // シート名
                 string[] sheetNames = getSheetNames();
                 // Only sheets whose name resolves to a record get an entry. The refresh below
-                // assumes entry i belongs to sheet name i.
+                // matches entries to sheet names by their index field.
                 List<ElementSheet> list = new List<ElementSheet>();
 
                 for (int i = 0; i < sheetNames.Length; i++)
