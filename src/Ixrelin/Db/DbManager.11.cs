@@ -763,7 +763,10 @@ namespace Ixrelin.Db
 					{
 						if ( SkillList[i] == 5593 )
 						{
-							level = 3;
+							if ( level < 3 )
+							{
+								level = 3;
+							}
 						}
 						else if ( SkillList[i] == 5594 )
 						{
