@@ -837,8 +837,9 @@ namespace Ixrelin.Db
 				if( itemId > 1 ){
 					RewardCategory category = ItemCategory;
 					if( category == RewardCategory.JobCardR ||
-						category == RewardCategory.JobCardR ||
-						category == RewardCategory.JobCardR ||
+						category == RewardCategory.JobCardS ||
+						category == RewardCategory.JobCardM ||
+						category == RewardCategory.JobCardF ||
 						category == RewardCategory.AbilityCard )
 					{
 						ret = true;
