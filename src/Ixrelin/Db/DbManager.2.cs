@@ -340,9 +340,10 @@ namespace Ixrelin.Db
 				}
 			}
 			if (list.Count == 0) {		// なお武器が無い場合はデフォルトのやつ
-				// If the parameter is null this dereferences it; jobList[0] is present because
+				// If the parameter is null the default job is used; jobList[0] is present because
 				// GetJobEquip adds a default job when the list is empty.
-				Ixrelin.DataSheet.RecordSheet9.Record job_info = Ixrelin.DataSheet.RecordSheet9.Find(param.jobList[0]);
+				string jobId = (param != null) ? param.jobList[0] : DataSheet.Api.GetResidentString("defaultJob", "js0101");
+				Ixrelin.DataSheet.RecordSheet9.Record job_info = Ixrelin.DataSheet.RecordSheet9.Find(jobId);
 				string name = GetDefaultWeaponName(job_info.GetGroup());			// デフォルトの外部ファイル化（木の棒　wss0301.png）
 				list.Add(name);
 			}
@@ -556,11 +557,11 @@ namespace Ixrelin.Db
 		{
 			if (type == 0) {
 				JobCardParameter param = GetJobParam(slot, null, string.Empty, 0);
-				return param._job;
+				return (param != null) ? param._job : string.Empty;
 			}
 			if (type == 1) {
 				JobCardParameter param = GetJobParam(slot, null, string.Empty, 0);
-				return param._weapon;
+				return (param != null) ? param._weapon : string.Empty;
 			}
 			if (type == 2) {
 				return _fairyId;
