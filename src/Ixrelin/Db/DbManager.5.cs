@@ -180,9 +180,9 @@ namespace Ixrelin.Db
                         data.rewardSaveData[ j - 1 ] = data.rewardSaveData[ j ];
                     }
                     // The slot freed at the end is reset to 8 empty enemies and SKILL_MAX empty
-                    // items rather than left holding stale rewards. This is also the object that
-                    // was just copied into the slot before it, so the reset shows there as well.
-                    TemporaryRewardSaveData saveData = data.rewardSaveData[ questMask.Count - 1 ];
+                    // items rather than left holding stale rewards. A fresh object is used so the
+                    // slot before it, which now holds the shifted rewards, keeps them.
+                    TemporaryRewardSaveData saveData = new TemporaryRewardSaveData();
                     saveData.enemys = new TemporaryRewardEnemy[ 8 ];
                     for( int j = 0; j < 8; j++ )
                     {
@@ -195,6 +195,7 @@ namespace Ixrelin.Db
                         saveData.items[ j ] = new TemporaryRewardItem();
                         saveData.items[ j ].core = core;
                     }
+                    data.rewardSaveData[ questMask.Count - 1 ] = saveData;
                     questMask.RemoveAt( i );
                 }
             }
