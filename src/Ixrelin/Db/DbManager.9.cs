@@ -481,15 +481,15 @@ namespace Ixrelin.Db
 				}
 				else 
 				{
-					// The fallback looks up up to four parameters per skill. Only p0 uses the
-					// offset index (skill_index - 5000), while p1 to p3 use the raw skill_index.
+					// The fallback looks up up to four parameters per skill. All four use the
+					// offset index (skill_index - 5000).
 					// The arguments passed to Format are p0 alone, p0–p1, p0–p2 or all four,
 					// taking the longest run in which every value is at least 0. A -1 means the
 					// resident value is absent.
 					int		p0 = DataSheet.Api.GetResidentInteger("abilitySkill5" + tmpi.ToString("D3") + "_0", -1);
-					int		p1 = DataSheet.Api.GetResidentInteger("abilitySkill5" + this.skill_index.ToString("D3") + "_1", -1);
-					int		p2 = DataSheet.Api.GetResidentInteger("abilitySkill5" + this.skill_index.ToString("D3") + "_2", -1);
-					int		p3 = DataSheet.Api.GetResidentInteger("abilitySkill5" + this.skill_index.ToString("D3") + "_3", -1);
+					int		p1 = DataSheet.Api.GetResidentInteger("abilitySkill5" + tmpi.ToString("D3") + "_1", -1);
+					int		p2 = DataSheet.Api.GetResidentInteger("abilitySkill5" + tmpi.ToString("D3") + "_2", -1);
+					int		p3 = DataSheet.Api.GetResidentInteger("abilitySkill5" + tmpi.ToString("D3") + "_3", -1);
 
 					if (p0 >= 0 && p1 >= 0 && p2 >= 0 && p3 >= 0) {
 						tmp = string.Format(tmp, p0, p1, p2, p3);
