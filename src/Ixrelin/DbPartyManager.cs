@@ -62,6 +62,7 @@ namespace Ixrelin
 			public string _menu_equipment2 = string.Empty;
 			public string _menu_fairy = string.Empty;
 			public string _fairy_add_name = string.Empty;
+			private string _loaded_fairy_add_name = string.Empty;
 			private int _create_player_type = 0;
 			private bool _sub = false;
 			private bool _menu = false;
@@ -584,15 +585,15 @@ namespace Ixrelin
 					if (GetFairy() != _loaded_fairy) {
 						if (_loaded_fairy != string.Empty) {
 							HashedSheet.HashedRecord datasheetEquipment = Api.GetEquipmentDatasheetElem(Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_FAIRY, _loaded_fairy);;
-							// The fairy spec is unloaded with the current _fairy_add_name suffix.
-							// The suffix must not change between loading a fairy and unloading it,
-							// or a different name is released.
-							task = Ixrelin.Loader.Api.UnLoadCharaSpec(datasheetEquipment.GetName() + _fairy_add_name);
+							// The fairy spec is unloaded with the suffix recorded when it was
+							// loaded, so the same name is released.
+							task = Ixrelin.Loader.Api.UnLoadCharaSpec(datasheetEquipment.GetName() + _loaded_fairy_add_name);
 						}
 						_loaded_fairy = GetFairy();
 						if (_loaded_fairy != string.Empty) {
 							HashedSheet.HashedRecord datasheetEquipment = Api.GetEquipmentDatasheetElem(Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_FAIRY, _loaded_fairy);;
-							task = Ixrelin.Loader.Api.LoadCharaSpec(datasheetEquipment.GetName() + _fairy_add_name);
+							_loaded_fairy_add_name = _fairy_add_name;
+							task = Ixrelin.Loader.Api.LoadCharaSpec(datasheetEquipment.GetName() + _loaded_fairy_add_name);
 						}
 					}
 						
@@ -1211,7 +1212,16 @@ namespace Ixrelin
 
 						// The instance is named like the remove and wait states: base name plus
 						// tag. Battle applies "_sub" and the party number itself. The other views
-						// create tags without them, while the wait state appends both.
+						// have both appended here, together with the parent name.
+						if (partyType != DbPartyTypes.DbPartyTypes_BATTLE)
+						{
+							string suffix = (_sub ? "_sub" : string.Empty) + (_party > 0 ? _party.ToString() : string.Empty);
+							if (delegateCreateActorArg1.parentObject == removeName2[0] + tag)
+							{
+								delegateCreateActorArg1.parentObject = removeName2[0] + tag + suffix;
+							}
+							tag = tag + suffix;
+						}
 						Ixrelin.App.Api.CreateCharaInstanceCommand(removeName2[i] + tag, instanceArgPlayer1);
 					}
 					partyStatus = DbPartyStatus.DbPartyStatus_CREATE_PLAYER_WAIT;
@@ -1243,8 +1253,8 @@ namespace Ixrelin
 						Api.GetPlayerHandkerchiefName(),
 					};
 					// This condition must match the one used at creation, or the wait checks
-					// different names. It omits the party-mode check used there.
-					if (partyType != DbPartyTypes.DbPartyTypes_BATTLE)
+					// different names.
+					if (Ixrelin.App.Api.IsPartyMode() == false && partyType != DbPartyTypes.DbPartyTypes_BATTLE)
 					{
 						if (Api.IsEnableJobChange())
 						{
