@@ -1291,9 +1291,9 @@ namespace Ixrelin.Field
                 s_actionSequenceNames[3] = dsStateChange.GetText110();
             }
 
-            // The arrays are static, so when no record is found this evaluates whatever the
-            // previous action-sequence lookup left in them.
-            return _GetActionSequence(s_conditions, s_storyFlags, s_actionSequenceNames);
+            // The arrays are static, so they are evaluated only when a record was found and filled
+            // them above.
+            return dsStateChange != null ? _GetActionSequence(s_conditions, s_storyFlags, s_actionSequenceNames) : name;
         }
 
         //優先順
@@ -1307,8 +1307,8 @@ namespace Ixrelin.Field
             string targetName = string.Empty;
             GuiFieldMenu menu = Gui.Api.GetFieldMenu();
             // Priority order: the tapped object on the field menu, then the saved target id, then
-            // the manager's tapped gadget. The current gadget is used only when no FieldManager
-            // instance exists.
+            // the manager's tapped gadget. The current gadget is used when the tapped gadget is
+            // empty.
             if (menu != null && menu.TapGameObject != null)
             {
                 targetName = menu.TapGameObject.name;
@@ -1317,11 +1317,11 @@ namespace Ixrelin.Field
             {
                 targetName = GetGadgetRouteNameFromServerTargetId(tempSaveData.targetGadgetId);
             }
-            else if (FieldManager.Instance != null)
+            else if (FieldManager.Instance != null && !string.IsNullOrEmpty(FieldManager.Instance.tapGadget))
             {
                 targetName = FieldManager.Instance.tapGadget;
             } 
-            else 
+            else if (FieldManager.Instance != null)
             {
                 targetName = GetCurrentGadgetName();
             }
