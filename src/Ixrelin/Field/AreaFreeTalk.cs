@@ -558,6 +558,10 @@ namespace Ixrelin.Field
         public void SetOuterPlayers(Ixrelin.Db.DbManager.OuterPlayer[] players)
         {
             _serverOuterPlayers = players;
+            if (players != null && _currentIndex >= players.Length)
+            {
+                _currentIndex = 0;
+            }
         }
 
         /// <summary>
@@ -588,7 +592,7 @@ namespace Ixrelin.Field
                 PositionMarkerManager.SRT SrtEnd = Api.FindPositionMarker("MoveEndOuterPlayer" + index);
 
                 // 最低限 スタートとアイドルの位置が無いと、なんかバグのもとなので、どっちか無ければ使用不可に。
-                if (SrtStart != null && SrtIdle != null || SrtEnd != null)
+                if (SrtStart != null && SrtIdle != null)
                 {
                     list.Add(i);
                 }
@@ -902,8 +906,8 @@ namespace Ixrelin.Field
                                                         {
                                                             // _currentIndex always stays below
                                                             // _serverOuterPlayers.Length because it wraps below,
-                                                            // but SetOuterPlayers with a shorter array can leave
-                                                            // it out of range.
+                                                            // and SetOuterPlayers resets it when a shorter array
+                                                            // arrives.
                                                             Ixrelin.Db.DbManager.OuterPlayer serverOuterPlayer = _serverOuterPlayers[_currentIndex];
                                                             // A player whose current deck's job card is not in
                                                             // the sheet is skipped without advancing
