@@ -483,7 +483,7 @@ namespace Ixrelin.Field
             for (int i = 0; i < (int)Slot.Max; i++)
             {
                 MapsetSlot slot = _slots[i];
-                if (i != (int)Slot.Regident)
+                if (i != (int)Slot.Regident && slot.NextMapsetNumber != s_EmptyMapsetNumber)
                 {
                     // An empty next number counts as "no change", so this only cancels a pending
                     // request; the current number stays the empty mapset.
@@ -498,7 +498,8 @@ namespace Ixrelin.Field
             Exec();
             // This only cancels a pending request; the slot keeps the empty mapset as its current
             // number.
-            _slots[(int)slot].ChangeMapset(string.Empty);
+            if (_slots[(int)slot].NextMapsetNumber != s_EmptyMapsetNumber)
+                _slots[(int)slot].ChangeMapset(string.Empty);
             SetActive(slot, false);
         }
 
