@@ -398,7 +398,8 @@ namespace Ixrelin.Field
 
 		public bool IsIdle()
 		{
-			return _situationType == SituationType.Idle || _situationType == SituationType.IdleStart;
+			return _situationType == SituationType.Idle || _situationType == SituationType.IdleStart
+				|| _situationType == SituationType.Idle_Eco;
 		}
 
 		static public Vector3 CalcOffset(Transform baseTransform, Transform root, Vector3 scale)
