@@ -15,6 +15,7 @@ namespace Ixrelin.Field
 		/// 接触判定自身の参照を持つ
 		/// </summary>
 		private System.Collections.Generic.Dictionary<string, GameObject> OverlapReceive = null;
+		private float overlapScale = 1.0f;
 		public ExtensionOverlap overlapData;
 
 		public ExtensionElementId elementIdData;
@@ -60,6 +61,7 @@ namespace Ixrelin.Field
 			if (dseSpec != null) {
 				scale *= dseSpec.GetValue01 ();
 			}
+			overlapScale = scale;
 
 			//# オーバーラップ受け取りデータ生成
 			if(overlapData != null) {
@@ -226,17 +228,21 @@ namespace Ixrelin.Field
 		public void SetupOverlap()
 		{
 			// Writes the live bone parent, centre and radius back into the asset so that edits
-			// made in the scene are stored; the centre and radius are stored as they are,
-			// unscaled.
+			// made in the scene are stored; the centre and radius are divided by the load scale
+			// so they are stored unscaled.
 			if(overlapData.OverlapReceivesEx != null)
 			{
 				for(int i = 0; i < overlapData.OverlapReceivesEx.Length; ++i)
 				{
-					GameObject receive = GetOverlapReceive(overlapData.OverlapReceivesEx[i].name);
+					GameObject receive;
+					if(!OverlapReceive.TryGetValue(overlapData.OverlapReceivesEx[i].name, out receive))
+					{
+						continue;
+					}
 					overlapData.OverlapReceivesEx[i].target = receive.transform.parent.gameObject.name;
 					SphereCollider collider = receive.GetComponent<SphereCollider>();
-					overlapData.OverlapReceivesEx[i].center = collider.center;
-					overlapData.OverlapReceivesEx[i].radius = collider.radius;
+					overlapData.OverlapReceivesEx[i].center = collider.center / overlapScale;
+					overlapData.OverlapReceivesEx[i].radius = collider.radius / overlapScale;
 				}
 			}
 		}
@@ -274,13 +280,13 @@ namespace Ixrelin.Field
 
 			// データ追加
 			ExtensionOverlapReceiveEx[] oldData = overlapData.OverlapReceivesEx;
-			// The new array is sized from the tracked count, so it assumes the asset and the
-			// dictionary hold the same entries; the new entry goes in the last slot and the old
-			// ones are copied in front.
-			overlapData.OverlapReceivesEx = new ExtensionOverlapReceiveEx[OverlapReceive.Count];
+			// The new array is sized from the old asset entries plus one; the new entry goes in
+			// the last slot and the old ones are copied in front.
+			int oldLength = oldData != null ? oldData.Length : 0;
+			overlapData.OverlapReceivesEx = new ExtensionOverlapReceiveEx[oldLength + 1];
 			ExtensionOverlapReceiveEx add = ScriptableObject.CreateInstance<ExtensionOverlapReceiveEx>();
 			add.name = obj.name;
-			overlapData.OverlapReceivesEx[OverlapReceive.Count-1] = add;
+			overlapData.OverlapReceivesEx[oldLength] = add;
 			// 以前のデータ
 			if(oldData != null)
 			{
@@ -304,9 +310,8 @@ namespace Ixrelin.Field
 
 			// 新しく追加するデータの作成
 			ExtensionOverlapReceiveEx[] oldData = overlapData.OverlapReceivesEx;
-			// The array takes the dictionary count after removal; if the asset holds more entries
-			// than the dictionary, the copy loop writes past its end.
-			overlapData.OverlapReceivesEx = new ExtensionOverlapReceiveEx[OverlapReceive.Count];
+			// The array takes the count of asset entries whose name differs from the removed one.
+			overlapData.OverlapReceivesEx = new ExtensionOverlapReceiveEx[System.Array.FindAll(oldData, d => d.name != name).Length];
 			int index = 0;
 			for(int i = 0; i < oldData.Length; ++i)
 			{
