@@ -50,7 +50,7 @@ namespace Ixrelin.Field
 			chara = instance_.GetComponent<Character>();
 			FairyFsm.AttachPosition attachPosition = FairyFsm.AttachPosition.Normal;
 			// A name such as "x@y@0" puts the fairy on the left of player "_@y@0"; any third part
-			// other than "0" means right. A name with exactly one '@' has no names[2] and throws.
+			// other than "0" means right. A name with exactly one '@' has no names[2] and means right.
 			string[] names = name_.Split('@');
 			if(names.Length > 1)
 			{
@@ -62,7 +62,7 @@ namespace Ixrelin.Field
 					_parentActorName += "@" + names[i];
 				}
 
-				if(names[2] == "0") {
+				if(names.Length > 2 && names[2] == "0") {
 					attachPosition = FairyFsm.AttachPosition.Left;
 				} else {
 					attachPosition = FairyFsm.AttachPosition.Right;
