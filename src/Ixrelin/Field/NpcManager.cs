@@ -253,7 +253,7 @@ namespace Ixrelin.Field
                         {
                             Character character3 = (Ixrelin.App.Api.FindAppActor(str5).actors[0] as FieldNpcActor).Chara;
                             float currentAlpha = character3.alphaContainer.GetCurrentAlpha();
-                            if (currentAlpha < AlphaContainer.AlphaBlender.s_alphaDiff)
+                            if (currentAlpha >= AlphaContainer.AlphaBlender.s_alphaDiff)
                             {
                                 flag2 = false;
                                 break;
