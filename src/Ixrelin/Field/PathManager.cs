@@ -49,20 +49,24 @@ namespace Ixrelin.Field
     			if(list.Count > 0){
 					PathFinder.Finder finder = list.First.Value;
     				PathFinder pathFinder = null;
+    				// The search runs on the PathFinder holding nodes of the finder's route, so the
+    				// slot reset, the search and the final reset all touch the same nodes.
+    				PathFinder routeFinder = _pathFinderList.Find(item => item.FindNearestPathNode(finder.StartPosition, finder.Route) != null);
 			    	// Each queue head gets up to 10 rounds over every registered PathFinder per
 			    	// call, so a search can span several frames.
 			    	for(var i = 0; i < 10; ++i)
 					{
-					    // 複数の pathFinder を利用して １フレーム中で処理させる。
+					    // 登録された pathFinder の数に応じた回数を １フレーム中で処理させる。
 			        	for(var index3 = 0; index3 < _pathFinderList.Count; ++index3)
 						{
-				            finder.UpdateFindPath(_pathFinderList[index3]);
+				            PathFinder target = routeFinder != null ? routeFinder : _pathFinderList[index3];
+				            finder.UpdateFindPath(target);
 							
 							// After a search ends, further calls only break out of the inner loop,
 							// so remaining outer rounds do no new work.
 							if(finder.IsEnd() || finder.IsNotFound())
 							{
-								pathFinder = _pathFinderList[index3];
+								pathFinder = target;
 								break;
 							}
 				        }
