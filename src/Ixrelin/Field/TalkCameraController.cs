@@ -910,9 +910,9 @@ namespace Ixrelin.Field
 				}
 
 
-				// A zero weight divides to infinity or NaN. Slerp clamps the rate, but the Lerp of
-				// distance and depth of field below does not.
-				float timeRate = time / paramData.GetWeight();
+				// A zero weight divides to infinity or NaN. The rate is clamped to 0..1 for the
+				// offsets, distance and depth of field alike.
+				float timeRate = Mathf.Clamp01( time / paramData.GetWeight() );
 
 				Vector3 cameraPlacementOffsetPos = Vector3.Slerp( firstPos, lastPos, timeRate );
 				Vector3 cameraLookOffsetPos      = Vector3.Slerp( firstLook, lastLook, timeRate );
