@@ -1005,7 +1005,7 @@ namespace Ixrelin
                                     // The first letter page after OpenLetter fades the background
                                     // in. Later pages follow a DisplayLetter and only turn the
                                     // page instead.
-                                    if (talkActionList[talkActionList.Count - 1].type != TalkActionType.DisplayLetter)
+                                    if (talkActionList[talkActionList.Count - 2].type != TalkActionType.DisplayLetter)
                                     {
                                         hasLetter = true;
                                         letterAction.type = TalkActionType.FadeInLetter;
