@@ -31,9 +31,12 @@ namespace Ixrelin
 	    {
 			if (instance == null)
 				return null;
-	        // The dictionary indexer throws KeyNotFoundException for an unknown name rather than
-	        // returning null.
-	        return (instance.dictionary == null) ? null : instance.dictionary[name];
+	        // The dictionary lookup yields null for an unknown name rather than
+	        // throwing.
+	        GameObject result = null;
+	        if (instance.dictionary != null)
+	            instance.dictionary.TryGetValue(name, out result);
+	        return result;
 	    }
     }
 }
