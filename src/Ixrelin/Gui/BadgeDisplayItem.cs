@@ -116,8 +116,8 @@ namespace Ixrelin.Gui
             vScl.x = Mathf.Abs(vScl.x) * fPMVal;
             m_Obj.transform.localScale = vScl;
 
-            // Resets the label scale so the text is not shown mirrored.
-            label.transform.localScale = Vector3.one;
+            // Sets the label x scale to the same sign so the text is not shown mirrored.
+            label.transform.localScale = new Vector3(fPMVal, 1, 1);
         }
 
         //-------------------------------
