@@ -465,6 +465,7 @@ namespace Ixrelin.Gui
                 var start = d;
                 while (data[d] != 0) d++;
                 var option = enc.GetString(data, start, d - start);
+                d++;
                 switch (k)
                 {
                     case 1: ri.actor = option; break;
