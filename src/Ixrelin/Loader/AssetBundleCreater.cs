@@ -187,7 +187,7 @@ namespace Ixrelin.Loader
 						abi = Api.GetGuiResource(Path.GetFileNameWithoutExtension(path));
 						break;
 					case AssetBundleManager.AssetBundleType.AssetBundleType_Effect:
-						abi = Api.GetGuiResource(Path.GetFileNameWithoutExtension(path));
+						abi = Api.GetEffectResource(Path.GetFileNameWithoutExtension(path));
 						break;
 					}
 					if (abi == null)
