@@ -183,7 +183,7 @@ namespace Ixrelin.Loader {
 					refcount[category] += 1;
 					// Skips resources that are not loaded, so the cap only unloads what is
 					// actually held.
-					if( ( PrototypeLoadNum[category] <= refcount[category] && c.IsLoaded() ) ||	// カテゴリ別の最大数を超えたら
+					if( ( PrototypeLoadNum[category] < refcount[category] && c.IsLoaded() ) ||	// カテゴリ別の最大数を超えたら
 						( c.Priority <= 0 ) ) {		// もう使っていないリソースだったら.
 						_commandList.AddLast( new Command( Command.Type.Unload, c ) );
 					}
