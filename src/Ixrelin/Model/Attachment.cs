@@ -30,7 +30,9 @@ namespace Ixrelin.Model {
 					// Instances are created lazily on first show and then reused.
 					instanceObjects[index] = attachmentAsset.modelList[index].CreateInstanceObject(this.gameObject);
                 }
-				instanceObjects[index].SetActive(true);
+				if(instanceObjects[index] != null) {
+					instanceObjects[index].SetActive(true);
+				}
             }
             else
             {
