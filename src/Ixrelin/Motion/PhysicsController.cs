@@ -302,6 +302,8 @@ namespace Ixrelin.Motion
         /// </summary>
         private bool InitPhysics(PhysicsAsset physicsAsset, Transform[] transforms)
         {
+            this.ClearPhysics();
+
             this.currentPhysicsAsset = physicsAsset;
 
             if (this.currentPhysicsAsset == null || this.currentPhysicsAsset.physicsAssets.Count == 0)
