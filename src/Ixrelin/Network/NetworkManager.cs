@@ -484,7 +484,7 @@ namespace Ixrelin.Network
 
                 if (items.Length > index)
                 {
-                    float.TryParse(items[index], out info.resolution);
+                    float.TryParse(items[index], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out info.resolution);
                 }
                 ++index;
 
@@ -522,7 +522,7 @@ namespace Ixrelin.Network
 
                 if (items.Length > index)
                 {
-                    float.TryParse(items[index], out info.shadow_resolution);
+                    float.TryParse(items[index], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out info.shadow_resolution);
                 }
                 ++index;
 
@@ -580,7 +580,7 @@ namespace Ixrelin.Network
 
                 if (items.Length > index)
                 {
-                    float.TryParse(items[index], out info.resolution2);
+                    float.TryParse(items[index], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out info.resolution2);
                 }
                 ++index;
 
@@ -618,7 +618,7 @@ namespace Ixrelin.Network
 
                 if (items.Length > index)
                 {
-                    float.TryParse(items[index], out info.shadow_resolution2);
+                    float.TryParse(items[index], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out info.shadow_resolution2);
                 }
                 ++index;
 
@@ -4387,6 +4387,10 @@ namespace Ixrelin.Network
 
             bool needUpload = false;
             AccountData accountData = ReadAccountData(accountPath);
+            if (accountData == null)
+            {
+                accountData = ReadOldAccountData(accountPath);
+            }
             if (bindedAccountData != null)
             {
                 if (bindedAccountData.userid != accountData.userid || bindedAccountData.password != accountData.password || bindedAccountData.hostname != accountData.hostname)
@@ -4488,6 +4492,10 @@ namespace Ixrelin.Network
             }
 
             AccountData accountData = ReadAccountData(accountPath);
+            if (accountData == null)
+            {
+                accountData = ReadOldAccountData(accountPath);
+            }
             byte[] userid = accountData.userid.ToByteArray();
             byte[] password = accountData.password.ToByteArray();
             byte[] hostname = Encoding.UTF8.GetBytes(accountData.hostname);
