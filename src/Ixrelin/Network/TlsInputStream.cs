@@ -106,7 +106,15 @@ namespace Ixrelin.Network
 			if (bytes < record.fragment.Length)
 				throw new Exception("Invalid fragment");
 
-			this.m_Buffer = new MemoryStream(this.m_RecordLayer.Decompress(this.m_RecordLayer.Decrypt(record)));
+			var fragment = this.m_RecordLayer.Decompress(this.m_RecordLayer.Decrypt(record));
+			if (record.type == 0x15) {
+				this.m_Eof = true;
+				return false;
+			}
+			if (record.type != 0x17)
+				throw new Exception("Unexpected TLS type");
+
+			this.m_Buffer = new MemoryStream(fragment);
 			return true;
 		}
 
