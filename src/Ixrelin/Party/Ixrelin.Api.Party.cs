@@ -1601,7 +1601,7 @@ namespace Ixrelin.Party
 		{
 			if (null != global::Ixrelin.Party.PartyManager.Instance.current_command)
 			{
-				global::Ixrelin.Party.PartyManager.Instance.current_command.IsMyTurn();
+				return global::Ixrelin.Party.PartyManager.Instance.current_command.IsMyTurn();
 			}
 
 			return false;
@@ -2040,10 +2040,10 @@ namespace Ixrelin.Party
 			System.Collections.Generic.List<int[ , ]> ret = new System.Collections.Generic.List<int[ , ]>(); 
 			public CommandStockBuffer()
 			{
-				for (int i = 0; i < 16; ++i )
+				for (int i = 0; i < 18; ++i )
 				{
 					// Array i has exactly i rows, so GetRet(count) gives a buffer whose
-					// GetLength(0) equals count. Valid counts are 0 to 15.
+					// GetLength(0) equals count. Valid counts are 0 to 17.
 					ret.Add(new int[i, 3]);
 				}
 			}
@@ -2279,8 +2279,10 @@ namespace Ixrelin.Party
 				else
 				{
 					int size = (int)global::Ixrelin.Party.PartyManager.Instance.current_command.command_step[ slot ];
+					int offset = 0;
 					if ( true == enableOffset )
 					{
+						offset = (int)global::Ixrelin.Party.PartyManager.Instance.command_index[ slot ];
 						// With the offset, commands this client has already consumed through
 						// IsExistPartyCommand are left out. Without it, the slot's whole server
 						// list is shown.
@@ -2290,7 +2292,7 @@ namespace Ixrelin.Party
 
 					for ( int i = size - 1; 0 <= i; --i )
 					{
-						int type = global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[ slot, i ] & 0x3f;
+						int type = global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[ slot, offset + i ] & 0x3f;
 						if ( 5 == type || 0x3f == type )
 						{
 							++wait_cnt;
@@ -2320,9 +2322,9 @@ namespace Ixrelin.Party
 
 					for (int i = 0; i < size; ++i)
 					{
-						array[i, 0] = global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[slot, i] & 0x3f;
-						array[i, 1] = (global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[slot, i] & 0xfc0) >> 6;
-						array[i, 2] = (global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[slot, i] & 0xf000) >> 12;
+						array[i, 0] = global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[slot, offset + i] & 0x3f;
+						array[i, 1] = (global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[slot, offset + i] & 0xfc0) >> 6;
+						array[i, 2] = (global::Ixrelin.Party.PartyManager.Instance.current_command.command_type[slot, offset + i] & 0xf000) >> 12;
 					}
 
 					if ( PartyCommonSaveData.PartyCommandType.NONE != waitIndex )
@@ -2391,8 +2393,8 @@ namespace Ixrelin.Party
 					}
 				}
 
-				// At most 16 commands per slot. This matches the 16 buffers in CommandStockBuffer,
-				// so the count must never pass 16.
+				// At most 16 commands per slot. CommandStockBuffer holds buffers for 16 commands
+				// plus a decide row, so the count must never pass 16.
 				if ( 16 <= global::Ixrelin.Party.PartyManager.Instance.stock_command_index[ slot ] )
 				{
 					return;
