@@ -88,8 +88,8 @@ namespace Ixrelin.Party
         }
 
         /// <summary>
-        /// battle_id is not copied but reset to empty. party_slot_convert is appended to without
-        /// clearing, so copying into a filled instance adds duplicates.
+        /// battle_id is copied with the other fields. party_slot_convert is cleared before the
+        /// source entries are added.
         /// </summary>
         public void CopyFrom( PartyHeaderSaveData from )
         {
@@ -97,7 +97,7 @@ namespace Ixrelin.Party
             version = from.version;
             createTime = from.createTime;
 
-            battle_id = string.Empty;
+            battle_id = from.battle_id;
             for ( int i = 0; i < PartyManager.PARTY_MEMBER_MAX; i++ )
             {
                 role_type[i] = from.role_type[i];
@@ -151,6 +151,7 @@ namespace Ixrelin.Party
 
             commandData.Init();
             commandData.CopyFrom( from.commandData );
+            party_slot_convert.Clear();
             for ( int i = 0; i < from.party_slot_convert.Count; i++)
             {
                 party_slot_convert.Add ( from.party_slot_convert[i] );
