@@ -352,7 +352,7 @@ namespace Ixrelin.Party
 			{
 				return exchangeNum < exchangeNumMax &&
 					CanNExchange(exchangeNum + 1) && !isOnce &&
-					!(Db.Api.GetCardFolderCount(false) + (itemCount * exchangeNum + 1) > Db.Api.GetCardFolderMaxCount(false));
+					!(Db.Api.GetCardFolderCount(false) + (itemCount * (exchangeNum + 1)) > Db.Api.GetCardFolderMaxCount(false));
 			}
 
 			public bool canDecleaseExchangeNum()
