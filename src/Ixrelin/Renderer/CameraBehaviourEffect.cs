@@ -7,10 +7,14 @@ namespace Ixrelin.Renderer
     public class CameraBehaviourEffect : MonoBehaviour
     {
         /// <summary>
-        /// Runs the static cache setup as early as possible. It is repeated per frame in
-        /// OnPostRender, where the guard makes it cheap.
+        /// Leaves the static cache setup to Awake, once the engine allows shader lookups. It is
+        /// repeated per frame in OnPostRender, where the guard makes it cheap.
         /// </summary>
         public CameraBehaviourEffect ()
+        {
+        }
+
+        void Awake ()
         {
             InitializePropertyIdentifier ();
         }
@@ -111,7 +115,7 @@ namespace Ixrelin.Renderer
 
         /// <summary>
         /// Property IDs are cached once in statics and shared by every instance. The call from
-        /// OnPostRender makes sure they are set even if the constructor ran before Unity was ready.
+        /// OnPostRender makes sure they are set even if Awake has not run yet.
         /// The keyword caches start at -1 so that the first real value always differs from them.
         /// </summary>
         private static void InitializePropertyIdentifier ()
