@@ -672,7 +672,7 @@ namespace Ixrelin.Renderer
 			//------------------------------------------------------------------
 			// Comparison of Panel surface size
 			//------------------------------------------------------------------
-			if (this.displayScreenWidth != displayScreenWidth || this.displayScreenHeight != displayScreenHeight || this.logicalResolution != logicalResolution || this.presentationAspect != presentationAspect || this.viewResolutionScale != viewResolutionScale)
+			if (this.displayScreenWidth != displayScreenWidth || this.displayScreenHeight != displayScreenHeight || this.logicalResolution != logicalResolution || this.presentationAspect != presentationAspect || this.viewResolutionScale != viewResolutionScale || (this.menuSurface != null) != logicalResolutionEnabled)
 			{
 				int shadowScreenLength = 512;
 				int blurScreenLength = 128;
