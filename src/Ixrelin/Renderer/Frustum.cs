@@ -195,6 +195,9 @@ namespace Ixrelin.Renderer {
     public static Matrix4x4 GetLookAt(Vector3 e, Vector3 a, Vector3 u) {
       Vector3 f = a == u ? Vector3.up : (a - e).normalized;
       Vector3 l = a == u ? Vector3.forward : Vector3.Cross(f, u).normalized;
+      if (l == Vector3.zero) {
+        l = Vector3.Cross(f, Mathf.Abs(f.x) < 0.9f ? Vector3.right : Vector3.forward).normalized;
+      }
       Vector3 s = a == u ? Vector3.right : Vector3.Cross(l, f).normalized;
 
       Matrix4x4 result = Matrix4x4.identity;
