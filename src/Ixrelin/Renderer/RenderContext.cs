@@ -205,8 +205,8 @@ namespace Ixrelin.Renderer
 		{
 			// Snaps the scale to the reciprocal of a whole number. For example, 0.4 gives
 			// 1/round(2.5) = 1/2 = 0.5, and 0.3 gives 1/round(3.33) = 1/3. An input of 0 gives
-			// 1/Infinity = 0. An input above 2 rounds the divisor to 0 and gives Infinity.
-			viewResolutionScale	= 1.0f / Mathf.Round(1.0f / viewResolutionScale);
+			// 1/Infinity = 0. The divisor is at least 1, so an input above 1 gives 1.
+			viewResolutionScale	= 1.0f / Mathf.Max(1.0f, Mathf.Round(1.0f / viewResolutionScale));
 			// The change test runs after snapping, so a new value that snaps to the current scale
 			// does not count as a change.
 			dispatched	|= ( this.viewResolutionScale != viewResolutionScale );
