@@ -226,6 +226,7 @@ namespace UnityEngine
 			if (!found) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return r is IEnumerator e ? Coroutines.Start(this, e) : null;
 		}
+		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 	}
 
 	public class ScriptableObject : Object

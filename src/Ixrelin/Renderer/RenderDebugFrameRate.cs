@@ -16,8 +16,17 @@ namespace Ixrelin.Renderer
 		{
 			frameRate = 0;
 			microSecond = 0;
-			// Counting starts in the constructor; both values read 0 until the first window ends.
+			// Counting starts when the component is enabled; both values read 0 until the first window ends.
+		}
+
+		void OnEnable()
+		{
 			StartCoroutine(FrameRateCounter());
+		}
+
+		void OnDisable()
+		{
+			StopAllCoroutines();
 		}
 
 		private IEnumerator FrameRateCounter()
