@@ -39,6 +39,10 @@ namespace Ixrelin.Renderer {
       }
     }
     
+    void Update() {
+      FixedUpdate();
+    }
+
     void LateUpdate() {
       endOfFrame = true;
     }
