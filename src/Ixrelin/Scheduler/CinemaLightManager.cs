@@ -393,6 +393,7 @@ namespace Ixrelin.Scheduler{
 
             animation.gameObject.SetActive(true);
             animation.AddClip(animationClip, animationName);
+            animation[animationName].speed = App.Api.GetTimeScale();
             // PlayQueued waits for clips already playing to finish instead of cutting them off.
             animation.PlayQueued(animationName);
         }
