@@ -29,7 +29,7 @@ namespace Ixrelin.Scheduler
 			if (!this._init && !Ixrelin.Gui.Api.IsHitBossDisplyFinish())
 			{
 				this._init = true;
-				this.SubStatus = ClipSubStatus.Auto;
+				this.SubStatus &= ~ClipSubStatus.Auto;
 			}
 		}
 
