@@ -190,7 +190,7 @@ namespace Ixrelin.Scheduler
                         RequestTo(SchedulerStatus.Ready);
                         UpdateToRequestStatus();
                     }
-                    else if (Status == SchedulerStatus.Ready)
+                    if (Status == SchedulerStatus.Ready)
                     {
                         CreateBlock(_resourceData.BlockInstances[0]);
                         OnStartOfSchedule();
