@@ -77,7 +77,7 @@ namespace Ixrelin.Sound
 		{
 			// Only resumes when Init gave this object a non-zero sound id, so a pooled or
 			// uninitialised object does nothing here.
-			if (m_soundID > 0)
+			if (m_soundID > 0 && IsPaused == false)
 			{
 				SoundManager.Sd_SoundCtrl_SetPause(m_soundID, 0, 0);
 			}
