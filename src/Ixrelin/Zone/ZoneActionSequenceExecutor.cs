@@ -462,6 +462,12 @@ namespace Ixrelin.Zone
 					_unloadActionCameraSequenceIndex = -1;
 					_activeActionCameraSequenceIndex = -1;
 					_deactiveActionCameraSequenceIndex = -1;
+					if( _loadingGui == true )
+					{
+						Gui.Api.RemoveLoadingIcon( Gui.NowLoadingManager.Layer.Scene, "ZoneActionSequence" );
+						_loadingGui = false;
+					}
+					_loadingGuiTimer = new Common.PreciseTime(0);
 					
 					if( Field.FieldManager.Instance.IsPlayActionSequence() )
 					{
