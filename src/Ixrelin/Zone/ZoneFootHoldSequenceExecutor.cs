@@ -113,8 +113,7 @@ namespace Ixrelin.Zone {
 					set.Remove ("aCoopBattleQuest");
 					set.Add ("aCoopActionSequence");
 					set.Add ("aCoopBattleQuest");
-				}
-				if (set.Contains ("aCoopBattleItem")) {
+				} else if (set.Contains ("aCoopBattleItem")) {
 					set.Remove ("aCoopBattleItem");
 					set.Add ("aCoopActionSequence");
 					set.Add ("aCoopBattleItem");
