@@ -2250,7 +2250,7 @@ public class MainLoop : MonoBehaviour
 						
 						yield return null;
 						
-						Object obj = bundle.mainAsset;
+						Object obj = (bundle != null) ? bundle.mainAsset : null;
 						
 						if (obj != null)
 						{
@@ -2278,7 +2278,7 @@ public class MainLoop : MonoBehaviour
 					
 					command.binary = Ixrelin.App.Api.Decrypt(command.binary);
 					AssetBundle bundle = AssetBundle.CreateFromMemoryImmediate(command.binary);
-					Object obj = bundle.mainAsset;
+					Object obj = (bundle != null) ? bundle.mainAsset : null;
 					
 					if (obj != null)
 					{
@@ -2351,6 +2351,11 @@ public class MainLoop : MonoBehaviour
 									yield return null;
 								}
 								bundle = www.assetBundle;
+								if (bundle == null)
+								{
+									Ixrelin.App.Api.RemoveTaskId(command.taskid);
+									yield break;
+								}
 							}
 						}
 						
