@@ -174,9 +174,11 @@ public class VfxEffectComponent : MonoBehaviour
 
         // 親との関連付け
         Transform parent = this.gameObject.transform.parent;
-        // This dereferences the parent, so the effect object must already have a parent when Init
-        // runs.
-        Ixrelin.Effect.Util.SetParent(m_Root, parent.gameObject, true);
+        // With no parent, the root stays at the top of the scene hierarchy.
+        if (parent != null)
+        {
+            Ixrelin.Effect.Util.SetParent(m_Root, parent.gameObject, true);
+        }
 
         Ixrelin.Effect.Util.SetParent(this.gameObject, m_Root, true);
 
