@@ -186,19 +186,20 @@ public class GuiRankingItemList : GuiBaseList
 		Util.SetText(labTitle1, Util.GetGuiText("$rank_bscr"), true);
 		Util.SetText(labTitle2, Util.GetGuiText("$rank_gcnt"), true);
 		int borderIndex = 0;
+		int myRank = (outerRanking.myRecords.Count > 0) ? outerRanking.myRecords[0].rank : 0;
 		// Border choice: if unranked or below the last border, the last border is shown; if at or
 		// above the first border, no border panel is shown; otherwise the border just before the
 		// first one the player has not passed. Example: border ranks 10, 100, 1000 and rank 50
 		// give index 0.
-		if (outerRanking.myRecords[0].rank == 0 || outerRanking.borderInfoList[outerRanking.borderInfoList.Count - 1].rank < outerRanking.myRecords[0].rank) {
+		if (myRank == 0 || outerRanking.borderInfoList[outerRanking.borderInfoList.Count - 1].rank < myRank) {
 			borderIndex = outerRanking.borderInfoList.Count - 1;
-		} else if (outerRanking.borderInfoList[0].rank >= outerRanking.myRecords[0].rank) {
+		} else if (outerRanking.borderInfoList[0].rank >= myRank) {
 			// borderIndex stays 0 here, so the first border's values are still written into the
 			// hidden panel.
 			Util.SetActive(objBorder, false);
 		} else {
 			for (int index = 0; index < outerRanking.borderInfoList.Count; index++) {
-				if (outerRanking.borderInfoList[index].rank >= outerRanking.myRecords[0].rank) {
+				if (outerRanking.borderInfoList[index].rank >= myRank) {
 					borderIndex = index - 1;
 					break;
 				}
