@@ -498,6 +498,10 @@ public partial class GuiFieldMenu : GuiProduct
 		{
 			Ixrelin.Db.DbManager.StatePoolSaveData saveData = Ixrelin.Field.Api.GetStatePoolSaveData(m_strName);
 			bool activeFlag = true;
+			if (saveData == null)
+			{
+				return activeFlag;
+			}
 
 			// Active unless the destroy flag is set; the lost flag alone leaves it active.
 			if ((saveData.localFlag & (uint)ElementFlags.Lost) == 0 && (saveData.localFlag & (uint)ElementFlags.ElementDestroy) == 0)
