@@ -81,5 +81,25 @@ namespace Game.Tests.Menu
 			Now(Seconds(2021, 1, 4));
 			Assert.Equal(13, Ixrelin.Db.Api.GetLoginBonusReserveDay());
 		}
+
+		// The skill sheet list has a page for every four sheets up to the last visible one: one
+		// visible sheet makes one page, and a visible fifth sheet makes a second page.
+		[Fact]
+		public void SkillSheetPagesReachTheLastVisibleSheet()
+		{
+			GuiSkillSheetList list = new GameObject("SkillSheetList").AddComponent<GuiSkillSheetList>();
+			const BindingFlags member = BindingFlags.NonPublic | BindingFlags.Instance;
+			int Pages(params bool[] visible)
+			{
+				var sheets = new System.Collections.Generic.List<DbManager.ElementSheet>();
+				foreach (bool v in visible) sheets.Add(new DbManager.ElementSheet { visible = v });
+				typeof(GuiSkillSheetList).GetField("m_ElementSheetList", member).SetValue(list, sheets);
+				typeof(GuiSkillSheetList).GetMethod("_UpdateVisibleItemCount", member).Invoke(list, null);
+				return (int)typeof(GuiSkillSheetList).GetProperty("_VisibleItemCount", member).GetValue(list);
+			}
+
+			Assert.Equal(1, Pages(true));
+			Assert.Equal(2, Pages(true, false, true, false, true));
+		}
 	}
 }
