@@ -101,5 +101,33 @@ namespace Game.Tests.Menu
 			Assert.Equal(1, Pages(true));
 			Assert.Equal(2, Pages(true, false, true, false, true));
 		}
+
+		// The result screen counts colour stones down as well as up: from 10 to 4, halfway shows 7
+		// with a change of -3, and the end shows 4 with a change of -6.
+		[Fact]
+		public void ResultStoneCountdownShowsTheLossAsNegative()
+		{
+			GuiStepResult result = new GameObject("StepResult").AddComponent<GuiStepResult>();
+			const BindingFlags member = BindingFlags.NonPublic | BindingFlags.Instance;
+			void Set(string name, object value) => typeof(GuiStepResult).GetField(name, member).SetValue(result, value);
+			UILabel current = new GameObject("Stone").AddComponent<UILabel>();
+			UILabel reward = new GameObject("Reward").AddComponent<UILabel>();
+			Set("_startStones", new[] { 10 });
+			Set("_endStones", new[] { 4 });
+			Set("_endTimer", new[] { new Ixrelin.Common.PreciseTime(2f) });
+			Set("_currentStoneLabels", new[] { current });
+			Set("_rewardStoneLabels", new[] { reward });
+			Set("_stoneExpList", Array.CreateInstance(typeof(GuiStepResult).GetField("_stoneExpList", member).FieldType.GetElementType(), 1));
+
+			Set("_currentTimer", new[] { new Ixrelin.Common.PreciseTime(1f) });
+			typeof(GuiStepResult).GetMethod("_updateStoneInfo", member).Invoke(result, null);
+			Assert.Equal("7", current.text);
+			Assert.Equal("-3", reward.text);
+
+			Set("_currentTimer", new[] { new Ixrelin.Common.PreciseTime(2f) });
+			typeof(GuiStepResult).GetMethod("_updateStoneInfo", member).Invoke(result, null);
+			Assert.Equal("4", current.text);
+			Assert.Equal("-6", reward.text);
+		}
 	}
 }
