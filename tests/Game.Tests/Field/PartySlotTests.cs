@@ -39,5 +39,29 @@ namespace Game.Tests.Field
 			Assert.False(reserved.IsEmptyYourSlot(Role.PARTY_ROLE_TYPE_ATTAKER, false));
 			Assert.True(reserved.IsEmptyYourSlot(Role.PARTY_ROLE_TYPE_ATTAKER, true));	// private users only
 		}
+
+		// A member may queue up to 16 commands in a turn; the queue shows them all.
+		[Fact]
+		public void AFullQueueOfSixteenCommandsIsShown()
+		{
+			PartyManager.Instance.my_slot = 0;
+			Ixrelin.Party.Api.SetCurrentParyCommond(new PartyCommonSaveData());
+			try
+			{
+				for (int i = 0; i < PartyManager.PARTY_COMMAND_MAX; i++)
+				{
+					Ixrelin.Party.Api.SetCommandStock(0, 2, i % 6, 1, 0, 0);	// a card ability on target 1
+				}
+				int[,] queue = Ixrelin.Party.Api.GetCommandStock(0);
+				Assert.Equal(16, queue.GetLength(0));
+				Assert.Equal((2, 3, 1), (queue[15, 0], queue[15, 1], queue[15, 2]));
+			}
+			finally
+			{
+				Ixrelin.Party.Api.ClearCommandStock();
+				Ixrelin.Party.Api.SetCurrentParyCommond(null);
+				PartyManager.Instance.my_slot = -1;
+			}
+		}
 	}
 }
