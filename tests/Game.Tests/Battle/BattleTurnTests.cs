@@ -83,5 +83,33 @@ namespace Game.Tests.Battle
 				foreach (DatasheetBase sheet in sheets) sheet.Unregister();
 			}
 		}
+
+		// A level adjust row pairs each stat's percentage with its own base level: HP uses int and
+		// short value 1 (here +100% and base 50), BP value 2, power value 3 (base 500). A level-50
+		// enemy sits at HP's base, so half the percentage applies: HP 1000 x 1.5 = 1500.
+		[Fact]
+		public void EnemyHpIsAdjustedByTheHpBaseLevel()
+		{
+			DatasheetBase[] sheets = {
+				Sheet<ConfigSheet2, ConfigSheet2.Record>(Record<ConfigSheet2.Record>(("_id", "bt_adjusted"), ("_level", 1000), ("_cost", 200), ("_label", "bt_adjust"))),
+				Sheet<IntegerRecordSheet, IntegerRecordSheet.IntegerRecord>(Record<IntegerRecordSheet.IntegerRecord>(("m7c6486b8c3ec81137e79b92f87364c99", "bt_adjust"),
+					("ma9f360f88af25a30fa1babde0e27e3ec", 100), ("m20493f5e45776ffeca80f6b9cb7000aa", (ushort)50), ("md970ed73bdbf1f555e28c09a3f676ae8", (ushort)500))),
+			};
+			int enemyLevel = BattleManager.Instance.EnemyLevel;
+			try
+			{
+				BattleManager.Instance.EnemyLevel = 50;
+				GameObject enemyObject = new GameObject("bt_adjusted");
+				enemyObject.AddComponent<Character>();
+				BattleActor enemy = new BattleActor("bt_adjusted", enemyObject, false, false, 3, "bt_adjusted");
+				enemy.Init("bt_adjusted", 0, 0, -1);
+				Assert.Equal((1500, 200), (enemy.HpMax, enemy.BpMax));
+			}
+			finally
+			{
+				BattleManager.Instance.EnemyLevel = enemyLevel;
+				foreach (DatasheetBase sheet in sheets) sheet.Unregister();
+			}
+		}
 	}
 }
