@@ -224,15 +224,14 @@ namespace Ixrelin.DataSheet
             [UnityEngine.Serialization.FormerlySerializedAs("m5d150e2ef26a0515d9f7f679685773a2")] [SerializeField] sbyte _flagB;
             [UnityEngine.Serialization.FormerlySerializedAs("m09487accb523da3dab83fefa1f0dff80")] [SerializeField] sbyte _flagC;
             /// <summary>
-            /// init() fills _slotHashes index by index, so this serialized array must not be longer
-            /// than _slotHashes, which holds 16. A shorter array is fine, because GetByteAt
-            /// bounds-checks against _slots.Length.
+            /// init() sizes _slotHashes to this serialized array and fills it index by index.
+            /// GetByteAt bounds-checks against _slots.Length.
             /// </summary>
             [UnityEngine.Serialization.FormerlySerializedAs("m844549c06166e70e50c248a99d711065")] [SerializeField] sbyte[] _slots = new sbyte[16];
             ushort[] _slotHashes = new ushort[16];
             /// <summary>
-            /// Like _slots, this must not be longer than _stringHashes, which holds 4. Every
-            /// element must be non-null, since init() calls GetHashCode on each one.
+            /// Like _slots, _stringHashes is sized to this array in init(). Every element must be
+            /// non-null, since init() calls GetHashCode on each one.
             /// </summary>
             [UnityEngine.Serialization.FormerlySerializedAs("m6ea358b79ff77467d39be60c404c1102")] [SerializeField] string[] _strings = new string[4];
             ushort[] _stringHashes = new ushort[4];
@@ -329,6 +328,8 @@ namespace Ixrelin.DataSheet
                 _option16Hash = getHash(_option16.GetHashCode() * _seed);
                 _nameHash = getHash(_name.GetHashCode() * _seed);
                 // One check value per slot, stored at the same index that GetByteAt reads.
+                _slotHashes = new ushort[_slots.Length];
+                _stringHashes = new ushort[_strings.Length];
                 for (int i = 0; i < _slots.Length; ++i) _slotHashes[i] = getHash(_slots[i].GetHashCode() * _seed);
                 for (int i = 0; i < _strings.Length; ++i) _stringHashes[i] = getHash(_strings[i].GetHashCode() * _seed);
             }
