@@ -1,3 +1,5 @@
+using System.Linq;
+using Game.Tests.Jobs;
 using Ixrelin.DataSheet;
 using Ixrelin.Db;
 using DsApi = Ixrelin.DataSheet.Api;
@@ -79,6 +81,40 @@ namespace Game.Tests.Data
 			db._current_hp = 1;
 			db.LoadClientSaveData(save);
 			Assert.Equal(1u, db._current_hp);
+		}
+
+		// Fusing several materials at once previews the card with the experience of all of them:
+		// here 30 and 50 of the 1000 it still needs for its next level.
+		[Fact]
+		public void FusionPreviewCountsEveryMaterialsExperience()
+		{
+			DbManager db = DbManager.Instance;
+			DbManager.CardInfo[] cards = db._cardInfo, wareHouse = db._wareHouseCardInfo;
+			ushort[] fusion = (ushort[])db._compCard.Clone();
+			db._cardInfo = Enumerable.Range(0, 8).Select(i => new DbManager.CardInfo()).ToArray();
+			db._wareHouseCardInfo = Enumerable.Range(0, 8).Select(i => new DbManager.CardInfo()).ToArray();
+			try
+			{
+				using (Sheets.Load<ItemSheet12, ItemSheet12.ItemRecord>(
+					Sheets.Record<ItemSheet12.ItemRecord>(("recordKey", "c9301"), ("valueSbyte6", (sbyte)3)),
+					Sheets.Record<ItemSheet12.ItemRecord>(("recordKey", "c9302"), ("valueSbyte6", (sbyte)1), ("valueInt4", 30)),
+					Sheets.Record<ItemSheet12.ItemRecord>(("recordKey", "c9303"), ("valueSbyte6", (sbyte)1), ("valueInt4", 50))))
+				{
+					db._cardInfo[0] = new DbManager.CardInfo { local_index = 0, card_name = "c9301", level = 5, experience_reserve = 1000 };
+					db._cardInfo[1] = new DbManager.CardInfo { local_index = 1, card_name = "c9302", level = 1 };
+					db._cardInfo[2] = new DbManager.CardInfo { local_index = 2, card_name = "c9303", level = 1 };
+
+					DbManager.CardInfo preview = Ixrelin.Db.Api.SetCompCardList(0, new[] { 1, 2 });
+					Assert.Equal(5, preview.level);
+					Assert.Equal(1000 - 30 - 50, preview.experience_reserve);
+				}
+			}
+			finally
+			{
+				db._cardInfo = cards;
+				db._wareHouseCardInfo = wareHouse;
+				fusion.CopyTo(db._compCard, 0);
+			}
 		}
 	}
 }
