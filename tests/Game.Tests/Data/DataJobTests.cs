@@ -116,5 +116,24 @@ namespace Game.Tests.Data
 				fusion.CopyTo(db._compCard, 0);
 			}
 		}
+
+		// A deck slot without a job card shows no character: its job and weapon are empty.
+		[Fact]
+		public void DeckSlotWithoutJobCardHasNoEquipment()
+		{
+			DbManager db = DbManager.Instance;
+			ushort deck = db._mainCardDeck[5];
+			DbManager.JobCardInfo job = db._jobCardInfo[deck];
+			db._jobCardInfo[deck] = new DbManager.JobCardInfo();
+			try
+			{
+				Assert.Equal(string.Empty, Ixrelin.Db.Api.GetEquipment(5, Ixrelin.Db.Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_JOB));
+				Assert.Equal(string.Empty, Ixrelin.Db.Api.GetEquipment(5, Ixrelin.Db.Api.EQUIPMENT_TYPE.EQUIPMENT_TYPE_WEAPON));
+			}
+			finally
+			{
+				db._jobCardInfo[deck] = job;
+			}
+		}
 	}
 }
