@@ -36,6 +36,21 @@ namespace Game.Tests.Effect
 			Assert.True(EffectApi.IsFinishEffect(handle));
 		}
 
+		// An effect placed straight into the scene (no handle, no parent) sets itself up on Start:
+		// it gets its root and hangs under it like one made through the effect API.
+		[Fact]
+		public void EffectPlacedAtTheTopOfTheSceneSetsItselfUp()
+		{
+			var go = new GameObject("placed_vfx");
+			go.SetActive(false);
+			go.AddComponent<VfxBaseControl>().m_DurationTime = 2.0f;
+			var effect = go.AddComponent<VfxEffectComponent>();
+			go.SetActive(true);
+			PlayerLoop.RunFrame(0.1f);
+			Assert.NotNull(effect.root);
+			Assert.Same(effect.root.transform, go.transform.parent);
+		}
+
 		// An effect control runs from its start time for its duration; a looping one wraps its
 		// time from the loop end back to the loop begin until looping is turned off, then ends.
 		[Fact]
