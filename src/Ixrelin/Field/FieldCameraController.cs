@@ -204,12 +204,12 @@ namespace Ixrelin.Field
 				else if ( currentAction.ActionType == ActionInfo.Type.Sequence_Reward ) {
 					// Only replaced when not already Reward, so a running reward shot is not
 					// restarted; with no main sequence nothing is set here.
-					if ( ( MainCameraSequence != null ) && ( MainCameraSequence.GetSituationType() != CameraSequence.SituationType.Reward ) ) {
+					if ( ( MainCameraSequence != null ) && ( MainCameraSequence.GetSituationType() != CameraSequence.SituationType.Reward ) && ( MainCameraSequence.GetSituationType() != CameraSequence.SituationType.Reward_Eco ) ) {
 						MainCameraSequence = new CameraSequence( CameraSequence.SituationType.Reward, charactor, playerFsm );
 					}
 				}
 				else if ( currentAction.ActionType == ActionInfo.Type.Sequence_PreEndReward ) {
-					if ( ( MainCameraSequence != null ) && ( MainCameraSequence.GetSituationType() != CameraSequence.SituationType.Reward ) ) {
+					if ( ( MainCameraSequence != null ) && ( MainCameraSequence.GetSituationType() != CameraSequence.SituationType.Reward ) && ( MainCameraSequence.GetSituationType() != CameraSequence.SituationType.Reward_Eco ) ) {
 						MainCameraSequence = new CameraSequence( CameraSequence.SituationType.Reward, charactor, playerFsm );
 					}
 				}
@@ -293,7 +293,8 @@ namespace Ixrelin.Field
 			// replay from the start; NextCameraSequence then moves it to OuterPlayer0.
 			if ( MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayer0Bustup ||
 				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayer1Bustup || 
-				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayerMy
+				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayerMy ||
+				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayerMy_Eco
 				 ) {
 				MainCameraSequence = new CameraSequence( CameraSequence.SituationType.OuterPlayer0BustupSkip, charactor, playerFsm );
 			}
@@ -309,7 +310,8 @@ namespace Ixrelin.Field
 		{
 			if ( MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayer0Bustup ||
 				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayer1Bustup || 
-				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayerMy
+				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayerMy ||
+				 MainCameraSequence.GetSituationType() == CameraSequence.SituationType.OuterPlayerMy_Eco
 				 ) {
 				MainCameraSequence = new CameraSequence( CameraSequence.SituationType.OuterPlayer1BustupSkip, charactor, playerFsm );
 			}
