@@ -48,5 +48,40 @@ namespace Game.Tests.Field
 			Assert.True(lost.IsNotFound());
 			Assert.Empty(lost.pathPositionList);
 		}
+
+		[Fact]
+		public void ManagerRunsEachSearchOnThePathFinderHoldingItsRoute()
+		{
+			var manager = new PathManager();
+			var others = new GameObject("others");
+			manager.AddPathFinder(others.AddComponent<PathFinder>());
+			Node(others, "r0", 5).nodes = new PathNode[0];
+			var root = new GameObject("paths");
+			manager.AddPathFinder(root.AddComponent<PathFinder>());
+			PathNode a = Node(root, "r1", 0), b = Node(root, "r1", 10), c = Node(root, "r1", 20);
+			a.nodes = new[] { b };
+			b.nodes = new[] { a, c };
+			c.nodes = new[] { b };
+
+			PathFinder.Finder Run(Vector3 from, Vector3 to)
+			{
+				var search = new PathFinder.Finder { Slot = PathNode.SLOT.SLOT0, StartPosition = from, EndPosition = to, Route = "r1" };
+				manager.finderList[0].AddLast(search);
+				for (int i = 0; i < 5 && manager.finderList[0].Count > 0; i++)
+				{
+					manager.Exec();
+				}
+				return search;
+			}
+
+			var there = Run(new Vector3(1, 0, 0), new Vector3(19, 0, 0));
+			Assert.True(there.IsEnd());
+			Assert.Equal(new[] { a.transform.position, b.transform.position, c.transform.position }, there.pathPositionList.ToArray());
+
+			// the way back starts from clean nodes, not from the first search's goal
+			var back = Run(new Vector3(19, 0, 0), new Vector3(1, 0, 0));
+			Assert.True(back.IsEnd());
+			Assert.Equal(new[] { c.transform.position, b.transform.position, a.transform.position }, back.pathPositionList.ToArray());
+		}
 	}
 }
