@@ -477,7 +477,7 @@ public partial class GuiFieldMenu : GuiProduct {
 					foreach( GadgetInfo gadgetInfo in m_GadgetInfoList )
 					{
 						DbManager.StatePoolSaveData statePoolSaveData = Ixrelin.Field.Api.GetStatePoolSaveData( gadgetInfo.m_strName );
-						if( gadgetInfo.telepo == true && statePoolSaveData.IsClear() == true && statePoolSaveData.IsSafety() == false && _telepoCurrentGadget != gadgetInfo.m_strName )
+						if( gadgetInfo.telepo == true && statePoolSaveData != null && statePoolSaveData.IsClear() == true && statePoolSaveData.IsSafety() == false && _telepoCurrentGadget != gadgetInfo.m_strName )
 						{
 							Ixrelin.Gui.Api.SetupSort( gadgetInfo.m_Obj , 20 );
 							Ixrelin.Gui.Api.SetupSort( gadgetInfo.GetAroundIcon( GadgetInfo.IconLayer.Goal ).IconObject , 20 );
@@ -568,7 +568,7 @@ public partial class GuiFieldMenu : GuiProduct {
 							foreach( GadgetInfo gadgetInfo in m_GadgetInfoList )
 							{
 								DbManager.StatePoolSaveData statePoolSaveData = Ixrelin.Field.Api.GetStatePoolSaveData( gadgetInfo.m_strName );
-								if( gadgetInfo.telepo == true && statePoolSaveData.IsClear() == true && statePoolSaveData.IsSafety() == false && _telepoCurrentGadget != gadgetInfo.m_strName )
+								if( gadgetInfo.telepo == true && statePoolSaveData != null && statePoolSaveData.IsClear() == true && statePoolSaveData.IsSafety() == false && _telepoCurrentGadget != gadgetInfo.m_strName )
 								{
 									Ixrelin.Gui.Api.SetupSort( gadgetInfo.GetAroundIcon( GadgetInfo.IconLayer.Goal ).IconObject , -20 );
 									Ixrelin.Gui.Api.SetupSort( gadgetInfo.m_Obj , -20 );
