@@ -507,7 +507,7 @@ namespace Ixrelin
             // 情報が新規でないならレコートをリターン、新規なら-1
             public static int GetWeeklyRanking()
             {
-                if (DbManager.Instance.WeeklyRanking == null || DbManager.Instance.WeeklyRanking.rankingIdList.Count == 0)
+                if (DbManager.Instance.WeeklyRanking == null || DbManager.Instance.WeeklyRanking.rankingIdList.Count == 0 || DbManager.Instance.WeeklyRanking.myRecords.Count == 0)
                 {
                     return -1;
                 }
@@ -521,7 +521,7 @@ namespace Ixrelin
             // 情報が新規でないならレコートをリターン、新規なら-1
             public static int GetEventRanking()
             {
-                if (DbManager.Instance.EventRanking == null || DbManager.Instance.EventRanking.rankingIdList.Count == 0)
+                if (DbManager.Instance.EventRanking == null || DbManager.Instance.EventRanking.rankingIdList.Count == 0 || DbManager.Instance.EventRanking.myRecords.Count == 0)
                 {
                     return -1;
                 }
