@@ -204,9 +204,9 @@ namespace Ixrelin.Field
                                 if ( currentActionCamera.ActionType == ActionInfo.Type.Sequence_Reward ) 
                                 {
                                     DbManager.BackupReward backup = Db.Api.GetBackupReward();
-                                    // Compares only the first ranking record. A higher score than
-                                    // the backup plays the rank-up jingle on its own BGM layer.
-                                    if ( backup.weeklyRanking.myRecords[0].score < DbManager.Instance.WeeklyRanking.myRecords[0].score )
+                                    // Compares only the first ranking record, where both lists hold one. A
+                                    // higher score than the backup plays the rank-up jingle on its own BGM layer.
+                                    if ( backup.weeklyRanking.myRecords.Count > 0 && DbManager.Instance.WeeklyRanking.myRecords.Count > 0 && backup.weeklyRanking.myRecords[0].score < DbManager.Instance.WeeklyRanking.myRecords[0].score )
                                     {
                                         Sound.Api.PlayBgm(Sound.BgmManager.BgmLayer.Bgm_StepResult, Api.GetResidentString("StepResultBgmRankUp", "jingle_ranking" ), 500, 1.0f);
                                     }
