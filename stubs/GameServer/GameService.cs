@@ -620,7 +620,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A player as the viewer sees it (src/Ixrelin/Db/DbManager.4.cs, DecodeOuterPlayer,
+		/// A player as the viewer sees it (src/Ixrelin/Db/DbManager.OuterPlayerDecode.cs, DecodeOuterPlayer,
 		/// version 2): id, name, comment, last login, job level, current deck, no decks, no rental
 		/// card or fairy, no region, no ranking, and the flags: bit 0 when the viewer follows it.
 		/// </summary>

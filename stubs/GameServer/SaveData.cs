@@ -1,9 +1,9 @@
-// The server save data the client reads (src/Ixrelin/Db/DbManager.6.cs, layout version 7): the
+// The server save data the client reads (src/Ixrelin/Db/DbManager.ServerSaveData.cs, layout version 7): the
 // four regions (server, region, temporary, debug) one after the other, the header giving their
 // offsets. A new account's save is all zero apart from the header and its player id; the server
 // writes only the fields it keeps itself (name, comment, bound account, the world flag bits of
 // what it holds, the card box cards it moves to and from the warehouse), at the offsets the
-// client reads them from. Beside it the server keeps two forms of src/Ixrelin/Db/DbManager.5.cs:
+// client reads them from. Beside it the server keeps two forms of src/Ixrelin/Db/DbManager.SaveDataDecode.cs:
 // the warehouse (ServerToWareHouseServerSaveData) and the party items
 // (ServerToPartyItemServerSaveData).
 using System;
@@ -32,7 +32,7 @@ namespace GameServer
 		public const int CommentOffset = 43112;
 		public const int CommentLength = 128;
 
-		// A card record (DbManager.7.cs SetupCardInfo) opens with its own index + 1 (0: free) and
+		// A card record (DbManager.ClientSave.cs SetupCardInfo) opens with its own index + 1 (0: free) and
 		// holds its flags (bit 1: favourite) at byte 13. The card box follows the 100 job cards.
 		public const int CardSize = 32, CardFlags = 13;
 		public const int CardsOffset = 8520, CardCount = 1024;

@@ -1,4 +1,4 @@
-/* Stand-in for the OS log library (DllImport "log", src/Ixrelin/Api.2.cs): writes the message to
+/* Stand-in for the OS log library (DllImport "log", src/Ixrelin/Debug/Api.cs): writes the message to
  * standard error as "tag: text". */
 #include <stdio.h>
 

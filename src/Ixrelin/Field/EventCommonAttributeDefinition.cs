@@ -4,7 +4,7 @@ namespace Ixrelin.Field
 	{
 		/// <summary>
 		/// Values of the ability columns GetVerifiedSbyteValue73/75 (RecordSheet18.Record); 2 is the
-		/// value with which the motion moves the actor (BattleActor.10).
+		/// value with which the motion moves the actor (BattleActor.StatusEffect.cs).
 		/// </summary>
 		public enum AbilityActionTransfer
 		{

@@ -19,7 +19,7 @@ namespace Game.Tests.Network
 		}
 
 		// A player logged in to the game server (lobby) and, at the address it names, to the
-		// party server with its player id (the save's user id, DbManager.6.cs).
+		// party server with its player id (the save's user id, DbManager.ServerSaveData.cs).
 		(IxrelinClient lobby, IxrelinPartyClient party, string id) Player()
 		{
 			Guid user = Guid.NewGuid(), password = Guid.NewGuid();
