@@ -71,19 +71,19 @@ public partial class BattleActor : System.IDisposable, IBaseActor
 		if (charaSpecElem != null)
 		{
 			int[] invalidTurns = {
-				charaSpecElem.mb52cd8e10b168a8fedc79ef2ad18f0fb(),	// debuffInvalidTurnNum			
-				charaSpecElem.m84dd666146aed7b0d69cdeaa9c506e09(),	// stanInvalidTurnNum
-				charaSpecElem.mc8df461050f4385491a200a19c101dfe(),	// disBarrierInvalidTurnNum
-				charaSpecElem.m8af5583fdf5857019892be84c5b7e134(),	// disBraveInvalidTurnNum	
-				charaSpecElem.m2a5a367b6e7027582731491b9c7d0379(),	// slowInvalidTurnNum		
-				charaSpecElem.mc132f4fea9484b33b921630b81ab988e(),	// disCircleInvalidTurnNum	
-				charaSpecElem.m0dc1cc1cbba4485c8ff550a3909fb753(),	// disCurseInvalidTurnNum	
-				charaSpecElem.m92235e21541955081905685efc08af89(),	// disShieldInvalidTurnNum	
-				charaSpecElem.m654dd5c86bce4697942aa33927c73ed1(),	// disSinkleInvalidTurnNum	
-				charaSpecElem.m238f0e0775f89ddd5df40af23511cee3(),	// weakInvalidTurnNum		
-				charaSpecElem.m182b71bdfe9f9bc03e4967ccb509f0d8(),	// breakDefenseDownInvalidTurnNum
-				charaSpecElem.mfe901ad2da6cac4d4bbc5f7b914686c6(),	// criticalDefenseDownInvalidTurnNum
-				charaSpecElem.me9be1cfbe38544e78879d3bc2273e6ec(),	// provokeInvalidTurnNum
+				charaSpecElem.GetDebuffInvalidTurn(),
+				charaSpecElem.GetStunInvalidTurn(),
+				charaSpecElem.GetDebarrierInvalidTurn(),
+				charaSpecElem.GetDebraveInvalidTurn(),
+				charaSpecElem.GetSlowInvalidTurn(),
+				charaSpecElem.GetDesyncleInvalidTurn(),
+				charaSpecElem.GetDesenceInvalidTurn(),
+				charaSpecElem.GetDeshieldInvalidTurn(),
+				charaSpecElem.GetDeclitInvalidTurn(),
+				charaSpecElem.GetWeakInvalidTurn(),
+				charaSpecElem.GetBreakDefenseDownInvalidTurn(),
+				charaSpecElem.GetCriticalDefenseDownInvalidTurn(),
+				charaSpecElem.GetProvokeInvalidTurn(),
 			};
 
 			// This array must stay index-aligned with invalidTurns; each entry pairs one turn

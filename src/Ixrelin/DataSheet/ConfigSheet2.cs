@@ -502,31 +502,18 @@ namespace Ixrelin.DataSheet
             public sbyte GetBpSpecialCalc() { return GetParam12(); }
             public sbyte GetAttribute() { return GetParam13(); }
             public sbyte GetDebuffInvalidTurn() { return GetOption1(); }
-            public sbyte mb52cd8e10b168a8fedc79ef2ad18f0fb() { return GetOption1(); }
             public sbyte GetStunInvalidTurn() { return GetOption2(); }
-            public sbyte m84dd666146aed7b0d69cdeaa9c506e09() { return GetOption2(); }
             public sbyte GetDebarrierInvalidTurn() { return GetOption3(); }
-            public sbyte mc8df461050f4385491a200a19c101dfe() { return GetOption3(); }
             public sbyte GetDebraveInvalidTurn() { return GetOption4(); }
-            public sbyte m8af5583fdf5857019892be84c5b7e134() { return GetOption4(); }
             public sbyte GetSlowInvalidTurn() { return GetOption5(); }
-            public sbyte m2a5a367b6e7027582731491b9c7d0379() { return GetOption5(); }
             public sbyte GetDesyncleInvalidTurn() { return GetOption6(); }
-            public sbyte mc132f4fea9484b33b921630b81ab988e() { return GetOption6(); }
             public sbyte GetDesenceInvalidTurn() { return GetOption7(); }
-            public sbyte m0dc1cc1cbba4485c8ff550a3909fb753() { return GetOption7(); }
             public sbyte GetDeshieldInvalidTurn() { return GetOption8(); }
-            public sbyte m92235e21541955081905685efc08af89() { return GetOption8(); }
             public sbyte GetDeclitInvalidTurn() { return GetOption9(); }
-            public sbyte m654dd5c86bce4697942aa33927c73ed1() { return GetOption9(); }
             public sbyte GetWeakInvalidTurn() { return GetOption10(); }
-            public sbyte m238f0e0775f89ddd5df40af23511cee3() { return GetOption10(); }
             public sbyte GetBreakDefenseDownInvalidTurn() { return GetOption11(); }
-            public sbyte m182b71bdfe9f9bc03e4967ccb509f0d8() { return GetOption11(); }
             public sbyte GetCriticalDefenseDownInvalidTurn() { return GetOption12(); }
-            public sbyte mfe901ad2da6cac4d4bbc5f7b914686c6() { return GetOption12(); }
             public sbyte GetProvokeInvalidTurn() { return GetOption13(); }
-            public sbyte me9be1cfbe38544e78879d3bc2273e6ec() { return GetOption13(); }
             public sbyte GetSleepInvalidTurn() { return GetOption14(); }
             public sbyte GetDontUse() { return GetOption15(); }
             public sbyte GetExciting() { return GetOption16(); }
