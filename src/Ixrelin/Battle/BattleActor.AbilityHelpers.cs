@@ -823,7 +823,7 @@ public partial class BattleActor : System.IDisposable, IBaseActor
 		{
 			// When a spec record exists, its field decides the result outright. Without one,
 			// players get false and everyone else gets true.
-			return (charaSpecElem.ma225879fc7f6778cf12d05d9caf0cda3() != 0);
+			return (charaSpecElem.GetNeedNotKill() != 0);
 		}
 		else
 		{

@@ -517,7 +517,7 @@ namespace Ixrelin.DataSheet
             public sbyte GetSleepInvalidTurn() { return GetOption14(); }
             public sbyte GetDontUse() { return GetOption15(); }
             public sbyte GetExciting() { return GetOption16(); }
-            public sbyte ma225879fc7f6778cf12d05d9caf0cda3() { return GetByteAt(14); }
+            public sbyte GetNeedNotKill() { return GetByteAt(14); }
             public string GetJobAbility1() { return GetText1(); }
             public string GetJobAbility2() { return GetText2(); }
             public string GetJobAbility3() { return GetText3(); }
