@@ -359,7 +359,7 @@ namespace Ixrelin
                     return;
                 }
                 ActionInfo action = Zone.ZoneActionSequenceExecutor.Instance.GetAction(actionIndex);
-                Api.SetTalkEvent(action.GetElementAction().m3dd07754649a1e43955998e34289003c());
+                Api.SetTalkEvent(action.GetElementAction().GetParameter1());
                 InitStep();
                 resourceStep = ResourceStep.CharSpecLoad;
             }
@@ -1451,7 +1451,7 @@ namespace Ixrelin
                     GameObject footHold = null;
                     if (Zone.ZoneFootHoldSequenceExecutor._i.GetAction() != null)
                     {
-                        string resName = Zone.ZoneFootHoldSequenceExecutor._i.GetAction().GetElementAction().m3dd07754649a1e43955998e34289003c();
+                        string resName = Zone.ZoneFootHoldSequenceExecutor._i.GetAction().GetElementAction().GetParameter1();
                         footHold = Script.Resident.footHoldRootObject;
                     }
                     PositionMarkerManager.SRT startMarker = Api.FindPositionMarker("MoveStart");
@@ -2822,7 +2822,7 @@ namespace Ixrelin
                                 // 次が待機コマンドなら動作完了故に必要なし
                                 isCamFadeEnable = !(ActionInfo.IsIdleStart(nextCamFade.ActionType));
 
-                                if (currentCamFade.GetElementAction().m40b187fa78f2e4b8cd2a1fb84bb7462e() != 0)
+                                if (currentCamFade.GetElementAction().GetDuration() != 0)
                                 {
                                     isFadeEnable = true;
                                 }

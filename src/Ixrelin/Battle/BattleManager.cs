@@ -378,7 +378,7 @@ namespace Ixrelin.Battle
 			{
 				// The scene name is read before the resource step changes, so it is already set
 				// when loading starts on the next update.
-				currentBattleScene = action.GetElementAction().m3dd07754649a1e43955998e34289003c();
+				currentBattleScene = action.GetElementAction().GetParameter1();
 			}
 			// Loading only restarts from None. A repeated Load while resources are loading or
 			// loaded leaves the current step alone.
@@ -627,7 +627,7 @@ namespace Ixrelin.Battle
 					bool is_boss = false;
 					// A level marked "bosslevel" counts as boss even when the action type is an
 					// ordinary battle.
-					if (currentAction.GetElementAction().m57804671548549f75a433d28698e5d1f() == "bosslevel" || currentAction.ActionType == Field.ActionInfo.Type.Sequence_BossBattle)
+					if (currentAction.GetElementAction().GetParameter() == "bosslevel" || currentAction.ActionType == Field.ActionInfo.Type.Sequence_BossBattle)
 					{
 						is_boss = true;
 					}
@@ -724,11 +724,11 @@ namespace Ixrelin.Battle
 				// An explicit BGM on the action takes precedence. An "accent" action uses the
 				// resident accent track. Anything else, including a null action, falls through to
 				// the deck-based track.
-				if (action.GetElementAction().m91e6a331d5ec22b58b96fcc04375134c().Length > 0)
+				if (action.GetElementAction().GetTopBgm().Length > 0)
 				{
-					nameBgm = action.GetElementAction().m91e6a331d5ec22b58b96fcc04375134c();
+					nameBgm = action.GetElementAction().GetTopBgm();
 				}
-				else if (action.GetElementAction().m57804671548549f75a433d28698e5d1f() == "accent")
+				else if (action.GetElementAction().GetParameter() == "accent")
 				{
 					nameBgm = Ixrelin.Field.Api.GetResidentString("bgmBattleAccent", string.Empty);
 				}
@@ -989,9 +989,9 @@ namespace Ixrelin.Battle
 			Field.ActionInfo action = Zone.Api.GetCurrentActionCamera();
 			// A BGM set on the current camera action plays on the action layer and wins. The
 			// deck-based result track plays only for the last battle.
-			if (null != action && action.GetElementAction().m097866f1118d7f9304b7e72288586ca3().Length > 0)
+			if (null != action && action.GetElementAction().GetBottomBgm().Length > 0)
 			{
-				Sound.Api.PlayBgm(Sound.BgmManager.BgmLayer.Bgm_ActionBottom, action.GetElementAction().m097866f1118d7f9304b7e72288586ca3(), 0, volume);
+				Sound.Api.PlayBgm(Sound.BgmManager.BgmLayer.Bgm_ActionBottom, action.GetElementAction().GetBottomBgm(), 0, volume);
 			}
 			else if (!string.IsNullOrEmpty(nameResultBgm) && m_lastBattle)
 			{

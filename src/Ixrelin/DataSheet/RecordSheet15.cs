@@ -279,16 +279,12 @@ namespace Ixrelin.DataSheet
             // foot hold), and the title column holds a text parameter read by the kind of action.
             public int GetActionType() { return GetLevel(); }
             public string actionId { get { return GetIcon(); } }
-            public string m3dd07754649a1e43955998e34289003c() { return GetIcon(); }
             public string GetParameter1() { return GetIcon(); }
             public string GetParamText() { return GetTitle(); }
             public string GetParameter() { return GetTitle(); }
-            public string m57804671548549f75a433d28698e5d1f() { return GetTitle(); }
             public string GetActionName() { return GetModel(); }
             public string GetTopBgm() { return GetScript(); }
-            public string m91e6a331d5ec22b58b96fcc04375134c() { return GetScript(); }
             public string GetBottomBgm() { return GetPrefab(); }
-            public string m097866f1118d7f9304b7e72288586ca3() { return GetPrefab(); }
             public string GetTriggerSoundName() { return GetSprite(); }
             public string GetSpotId() { return GetExtra(); }
             public string GetOnEffectName() { return GetTag(); }
@@ -296,7 +292,6 @@ namespace Ixrelin.DataSheet
             public int GetCameraMode() { return GetDefense(); }
             public int GetTutorialStepResult() { return GetSpeed(); }
             public int GetRefNumber() { return GetRange(); }
-            public int m40b187fa78f2e4b8cd2a1fb84bb7462e() { return GetDuration(); }
             public sbyte GetStartBgmFadeType() { return GetTier(); }
             public sbyte GetEndBgmFadeType() { return GetFlags(); }
             public sbyte GetKeepCutSceneBgm() { return GetQuality(); }
