@@ -27,7 +27,7 @@ public class GuiBattlePausePlayerButton : MonoBehaviour
 				// characters. Assigning a null actor throws on this line.
 				if (this.faceIconSprite != null && targetActor.ElementJobCard != null)
 				{
-                    Util.SetAtlas(this.faceIconSprite, GuiManager.Instance.cardManager.GetAtlas(System.Int32.Parse(targetActor.ElementJobCard.m293ab5c86c3157596fd9889d9de244b1().Substring(3))));
+                    Util.SetAtlas(this.faceIconSprite, GuiManager.Instance.cardManager.GetAtlas(System.Int32.Parse(targetActor.ElementJobCard.GetParentDispName().Substring(3))));
 				}
 				if (this.nameLabel != null)
 				{

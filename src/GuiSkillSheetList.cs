@@ -688,7 +688,7 @@ public class GuiSkillSheetList : GuiCycleList
 
         if( m_Card == null ) { return false; }
 
-        iJobNo = m_Card.getJobCard().m9704a55ee28a3e8d29373c1de3ceb1de();
+        iJobNo = m_Card.getJobCard().GetSlot();
         idxSheet = m_idxCurrentSheet;
         idxPanel = m_idxCurrentPanel;
 
@@ -702,7 +702,7 @@ public class GuiSkillSheetList : GuiCycleList
 
         if( m_Card == null ) { return false; }
 
-        iJobNo = m_Card.getJobCard().m9704a55ee28a3e8d29373c1de3ceb1de();
+        iJobNo = m_Card.getJobCard().GetSlot();
         idxSheet = m_idxCurrentSheet;
 
         return true;

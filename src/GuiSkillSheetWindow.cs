@@ -1329,7 +1329,7 @@ public class GuiSkillSheetWindow : GuiBaseWindow
     private void _UpdateTitleLabel()
     {
         // The title is the mode label followed by " - " and the card's display text.
-        Util.SetText(m_LabelTitle, Util.GetGuiText((Util.GetGuiText( m_SkillSheetList.IsUseTickets ? "$jobcard_031" : "$jobcard_012").GetDisplayText() +" - "+ new GuiText(m_SkillSheetList.Card.getJobCard().m43a225f95722d6c5dc7f5fe6f7083dad()).GetDisplayText())));
+        Util.SetText(m_LabelTitle, Util.GetGuiText((Util.GetGuiText( m_SkillSheetList.IsUseTickets ? "$jobcard_031" : "$jobcard_012").GetDisplayText() +" - "+ new GuiText(m_SkillSheetList.Card.getJobCard().GetJobName()).GetDisplayText())));
     }
 
     private void _ReleasePanelSelect( bool bIsOK )

@@ -526,12 +526,9 @@ namespace Ixrelin.DataSheet {
 			public int GetRoleType() { return GetClassCode(); }
 			public string GetJobName() { return GetSoundName(); }
 			public string getJobNameTextId() { return GetSoundName(); }
-			public string m43a225f95722d6c5dc7f5fe6f7083dad() { return GetSoundName(); }
 			public string GetParentDispName() { return GetName(); }
-			public string m293ab5c86c3157596fd9889d9de244b1() { return GetName(); }
 			public string getCharaId() { return GetIconPath(); }
 			public string getPurpose() { return GetTooltip(); }
-			public int m9704a55ee28a3e8d29373c1de3ceb1de() { return GetSlot(); }
 		}
 	}
 } //namespace Ixrelin.DataSheet
