@@ -71,7 +71,7 @@ public class GuiAutoAbilityList : GuiCycleList
         public void Set( DbManager.CardInfo card )
         {
             // The value computed here is never read in this method.
-            var cardMaxLevel = card.getCard().m67848041ff9f182f0939a2860264272d() - 1;
+            var cardMaxLevel = card.getCard().GetRarity() - 1;
             var aniMaxLevel = GuiUtil.GetCardAbilityMaxLevel( card.getCard() );
             Record ability = card.getAbility();
             bool isSetActive = ability != null;
@@ -83,7 +83,7 @@ public class GuiAutoAbilityList : GuiCycleList
                 return;
             }
 
-            var attributeType = (DatabaseApi.CARD_ATTRIBUTE_TYPE)card.getCard().me3712fb26bb13b4bb68bb68a90646fc0();
+            var attributeType = (DatabaseApi.CARD_ATTRIBUTE_TYPE)card.getCard().GetAttribute();
             var targetType = (DatabaseApi.CARD_ABILITY_TARGET_TYPE)ability.GetSbyteValue33();
             var fontColor = GuiUtil.GetAttributeFontColor( attributeType );
 

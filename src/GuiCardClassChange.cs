@@ -586,7 +586,7 @@ public class GuiCardClassChange : GuiBaseMenu
 
 			// The cut-in text formats one value from the result card's sheet into the
 			// "$card_class_013" text.
-			string formatMessage = string.Format("$card_class_013".GetGuiText().GetDisplayText(), m_ResultCardItemInfo.Sheet.m67848041ff9f182f0939a2860264272d());
+			string formatMessage = string.Format("$card_class_013".GetGuiText().GetDisplayText(), m_ResultCardItemInfo.Sheet.GetRarity());
 
 			m_CardDetailInfo.PlayRareAnim();
 			Api.ShowCutInMessage("$card_class_012", formatMessage);
@@ -1011,7 +1011,7 @@ public class GuiCardClassChange : GuiBaseMenu
 		
 		// The sheet value is treated as 1-based, so a value of 1 reads index 0 of the stone count
 		// list.
-		int elementIndex = info.Card.getCard().m67848041ff9f182f0939a2860264272d() - 1;
+		int elementIndex = info.Card.getCard().GetRarity() - 1;
 		int addElementRate = Db.Api.GetCardStoneCountList()[elementIndex];
 		m_SrcElementBonus.Set(info.Card, info.Card);
 		// タイトル
@@ -1205,9 +1205,9 @@ public class GuiCardClassChange : GuiBaseMenu
 		{
 			// The max-level label uses the level cap for the card's sheet value, not the card's
 			// own max level.
-			int levelCap = Db.Api.GetCardLevelCapForBook(card.getCard().m67848041ff9f182f0939a2860264272d());
+			int levelCap = Db.Api.GetCardLevelCapForBook(card.getCard().GetRarity());
 			
-			m_Label_Name.SetText(Util.GetGuiText(card.getCard().m63c01764a27f6a772f7dd45b45705dd2()), true);
+			m_Label_Name.SetText(Util.GetGuiText(card.getCard().GetNameTextId()), true);
 			m_Label_Level.SetText(Util.GetGuiText(Util.GetLvStr(card.level, false)), true);
 			m_Label_Max.SetText(Util.GetGuiText(Util.GetLvStr(levelCap, true)), true);
 		}

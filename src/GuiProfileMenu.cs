@@ -850,12 +850,12 @@ public class GuiProfileMenu : GuiProduct, GuiTouchEventComponent.IPressEvent
       if (card == null)
         return;
       Ixrelin.DataSheet.RecordSheet18.Record ability = card.getAbility();
-      Ixrelin.Db.Api.CARD_ATTRIBUTE_TYPE attribute = (Ixrelin.Db.Api.CARD_ATTRIBUTE_TYPE) card.getCard().me3712fb26bb13b4bb68bb68a90646fc0();
+      Ixrelin.Db.Api.CARD_ATTRIBUTE_TYPE attribute = (Ixrelin.Db.Api.CARD_ATTRIBUTE_TYPE) card.getCard().GetAttribute();
       Ixrelin.Db.Api.CARD_ABILITY_TARGET_TYPE target_type = (Ixrelin.Db.Api.CARD_ABILITY_TARGET_TYPE) (ability != null ? ability.GetSbyteValue33() : 0);
       string cardAttributeIcon = Util.GetCardAttributeIcon(attribute);
       Color attributeFontColor = Util.GetAttributeFontColor(attribute);
       int cardAbilityMaxLevel = Util.GetCardAbilityMaxLevel(card.getCard());
-      Util.SetText(this.m_Label_Magic, Util.GetGuiText(card.getCard().m63c01764a27f6a772f7dd45b45705dd2()), true);
+      Util.SetText(this.m_Label_Magic, Util.GetGuiText(card.getCard().GetNameTextId()), true);
       Util.SetText(this.m_Label_Magic1, Util.GetGuiText(ability != null ? ability.GetTextValue08() : string.Empty), true);
       Util.SetColor(this.m_Label_Magic1, attributeFontColor);
       // Switched off and on again so the label is redrawn after the colour change.
@@ -866,7 +866,7 @@ public class GuiProfileMenu : GuiProduct, GuiTouchEventComponent.IPressEvent
       Util.SetLabelLvColor(this.m_Label_MagicLv, ability != null ? card.ability_level : 0, cardAbilityMaxLevel);
       Util.SetSprite(this.m_Sprite_Element1, cardAttributeIcon, null);
       // The cost shown is the one at the card's own attribute index in the element cost list.
-      Util.SetText(this.m_Label_Num2, Util.GetGuiText("x" + Ixrelin.Db.Api.GetElementCosts(card.getCard())[(int) card.getCard().me3712fb26bb13b4bb68bb68a90646fc0()].ToString()), true);
+      Util.SetText(this.m_Label_Num2, Util.GetGuiText("x" + Ixrelin.Db.Api.GetElementCosts(card.getCard())[(int) card.getCard().GetAttribute()].ToString()), true);
       Util.SetColor(this.m_Label_Num2, attributeFontColor);
       Util.SetSprite(this.m_Sprite_Icon, Util.GetAbilityRangeIcon(target_type), null);
       // The range icon is shown for every target type but single.

@@ -724,12 +724,10 @@ namespace Ixrelin.DataSheet
             public string getId() { return GetRecordKey(); }
             public string GetBelongsId() { return GetRecordKey(); }
             public string GetNameTextId() { return GetValueString2(); }
-            public string m63c01764a27f6a772f7dd45b45705dd2() { return GetValueString2(); }
             public string getCardId() { return GetValueString5(); }
-            public sbyte me3712fb26bb13b4bb68bb68a90646fc0() { return GetValueSbyte9(); }
+            public sbyte GetAttribute() { return GetValueSbyte9(); }
             public sbyte GetRarity() { return GetValueSbyte6(); }
             public sbyte GetRare() { return GetValueSbyte6(); }
-            public sbyte m67848041ff9f182f0939a2860264272d() { return GetValueSbyte6(); }
             public sbyte GetRareStyle() { return GetValueSbyte23(); }
             public sbyte GetProtect() { return GetValueSbyte8(); }
         }
