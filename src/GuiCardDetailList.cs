@@ -488,7 +488,7 @@ public class GuiCardDetailList : GuiBaseList
 		public override void Set( GuiCardThumbnailList.ItemInfo itemInfo )
 		{
 			Ixrelin.DataSheet.RecordSheet9.Record	//jobCard
-				jobCard = itemInfo.C912567889466ef0cf80daa8b03815affCard;	// カードデータテーブル取得
+				jobCard = itemInfo.JobSheet;	// カードデータテーブル取得
 
 
 			base.Set( itemInfo );
@@ -1498,7 +1498,7 @@ public class GuiCardDetailList : GuiBaseList
 		Ixrelin.DataSheet.ItemSheet12.ItemRecord	//currentCard
 			currentCard = itemInfo.Sheet;	// カードデータテーブル取得
 		Ixrelin.DataSheet.RecordSheet9.Record	//jobCard
-			jobCard = itemInfo.C912567889466ef0cf80daa8b03815affCard;	// カードデータテーブル取得
+			jobCard = itemInfo.JobSheet;	// カードデータテーブル取得
 		// The shared deck status is saved and cleared so the thumbnails built below are drawn
 		// without deck state; it is put back at the end of Set. A throw in between would leave it
 		// cleared.

@@ -1972,9 +1972,6 @@ public class GuiCardThumbnailList : GuiCycleList
             }
         }
 
-        // The detail list reads the job card's record under this name.
-        public RecordSheet9.Record C912567889466ef0cf80daa8b03815affCard { get { return JobSheet; } }
-
         public Constants.CardFrameId GetCardFrameId()
         {
             // Unknown rarity values and entries with neither card nor job keep the Rare1_2 frame.
