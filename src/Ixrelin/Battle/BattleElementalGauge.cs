@@ -329,7 +329,9 @@ namespace Ixrelin.Battle
                 return;
             }
 
-            float elementalGuageInterval = Db.Api.GetEelementalGaugeInterval();
+            // The step is one interval, but never more than the smaller side's total deviation, so
+            // no gauge passes 100.
+            float elementalGuageInterval = Mathf.Min(Db.Api.GetEelementalGaugeInterval(), Mathf.Min(diffValueUp, diffValueDown));
             for (int deckCount = 0; deckCount < types.Length; ++deckCount)
             {
                 if (types[deckCount] != ElementAttributeType.Recovery)
@@ -340,7 +342,7 @@ namespace Ixrelin.Battle
                         if (diffValueUp != 0)
                         {
                             // Each gauge moves in proportion to its share of the total excess, so
-                            // all above-100 gauges together drop by one interval per action.
+                            // all above-100 gauges together drop by one step per action.
                             m_values[typeIndex] -= (m_values[typeIndex] - 100f) / diffValueUp * elementalGuageInterval;
                         }
                     }
@@ -349,7 +351,7 @@ namespace Ixrelin.Battle
                         if (diffValueDown != 0)
                         {
                             // Mirrors the step above: the below-100 gauges together rise by one
-                            // interval, leaving the sum unchanged.
+                            // step, leaving the sum unchanged.
                             m_values[typeIndex] += (100f - m_values[typeIndex]) / diffValueDown * elementalGuageInterval;
                         }
                     }

@@ -1,6 +1,7 @@
 using System.Reflection;
 using Ixrelin.Battle;
 using Ixrelin.DataSheet;
+using Ixrelin.Db;
 using UnityEngine;
 using Xunit;
 
@@ -109,6 +110,36 @@ namespace Game.Tests.Battle
 			{
 				BattleManager.Instance.EnemyLevel = enemyLevel;
 				foreach (DatasheetBase sheet in sheets) sheet.Unregister();
+			}
+		}
+
+		// A job deck of fire and water whose gauges sit 4 off balance (104 and 96): one player
+		// action moves them by the smaller of the interval (7) and that 4, so both land on 100
+		// instead of passing it to 97 and 103.
+		[Fact]
+		public void PlayerActionBringsGaugesToBalanceWithoutPassingIt()
+		{
+			const int slot = 7;
+			DatasheetBase sheet = Sheet<RecordSheet9, RecordSheet9.Record>(Record<RecordSheet9.Record>(("id", "bt_gauge_job"), ("priority", (sbyte)1), ("flags", (sbyte)1)));
+			DbManager.JobCardParameter param = ((DbManager.JobCardParameter[])typeof(DbManager).GetField("JobCardParameters", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[slot];
+			try
+			{
+				param._enable = true;
+				param._job = "bt_gauge_job";
+				GameObject playerObject = new GameObject("bt_gauge_player");
+				playerObject.AddComponent<Character>();
+				BattleActor player = new BattleActor("bt_gauge_player", playerObject, true, false, 3, string.Empty);
+				typeof(BattleActor).GetField("m_deck", Private).SetValue(player, slot);
+				BattleElementalGauge gauge = new BattleElementalGauge(player);
+				gauge.Init(new[] { 104, 96, 100, 100, 100, 100, 100 });
+
+				gauge.OnPlayerAction();
+				Assert.Equal(new[] { 100, 100 }, gauge.GetOriginalValues()[..2]);
+			}
+			finally
+			{
+				DbManager.ClearJobCardParameters(slot);
+				sheet.Unregister();
 			}
 		}
 	}
