@@ -753,32 +753,32 @@ namespace Ixrelin.Battle
                     if (m_breakWaitSec > 0)
                     {
                         m_breakWaitSec -= deltaTime;
-                        if (m_breakWaitSec <= 0)
+                    }
+                    if (m_breakWaitSec <= 0)
+                    {
+                        //  エネミーのパッシブ発動を待ってからパッドコン発動
+                        if (m_actionNum == 0)
                         {
-                            //  エネミーのパッシブ発動を待ってからパッドコン発動
-                            if (m_actionNum == 0)
-                            {
-                                BattleManager.Instance.OnEnemyNoActionPlayerActionContinue();
-                            }
+                            BattleManager.Instance.OnEnemyNoActionPlayerActionContinue();
+                        }
 
-                            if (m_actionNum > 0)
+                        if (m_actionNum > 0)
+                        {
+                            BattleManager.Instance.StartSlow(false);
+                            UpdateStatusEffectActionEnd();
+                            m_abilitySubState = AbilitySubStateType.InputWait;
+                        }
+                        else if (IsActionEnd() || chara.IsMotionPlayEnd(0))
+                        {
+                            UpdatePadComboTurn();
+                            if (IsUsePadAbility())
                             {
-                                BattleManager.Instance.StartSlow(false);
-                                UpdateStatusEffectActionEnd();
-                                m_abilitySubState = AbilitySubStateType.InputWait;
+                                UsePadAbility();
                             }
-                            else if (IsActionEnd() || chara.IsMotionPlayEnd(0))
+                            else
                             {
-                                UpdatePadComboTurn();
-                                if (IsUsePadAbility())
-                                {
-                                    UsePadAbility();
-                                }
-                                else
-                                {
-                                    OnActionEnd();
-                                    m_abilitySubState = AbilitySubStateType.ToGuard;
-                                }
+                                OnActionEnd();
+                                m_abilitySubState = AbilitySubStateType.ToGuard;
                             }
                         }
                     }

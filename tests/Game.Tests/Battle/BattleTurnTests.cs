@@ -142,5 +142,29 @@ namespace Game.Tests.Battle
 				sheet.Unregister();
 			}
 		}
+
+		// After a kill with no actions left, the back-input delay (0.2 s) runs out while the
+		// attack motion still plays; the player must wait for the motion and then go to guard.
+		[Fact]
+		public void KillWaitGoesToGuardOnceTheMotionEndsAfterTheDelay()
+		{
+			GameObject playerObject = new GameObject("bt_kill_player");
+			Character chara = playerObject.AddComponent<Character>();
+			Animator animator = playerObject.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController();
+			typeof(Character).GetField("m_motionController", Private).SetValue(chara, new Ixrelin.Motion.MotionController("bt_kill_player", animator, (UnitSheet2.UnitRecord)null));
+			BattleActor player = new BattleActor("bt_kill_player", playerObject, true, false, 3, string.Empty);
+			FieldInfo subState = typeof(BattleActor).GetField("m_abilitySubState", Private);
+			subState.SetValue(player, System.Enum.Parse(subState.FieldType, "KillWait"));
+			typeof(BattleActor).GetField("m_breakWaitSec", Private).SetValue(player, 0.2f);
+			MethodInfo update = typeof(BattleActor).GetMethod("UpdatePlayerAbility", Private);
+
+			update.Invoke(player, new object[] { 0.3f });
+			Assert.Equal("KillWait", subState.GetValue(player).ToString());
+
+			animator.Play("None", 0);	// a zero-length clip: the motion has ended
+			update.Invoke(player, new object[] { 0.1f });
+			Assert.Equal("ToGuard", subState.GetValue(player).ToString());
+		}
 	}
 }
