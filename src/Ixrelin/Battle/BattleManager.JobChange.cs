@@ -358,15 +358,15 @@ namespace Ixrelin.Battle
 				int disableDeck;
 				if(Db.Api.GetParameter(Db.DbManager.ParameterType.Current_Job) != 0)
 				{
-					enableDeck = Db.Api.GetCurrentCardDeck();
+					disableDeck = Db.Api.GetCurrentCardDeck();
 					// The second job's deck sits 12 slots after the first, so e.g. deck 3 pairs
 					// with deck 15.
-					disableDeck = Db.Api.GetCurrentCardDeck() + 12;
+					enableDeck = Db.Api.GetCurrentCardDeck() + 12;
 				}
 				else
 				{
-					enableDeck = Db.Api.GetCurrentCardDeck() + 12;
-					disableDeck = Db.Api.GetCurrentCardDeck();
+					disableDeck = Db.Api.GetCurrentCardDeck() + 12;
+					enableDeck = Db.Api.GetCurrentCardDeck();
 				}
 				ElementAttributeType[] enableAttributes = BattleUtility.GetJobUseAttributeArray(enableDeck, false);
 				ElementAttributeType[] disableAttributes = BattleUtility.GetJobUseAttributeArray(disableDeck, false);
