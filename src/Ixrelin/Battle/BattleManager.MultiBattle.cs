@@ -757,6 +757,9 @@ namespace Ixrelin.Battle
 					DebugOutput.Instance.ErrorLogList.Add(strMovementRandCountChangeLog);
 				}
 			}
+			m_randCount = restoredRandCount;
+			m_damageRandCount = restoredDamageRandCount;
+			m_movementRandCount = restoredMovementRandCount;
 			UpdateManaGui();
 			UpdateJobAbilityGauge();
 			m_selfActor.UpdateCardAbilityTurnCountGui();

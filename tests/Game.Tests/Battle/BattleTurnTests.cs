@@ -166,5 +166,35 @@ namespace Game.Tests.Battle
 			update.Invoke(player, new object[] { 0.1f });
 			Assert.Equal("ToGuard", subState.GetValue(player).ToString());
 		}
+
+		// Rolling back to a party snapshot brings back the three random draw counters saved with
+		// it (5, 6 and 7), as it does every other saved field.
+		[Fact]
+		public void SnapshotRestoreBringsBackTheRandomCounters()
+		{
+			DbManager db = DbManager.Instance;
+			DbManager.MultiBattleData saved = db._multiBattleData;
+			BattleManager manager = BattleManager.Instance;
+			FieldInfo self = typeof(BattleManager).GetField("m_selfActor", Private), specs = typeof(BattleManager).GetField("_entryBattleCharaSpecList", Private);
+			object specList = specs.GetValue(manager);
+			try
+			{
+				db._multiBattleData = new DbManager.MultiBattleData();
+				db._multiBattleData.playerActionType = new byte[] { 5, 6, 7 };
+				GameObject playerObject = new GameObject("bt_snap_player");
+				playerObject.AddComponent<Character>();
+				self.SetValue(manager, new BattleActor("bt_snap_player", playerObject, true, false, 3, string.Empty));
+				specs.SetValue(manager, new System.Collections.Generic.List<string>());
+
+				manager.RestoreMultiData();
+				Assert.Equal((5, 6, 7), (manager.RandCount, manager.DamageRandCount, manager.MovementRandCount));
+			}
+			finally
+			{
+				db._multiBattleData = saved;
+				self.SetValue(manager, null);
+				specs.SetValue(manager, specList);
+			}
+		}
 	}
 }
