@@ -126,8 +126,7 @@ namespace Ixrelin.Battle
 					Gui.Api.EndEncountFilter();
 
 					m_boss = false;
-					// row is dereferenced further down without a null check, so every battle scene
-					// used here needs an entry in LevelSheet.
+					// A scene missing from LevelSheet gets none of the flags read from its row below.
 					LevelSheet.LevelRecord row = LevelSheet.Find( currentBattleScene );
 					if ( row != null ) {
 						m_boss = (row.GetRank() != 0 );
@@ -146,9 +145,9 @@ namespace Ixrelin.Battle
 
 					// Grade 1 or this specific scene id marks a chaos battle, which flips the
 					// player offset and reads enemy heights from the sheet instead of raycasting.
-					m_chaosBattle = ( currentBattleScene == "btsc_03032" || (row.GetGrade() == 1) );
-					m_shadowBlankBattle = ( row.GetGrade() == 2 );
-					m_forceAllCameraBattle = ( row.GetTier() != 0 );
+					m_chaosBattle = ( currentBattleScene == "btsc_03032" || (row != null && row.GetGrade() == 1) );
+					m_shadowBlankBattle = ( row != null && row.GetGrade() == 2 );
+					m_forceAllCameraBattle = ( row != null && row.GetTier() != 0 );
 
 					// A nonzero current job swaps which actor is the active one and which is the
 					// sub, so the sub name becomes the main actor here.
