@@ -81,8 +81,8 @@ namespace Ixrelin.Field
                         {
                             PathNode startPathNode = pathFinder.FindNearestPathNode(_startPos, _route);
                             PathNode endPathNode = pathFinder.FindNearestPathNode(_endPos, _route);
-                            // If either end has no node on this route, the search stays in
-                            // FIND_FIRST and retries on every call.
+                            // If either end has no node on this route, the search goes to LOOP
+                            // with an empty open list, which IsNotFound reports as a failed search.
                             if (startPathNode != null && endPathNode != null)
                             {
                                 startPathNode.Open(null, _endPos, _slot);
@@ -91,9 +91,8 @@ namespace Ixrelin.Field
                                 // The goal is marked on the node, so the search ends when that
                                 // node reaches the open list.
                                 endPathNode.slots[(int)_slot].End = true;
-
-                                _step = STEP.LOOP;
                             }
+                            _step = STEP.LOOP;
                             break;
                         }
                     case STEP.LOOP:

@@ -83,5 +83,29 @@ namespace Game.Tests.Field
 			Assert.True(back.IsEnd());
 			Assert.Equal(new[] { c.transform.position, b.transform.position, a.transform.position }, back.pathPositionList.ToArray());
 		}
+
+		[Fact]
+		public void SearchOnARouteNoFinderHoldsIsNotFoundAndLeavesTheQueue()
+		{
+			var manager = new PathManager();
+			var root = new GameObject("paths");
+			manager.AddPathFinder(root.AddComponent<PathFinder>());
+			PathNode a = Node(root, "r1", 0), b = Node(root, "r1", 10);
+			a.nodes = new[] { b };
+			b.nodes = new[] { a };
+
+			var lost = new PathFinder.Finder { Slot = PathNode.SLOT.SLOT0, StartPosition = new Vector3(1, 0, 0), EndPosition = new Vector3(9, 0, 0), Route = "r9" };
+			var next = new PathFinder.Finder { Slot = PathNode.SLOT.SLOT0, StartPosition = new Vector3(1, 0, 0), EndPosition = new Vector3(9, 0, 0), Route = "r1" };
+			manager.finderList[0].AddLast(lost);
+			manager.finderList[0].AddLast(next);
+			for (int i = 0; i < 5 && manager.finderList[0].Count > 0; i++)
+			{
+				manager.Exec();
+			}
+
+			Assert.True(lost.IsNotFound());
+			Assert.True(next.IsEnd());
+			Assert.Empty(manager.finderList[0]);
+		}
 	}
 }
