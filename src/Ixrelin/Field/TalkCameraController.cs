@@ -290,9 +290,7 @@ namespace Ixrelin.Field
 						info.camera_type = TalkCameraType.TalkCamera_VOICE_BUSTUP;
 						break;
 					case TalkCameraType.TalkCamera_KNEESHOT:
-						// Voiced knee shots map to VOICE_LONGSHOT, not VOICE_KNEESHOT, so the
-						// VOICE_KNEESHOT case in SetUpCamera is never reached from this pass.
-						info.camera_type = TalkCameraType.TalkCamera_VOICE_LONGSHOT;
+						info.camera_type = TalkCameraType.TalkCamera_VOICE_KNEESHOT;
 						break;
 					case TalkCameraType.TalkCamera_LONGSHOT:
 						info.camera_type = TalkCameraType.TalkCamera_VOICE_LONGSHOT;
