@@ -86,8 +86,8 @@ public class OuterPlayerActor : IDisposable, IBaseActor
 	}
 	
 	/// <summary>
-	/// Runs only after Update or Resume has set _reposition, and clears it only once both markers
-	/// are found, so a missing marker keeps the retry pending for the next callback.
+	/// Runs only while _reposition is set (from construction or Resume), and clears it only once
+	/// both markers are found, so a missing marker keeps the retry pending for the next callback.
 	/// </summary>
 	public void ChangeActiveCallback(GameObject obj) {
 		if(_reposition) {
@@ -122,7 +122,6 @@ public class OuterPlayerActor : IDisposable, IBaseActor
 	/// main character.
 	/// </summary>
 	public void Update( int threadIndex) {
-		_reposition = true;
 		fsm.Update();
 		if(_fairy) {
 		}
