@@ -11,7 +11,7 @@ namespace Ixrelin{
 		#if UNITY_EDITOR || UNITY_ANDROID || UNITY_IPHONE
 		[StructLayout(LayoutKind.Sequential, Pack=16, Size=64)]
 		#else
-		[StructLayout(LayoutKind.Explicit, Pack=4, Size=96)]
+		[StructLayout(LayoutKind.Sequential, Pack=4, Size=96)]
 		#endif
 		public struct ChainObjectVertexWork
 		{
@@ -61,7 +61,7 @@ namespace Ixrelin{
 		#if UNITY_EDITOR || UNITY_ANDROID || UNITY_IPHONE
 		[StructLayout(LayoutKind.Sequential, Pack=16, Size=64)]
 		#else
-		[StructLayout(LayoutKind.Explicit, Pack=4, Size=112)]
+		[StructLayout(LayoutKind.Sequential, Pack=4, Size=112)]
 		#endif
 		public struct ChainObjectLaneWork
 		{
