@@ -284,8 +284,8 @@ namespace Ixrelin.Scheduler{
 
         public bool IsEnableDepthOfField()
         {
-            // Checks the component's enabled flag, not whether its GameObject is active.
-            return _depthOfField != null && _depthOfField.enabled == true; 
+            // Checks whether its GameObject is active, the state SetEnableDepthOfField changes.
+            return _depthOfField != null && _depthOfField.gameObject.activeSelf; 
         }
 
         /// <summary>
